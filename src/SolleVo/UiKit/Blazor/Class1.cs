@@ -1,0 +1,6 @@
+namespace SolleVo.UiKit.Blazor;
+
+public class Class1
+{
+
+}
