@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 using SolleVo.UiKit.Blazor.Components.Presentation;
 
 namespace SolleVo.UiKit.Blazor.Components.Actions;
@@ -54,7 +55,7 @@ public class NeoMenu : ComponentBase
 
         builder.OpenComponent<FluentMenuButton>(6);
         builder.AddComponentParameter(7, nameof(FluentMenuButton.Text), ResolvedText);
-        builder.AddComponentParameter(8, nameof(FluentMenuButton.Disabled), Disabled);
+        builder.AddAttribute(8, "disabled", Disabled);
         builder.AddComponentParameter(9, nameof(FluentMenuButton.ButtonAppearance), Appearance);
         builder.AddComponentParameter(10, nameof(FluentMenuButton.UseMenuService), true);
         // Forces square popup corners so the menu matches the square-dropdown class on the popup

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 
 namespace SolleVo.UiKit.Blazor.Components.Actions;
 
@@ -59,7 +60,7 @@ public class NeoSplitButton : ComponentBase
         builder.AddComponentParameter(19, nameof(FluentMenuButton.Text), "");
         // One Disabled flag turns off both halves together. Loading applies only to the main
         // button.
-        builder.AddComponentParameter(20, nameof(FluentMenuButton.Disabled), Disabled);
+        builder.AddAttribute(20, "disabled", Disabled);
         builder.AddComponentParameter(21, nameof(FluentMenuButton.ButtonAppearance), Appearance);
         builder.AddComponentParameter(22, nameof(FluentMenuButton.UseMenuService), true);
         builder.AddComponentParameter(23, nameof(FluentMenuButton.Class), "neo-split-button-menu");

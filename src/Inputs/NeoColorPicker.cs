@@ -72,6 +72,11 @@ public class NeoColorPicker : ComponentBase
         {
             "#D13438", "#E77C7C", "#F4B8B8", "#E1DFDD",
             "#B8E0B8", "#6FCF6F", "#2E8B2E", "#107C10"
+        },
+        [NeoColorPickerPalette.Standard] = new[]
+        {
+            "#C00000", "#FF0000", "#FFC000", "#FFFF00", "#92D050",
+            "#00B050", "#00B0F0", "#0070C0", "#002060", "#7030A0"
         }
     };
 

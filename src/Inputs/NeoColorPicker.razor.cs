@@ -24,6 +24,11 @@ public enum NeoColorPickerPalette
     /// Diverging colors (two hues)
     /// </summary>
     Diverging,
+
+    /// <summary>
+    /// Standard document colors (the ribbon color picker's default)
+    /// </summary>
+    Standard,
 }
 
 /// <summary>

@@ -19,6 +19,12 @@ public partial class NeoInputDate : NeoInputBase<DateTime?>
         ValidationCssClass
     }.Where(x => !string.IsNullOrWhiteSpace(x)));
 
+    /// <summary>
+    /// The date input only accepts the ISO form yyyy-MM-dd, whatever the culture.
+    /// </summary>
+    protected override string? FormatValueAsString(DateTime? value)
+        => value?.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+
     private void OnInput(ChangeEventArgs args)
     {
         // Every keystroke is parsed by the base class's string conversion, and a null value is

@@ -177,7 +177,7 @@ public class NeoTextField : ComponentBase
         builder.AddComponentParameter(15, "Autofocus", AutoFocus);
         // PasswordMode overrides TextFieldType, so a field with PasswordMode set is always
         // rendered as a password input.
-        builder.AddComponentParameter(16, "Type", EffectiveTextFieldType);
+        builder.AddComponentParameter(16, "TextFieldType", EffectiveTextFieldType);
         builder.AddComponentParameter(17, nameof(FluentTextField.Appearance), Appearance);
         builder.AddComponentParameter(18, "Maxlength", MaxLength);
         builder.AddComponentParameter(19, nameof(FluentTextField.Style), Style);

@@ -279,3 +279,6 @@ public class NeoAudioPlayer : ComponentBase, IAsyncDisposable
         }
     }
 }
+
+/// <summary>Error raised by NeoAudioPlayer when the source cannot be played.</summary>
+public sealed record AudioPlaybackError(string Message);

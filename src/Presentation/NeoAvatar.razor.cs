@@ -107,8 +107,8 @@ public class NeoAvatar : ComponentBase
         }
 
         // The badge span appears for a presence, a Badge fragment, or both. The aria-label always
-        // names the presence, even when it is None.
-        if (Presence != PersonaPresence.None || Badge is not null)
+        // names the presence, even when it is Unknown.
+        if (Presence != PersonaPresence.Unknown || Badge is not null)
         {
             builder.OpenElement(13, "span");
             builder.AddAttribute(14, "class", "neo-avatar-badge");
@@ -132,7 +132,7 @@ public class NeoAvatar : ComponentBase
         };
 
         if (CustomSize is not null) classes.Add("neo-avatar-size-custom");
-        if (Active != AvatarActive.None) classes.Add($"active-{Active.ToString().ToLowerInvariant()}");
+        if (Active != AvatarActive.Unset) classes.Add($"active-{Active.ToString().ToLowerInvariant()}");
         if (ActiveAppearance == AvatarActiveAppearance.RingShadow) classes.Add("active-ring-shadow");
 
         if (!string.IsNullOrWhiteSpace(Class))

@@ -36,7 +36,7 @@ public class NeoAvatarGroup : ComponentBase
     /// Gets or sets how overflow is represented.
     /// </summary>
     [Parameter]
-    public AvatarGroupOverflowIndicator OverflowIndicator { get; set; } = AvatarGroupOverflowIndicator.Badge;
+    public AvatarGroupOverflowIndicator OverflowIndicator { get; set; } = AvatarGroupOverflowIndicator.Plus;
 
     /// <summary>
     /// Gets or sets the accessible group label.

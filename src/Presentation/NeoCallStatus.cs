@@ -4,28 +4,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 namespace SolleVo.UiKit.Blazor.Components.Presentation;
 
 /// <summary>
-/// Normalized call display status.
-/// </summary>
-public enum CallDisplayStatus
-{
-    Requested,
-    Ringing,
-    Connected,
-    Ended,
-    Failed,
-    Cancelled
-}
-
-/// <summary>
-/// Browser call channel used by the application.
-/// </summary>
-public enum CallChannel
-{
-    WebRtc,
-    Callback
-}
-
-/// <summary>
 /// Accessible compact call status for page headers and forms.
 /// </summary>
 public class NeoCallStatus : ComponentBase

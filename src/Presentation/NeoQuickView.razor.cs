@@ -133,7 +133,7 @@ public class NeoQuickView : ComponentBase, IAsyncDisposable
                         builder.AddAttribute(35, "src", iconUrl);
                         builder.AddAttribute(36, "alt", "");
                         builder.AddAttribute(37, "aria-hidden", "true");
-                        builder.AddAttribute(38, "onerror", EventCallback.Factory.Create<ErrorEventArgs>(this, _ =>
+                        builder.AddAttribute(38, "onerror", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.ErrorEventArgs>(this, _ =>
                         {
                             // The failed icon is recorded, and the img is left out from the
                             // following render onward.

@@ -1,4 +1,3 @@
-using SolleVo.UiKit.Blazor.Core;
 
 namespace SolleVo.UiKit.Blazor.Components.Presentation;
 

@@ -19,7 +19,7 @@ public class NeoRating : ComponentBase
     [Parameter] public int Min { get; set; } = 1;
     [Parameter] public int Max { get; set; } = 5;
     [Parameter] public double Step { get; set; } = 1;
-    [Parameter] public RatingShape Shape { get; set; } = RatingShape.Rating;
+    [Parameter] public RatingShape Shape { get; set; } = RatingShape.Star;
     [Parameter] public RatingSize Size { get; set; } = RatingSize.XLarge;
     [Parameter] public RatingColor Color { get; set; } = RatingColor.Base;
     [Parameter] public bool Disabled { get; set; }

@@ -23,7 +23,7 @@ public enum ProgressBarValidationState { None, Success, Warning, Error }
 public enum SpinnerSize { Tiny, ExtraSmall, Small, Medium, Large, ExtraLarge, Huge }
 
 /// <summary>Spinner appearance.</summary>
-public enum SpinnerAppearance { Brand, Inverted }
+public enum SpinnerAppearance { Neutral, Brand, Inverted }
 
 /// <summary>Spinner label placement.</summary>
 public enum SpinnerLabelPosition { After, Before, Below }
@@ -41,7 +41,7 @@ public enum RatingShape { Star, Circle, Square }
 public enum RatingSize { Small, Medium, Large, XLarge }
 
 /// <summary>Rating color theme.</summary>
-public enum RatingColor { Brand, Marigold }
+public enum RatingColor { Base, Brand, Marigold }
 
 /// <summary>Container connectivity states.</summary>
 public enum ConnectivityState
