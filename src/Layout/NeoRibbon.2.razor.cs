@@ -420,12 +420,3 @@ public class NeoRibbonPage : ComponentBase
         return string.Join(" ", classes);
     }
 }
-
-/// <summary>
-/// Official application launcher item displayed by NeoRibbonPage.
-/// </summary>
-public sealed record NeoRibbonPageAppLauncherItem(
-    string Text,
-    string? Url = null,
-    string? Icon = null,
-    bool Disabled = false);

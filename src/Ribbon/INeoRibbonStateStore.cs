@@ -10,10 +10,10 @@ namespace SolleVo.UiKit.Blazor.Components.Ribbon;
 public interface INeoRibbonStateStore
 {
     /// <summary>
-    /// Implementations should return a usable state for a first load and honor the cancellation
-    /// token.
+    /// Implementations should return null when nothing is saved yet, so the ribbon keeps its
+    /// defaults, and honor the cancellation token.
     /// </summary>
-    ValueTask<NeoRibbonState> LoadAsync(CancellationToken cancellationToken = default);
+    ValueTask<NeoRibbonState?> LoadAsync(CancellationToken cancellationToken = default);
     /// <summary>
     /// Saving the same state again should be harmless, since callers may save repeatedly.
     /// </summary>

@@ -4,11 +4,19 @@ using Microsoft.FluentUI.AspNetCore.Components;
 namespace SolleVo.UiKit.Blazor.Components.Ribbon;
 
 /// <summary>
-/// TitleBar is the default position because it is declared first.
+/// Defines where a Ribbon-owned quick access toolbar is rendered. TitleBar is the default position
+/// because it is declared first.
 /// </summary>
 public enum NeoRibbonQuickAccessPosition
 {
+    /// <summary>
+    /// The quick access toolbar belongs to the global title bar region.
+    /// </summary>
     TitleBar,
+
+    /// <summary>
+    /// The quick access toolbar sits in its own row below the ribbon.
+    /// </summary>
     BelowRibbon
 }
 
@@ -19,7 +27,12 @@ public enum NeoRibbonContextAvailability
 {
     NotAvailable,
     Available,
-    Active
+    Active,
+
+    /// <summary>
+    /// The same value as <see cref="NotAvailable"/>, under the name the ribbon reads.
+    /// </summary>
+    Hidden = NotAvailable
 }
 
 public enum NeoRibbonLayoutControlFamily
@@ -33,10 +46,12 @@ public enum NeoRibbonLayoutControlFamily
 }
 
 /// <summary>
-/// Declared largest to smallest; Popup is the most collapsed size.
+/// Declared largest to smallest; Popup is the most collapsed size. Large is 0, so it stays the
+/// default size.
 /// </summary>
 public enum NeoRibbonControlSize
 {
+    ExtraLarge = -1,
     Large,
     Medium,
     Small,
@@ -46,7 +61,12 @@ public enum NeoRibbonControlSize
 public enum NeoRibbonGalleryType
 {
     Items,
-    Commands
+    Commands,
+
+    /// <summary>
+    /// The same value as <see cref="Items"/>: a gallery of values.
+    /// </summary>
+    Values = Items
 }
 
 public enum NeoRibbonGalleryLayout

@@ -26,8 +26,15 @@ internal sealed class NeoRibbonApplicationMenuContext
         Changed?.Invoke(this, EventArgs.Empty);
     }
 
-    internal void ReportControl(string controlName, bool isAllowed)
+    /// <summary>
+    /// A control is allowed in MajorItems when it says so, or is a large labelled button
+    /// (<paramref name="large"/>) or switches the menu's view (<paramref name="supportsViewSwitching"/>),
+    /// and it is neither unsupported nor a control that can go without a label. A name alone is
+    /// therefore not allowed.
+    /// </summary>
+    internal void ReportControl(string controlName, bool isAllowed = false, bool large = false, bool requiresLabel = true, bool supported = true, bool supportsViewSwitching = false)
     {
+        isAllowed = supported && requiresLabel && (isAllowed || large || supportsViewSwitching);
         // Allowed controls are never logged; Add returns false for a name already reported.
         if (isAllowed || !_reportedViolations.Add(controlName))
             return;

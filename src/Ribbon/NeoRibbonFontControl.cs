@@ -126,7 +126,7 @@ public class NeoRibbonFontControl : ComponentBase
     /// FontFamily that is not in the list leaves nothing selected.
     /// </summary>
     private IReadOnlyList<NeoRibbonGalleryValueItem<string>> FontItems =>
-        [.. FontFamilies.Select(family => new NeoRibbonGalleryValueItem<string>(family, family, Selected: family == FontFamily))];
+        [.. FontFamilies.Select(family => new NeoRibbonGalleryValueItem<string>(family, family, isSelected: family == FontFamily))];
 
     /// <summary>
     /// A null command is a no-op, so the group still works as plain bound inputs.
