@@ -12,6 +12,7 @@ public class NeoRibbonTab : ComponentBase, IDisposable
 {
     private string? _registeredId;
     private NeoRibbonContextAvailability _lastStandaloneContextAvailability;
+    private (bool, string?, string?, string?, bool, NeoRibbonContextAvailability)? _lastStripState;
 
     [CascadingParameter] public NeoRibbon? Ribbon { get; set; }
     [CascadingParameter] internal NeoRibbonTabGroup? ContextualGroup { get; set; }
@@ -101,6 +102,17 @@ public class NeoRibbonTab : ComponentBase, IDisposable
         // Updated on every parameter set, so activation fires only on the edge into Active, not on
         // each re-render while the tab stays Active.
         _lastStandaloneContextAvailability = ContextAvailability;
+
+        // The tab strip is drawn by the ribbon, so a change it shows makes the ribbon render again
+        // now (re-registering the same tab only does that); unchanged values do not, or each
+        // ribbon render would start another.
+        var stripState = (Visible, Label, IconName, KeyTip, IsContextual, ContextAvailability);
+        if (_lastStripState is { } last && last != stripState)
+        {
+            Ribbon?.RegisterTab(this);
+        }
+
+        _lastStripState = stripState;
     }
 
     /// <summary>

@@ -95,6 +95,7 @@ public partial class NeoRibbonComboBox<TValue>
     private int _activeIndex = -1;
     private TValue? _valueBeforePreview;
     private bool _previewActive;
+    private bool _keyActivated;
     private string _editText = string.Empty;
     private bool _isOpen = false;
     private readonly string _listboxId = $"neo-ribbon-combobox-{Guid.NewGuid():N}";
@@ -217,6 +218,7 @@ public partial class NeoRibbonComboBox<TValue>
         }
         else if (args.Key == "Enter" && _activeIndex >= 0 && _activeIndex < visible.Length)
         {
+            _keyActivated = true;
             await CommitAsync(visible[_activeIndex]);
         }
         else if (args.Key == "Escape")
@@ -247,6 +249,17 @@ public partial class NeoRibbonComboBox<TValue>
         }
 
         await OnPreview.InvokeAsync(item);
+    }
+
+    /// <summary>
+    /// Skips the click (Detail 0) the browser makes from the Enter that the keydown handler already
+    /// committed; mouse clicks always commit.
+    /// </summary>
+    private Task ClickAsync(MouseEventArgs args, NeoRibbonGalleryValueItem<TValue> item)
+    {
+        var fromKey = _keyActivated && args.Detail == 0;
+        _keyActivated = false;
+        return fromKey ? Task.CompletedTask : CommitAsync(item);
     }
 
     private async Task CommitAsync(NeoRibbonGalleryValueItem<TValue> item)

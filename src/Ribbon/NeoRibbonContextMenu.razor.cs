@@ -22,6 +22,7 @@ public partial class NeoRibbonContextMenu : ComponentBase
     private IReadOnlyList<NeoRibbonCommand> VisibleCommands => Commands.Where(command => command.Visible).ToArray();
 
     private int _activeIndex;
+    private bool _keyActivated;
 
     private int ActiveIndex
     {
@@ -36,6 +37,17 @@ public partial class NeoRibbonContextMenu : ComponentBase
     {
         await command.ExecuteAsync(this);
         await DismissRequested.InvokeAsync();
+    }
+
+    /// <summary>
+    /// Skips the click (Detail 0) the browser makes from the Enter or Space that the keydown
+    /// handler already ran; mouse clicks always run.
+    /// </summary>
+    private Task ClickAsync(MouseEventArgs args, NeoRibbonCommand command)
+    {
+        var fromKey = _keyActivated && args.Detail == 0;
+        _keyActivated = false;
+        return fromKey ? Task.CompletedTask : ExecuteAsync(command);
     }
 
     private async Task HandleKeyDownAsync(KeyboardEventArgs args)
@@ -60,6 +72,7 @@ public partial class NeoRibbonContextMenu : ComponentBase
 
         if (args.Key is "Enter" or " ")
         {
+            _keyActivated = true;
             await ExecuteAsync(VisibleCommands[ActiveIndex]);
             return;
         }

@@ -115,6 +115,10 @@ public class NeoRibbonFontControl : ComponentBase
     [Parameter] public string? Color { get; set; } = "var(--neutral-foreground-rest)";
     [Parameter] public EventCallback<string?> ColorChanged { get; set; }
     [Parameter] public NeoRibbonControlSize Size { get; set; }
+    [CascadingParameter] internal NeoRibbonGroupLayoutContext? GroupLayoutContext { get; set; }
+
+    protected override void OnParametersSet() => GroupLayoutContext?.Register(this, NeoRibbonLayoutControlFamily.FontControl);
+
     /// <summary>
     /// Large and ExtraLarge are clamped to Medium. Other sizes pass through unchanged.
     /// </summary>

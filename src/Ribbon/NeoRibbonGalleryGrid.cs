@@ -11,6 +11,7 @@ namespace SolleVo.UiKit.Blazor.Components.Ribbon;
 public class NeoRibbonGalleryGrid : ComponentBase
 {
     private bool _isPreviewing;
+    private bool _keyActivated;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -51,7 +52,7 @@ public class NeoRibbonGalleryGrid : ComponentBase
                 builder.AddAttribute(21, "tabindex", GetTabIndex(item));
                 // Each lambda captures the loop's own item, so each button selects or previews its
                 // own item.
-                builder.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SelectAsync(item)));
+                builder.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, args => ClickAsync(args, item)));
                 builder.AddAttribute(23, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, () => PreviewAsync(item)));
                 builder.AddAttribute(24, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, () => SetActiveItemAsync(item)));
                 if (!string.IsNullOrWhiteSpace(item.IconName))
@@ -239,6 +240,7 @@ public class NeoRibbonGalleryGrid : ComponentBase
         // Enter and Space apply the active item, which already skipped disabled items above.
         if (args.Key is "Enter" or " ")
         {
+            _keyActivated = true;
             await SelectAsync(EffectiveItems[_activeIndex]);
         }
         else if (args.Key == "Escape")
@@ -280,6 +282,17 @@ public class NeoRibbonGalleryGrid : ComponentBase
         if (!EnablePreview) return;
         _isPreviewing = true;
         await ItemPreview.InvokeAsync(item);
+    }
+
+    /// <summary>
+    /// The browser turns Enter or Space on a focused item into a click (Detail 0) after the keydown
+    /// that already applied the active item, so that click is skipped; mouse clicks always apply.
+    /// </summary>
+    private Task ClickAsync(MouseEventArgs args, NeoRibbonGalleryItem item)
+    {
+        var fromKey = _keyActivated && args.Detail == 0;
+        _keyActivated = false;
+        return fromKey ? Task.CompletedTask : SelectAsync(item);
     }
 
     private async Task SelectAsync(NeoRibbonGalleryItem item)

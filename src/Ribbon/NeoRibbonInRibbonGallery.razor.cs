@@ -8,6 +8,7 @@ namespace SolleVo.UiKit.Blazor.Components.Ribbon;
 public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDisposable
 {
     [CascadingParameter] internal NeoRibbonContext? RibbonContext { get; set; }
+    [CascadingParameter] internal NeoRibbonGroupLayoutContext? GroupLayoutContext { get; set; }
     [Inject] private IJSRuntime JS { get; set; } = default!;
     [Parameter] public IReadOnlyList<NeoRibbonGalleryValueItem<TValue>> Items { get; set; } = Array.Empty<NeoRibbonGalleryValueItem<TValue>>();
     [Parameter] public IReadOnlyList<NeoRibbonGalleryCategory>? Categories { get; set; }
@@ -50,6 +51,7 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
     private DotNetObjectReference<NeoRibbonInRibbonGallery<TValue>>? _resizeReference;
     protected override void OnParametersSet()
     {
+        GroupLayoutContext?.Register(this, NeoRibbonLayoutControlFamily.InRibbonGallery);
         // Rejected here because VisibleColumns divides by ItemWidth and ClampColumns needs minimum
         // <= maximum; Math.Clamp throws otherwise.
         if (ItemWidth <= 0) throw new InvalidOperationException("ItemWidth must be greater than zero.");

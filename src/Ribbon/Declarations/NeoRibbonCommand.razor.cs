@@ -10,6 +10,7 @@ public class NeoRibbonCommand : ComponentBase, IDisposable
 {
     private Ribbon.NeoRibbonCommand? _registeredCommand;
     private NeoRibbonContext? _registeredContext;
+    private Ribbon.NeoRibbonCommand? _ownCommand;
 
     [CascadingParameter] internal NeoRibbonContext? RibbonContext { get; set; }
 
@@ -27,9 +28,11 @@ public class NeoRibbonCommand : ComponentBase, IDisposable
 
     protected override void OnParametersSet()
     {
-        // Without a Command parameter a new instance is built on every parameter set, so the
-        // reference check below fails and the command is re-registered each time.
-        var candidate = Command ?? new Ribbon.NeoRibbonCommand(
+        // Without a Command parameter one instance is built on the first parameter set and then
+        // updated in place, so the reference check below holds and the ribbon settles. Its
+        // OnExecute forwards to the current parameter, so a new lambda on each render changes
+        // nothing.
+        var candidate = Command ?? (_ownCommand ??= new Ribbon.NeoRibbonCommand(
             Id,
             Label,
             Description,
@@ -37,9 +40,21 @@ public class NeoRibbonCommand : ComponentBase, IDisposable
             Enabled,
             Visible,
             KeyTip,
-            OnExecute,
+            EventCallback.Factory.Create<NeoRibbonCommandExecutedEventArgs>(this, args => OnExecute.InvokeAsync(args)),
             TooltipTitle,
-            TooltipDescription);
+            TooltipDescription));
+        if (Command is null)
+        {
+            if (!string.IsNullOrWhiteSpace(Id)) candidate.Id = Id;
+            candidate.Label = Label;
+            candidate.Description = Description;
+            candidate.IconName = IconName;
+            candidate.Enabled = Enabled;
+            candidate.Visible = Visible;
+            candidate.KeyTip = KeyTip;
+            candidate.TooltipTitle = TooltipTitle;
+            candidate.TooltipDescription = TooltipDescription;
+        }
 
         // Registration is skipped only when both the command and the context are the same
         // instances as last time.
