@@ -237,6 +237,8 @@ public class NeoRibbonQuickAccessToolbar : ComponentBase, IDisposable
         }
         WarnIfOverLimit();
         await NotifyStateChangedAsync();
+        // The request comes from a button's click, which re-renders that button, not the toolbar.
+        StateHasChanged();
     }
 
     private void WarnIfOverLimit()
