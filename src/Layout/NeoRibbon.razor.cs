@@ -828,7 +828,14 @@ public partial class NeoRibbon : ComponentBase, IAsyncDisposable
             {
                 // The JavaScript runtime is already gone.
             }
-            await _layoutModule.DisposeAsync();
+            try
+            {
+                await _layoutModule.DisposeAsync();
+            }
+            catch (JSDisconnectedException)
+            {
+                // The JavaScript runtime is already gone.
+            }
         }
 
         _selfReference?.Dispose();

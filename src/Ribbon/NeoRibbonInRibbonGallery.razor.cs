@@ -155,6 +155,7 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
         if (_resizeModule is not null)
             try { await _resizeModule.InvokeVoidAsync("unobserveWidth", _root); await _resizeModule.DisposeAsync(); }
             catch (JSException) { }
+            catch (JSDisconnectedException) { }
         // Released after the observer is removed so JS cannot call back into a disposed reference.
         _resizeReference?.Dispose();
     }
