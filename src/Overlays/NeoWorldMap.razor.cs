@@ -295,9 +295,9 @@ public class NeoWorldMap :
 
     /// <summary>
     /// JS setup runs only on the first render, because the container element reference captured in
-    /// BuildRenderTree is only valid after that render. Any failure is written to stderr and
-    /// _loaded stays false, so OnParametersSetAsync keeps skipping every sync for the life of the
-    /// component.
+    /// BuildRenderTree is only valid after that render. Any failure is written to stderr and shown as
+    /// the error state (LoadState Error with LoadError); _loaded stays false, so OnParametersSetAsync
+    /// keeps skipping every sync for the life of the component.
     /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
@@ -342,6 +342,9 @@ public class NeoWorldMap :
             catch (System.Exception ex)
             {
                 System.Console.Error.WriteLine("NeoWorldMap init failed: " + ex.Message);
+                LoadState = NeoMapLoadState.Error;
+                LoadError = ex.Message;
+                StateHasChanged();
             }
         }
     }

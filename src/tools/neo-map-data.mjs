@@ -26,10 +26,17 @@ function topologyFeatures(topology, objectName, r) {
         let x = 0, y = 0;
         return arc.map(([dx, dy]) => { x += dx; y += dy; return [r(x * sx + tx), r(y * sy + ty)]; });
     });
-    const ring = indexes => indexes.flatMap((i, n) => {
+    // Rings that cross the antimeridian (Russia, Fiji) are unwrapped to run past ±180 instead of
+    // jumping across the whole map.
+    const unwrap = points => points.map(([lon, lat], k) => {
+        if (k > 0) lon += Math.round((points[k - 1][0] - lon) / 360) * 360;
+        points[k] = [lon, lat];
+        return [lon, lat];
+    });
+    const ring = indexes => unwrap(indexes.flatMap((i, n) => {
         const points = i < 0 ? arcs[~i].slice().reverse() : arcs[i];
         return n === 0 ? points : points.slice(1);
-    });
+    }));
     const polygon = rings => rings.map(ring);
     return topology.objects[objectName].geometries.map(g => ({
         id: g.id,
