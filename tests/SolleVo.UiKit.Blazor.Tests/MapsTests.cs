@@ -22,6 +22,9 @@ public class MapsTests : TestBase
     private NeoLocationValue _field = null!;
     private Expression<Func<NeoLocationValue>> Field => () => _field;
 
+    private static void WaitForMap(IRenderedComponent<NeoLocationPicker> cut) =>
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".neo-location-map-status")));
+
     private BunitJSModuleInterop SetupPicker()
     {
         var module = JSInterop.SetupModule(PickerModule);
@@ -39,6 +42,7 @@ public class MapsTests : TestBase
             .Add(x => x.ValueExpression, Field)
             .Add(x => x.ValueChanged, v => bound = v)
             .Add(x => x.LocationChanged, v => changed = v));
+        WaitForMap(cut);
 
         cut.Find(".neo-location-search-input").Input("ke");
         Thread.Sleep(450);
@@ -66,6 +70,7 @@ public class MapsTests : TestBase
             .Add(x => x.ValueExpression, Field)
             .Add(x => x.ShowConfirmButton, true)
             .Add(x => x.OnConfirm, v => confirmed = v));
+        WaitForMap(cut);
 
         await cut.InvokeAsync(() => cut.Instance.OnMapLocationSelected(-12.12, -77.03));
         cut.Find(".neo-location-confirm").Click();
@@ -121,11 +126,12 @@ public class MapsTests : TestBase
                 b.CloseComponent();
             })));
 
+        var picker = form.FindComponent<NeoLocationPicker>();
+        WaitForMap(picker);
         form.Find("form").Submit();
         Assert.False(submitted);
         Assert.Contains("Entrega requiere coordenadas válidas", form.Find(".neo-location-validation").TextContent);
 
-        var picker = form.FindComponent<NeoLocationPicker>();
         await picker.InvokeAsync(() => picker.Instance.OnMapLocationSelected(-12.05, -77.04));
         Assert.Empty(form.FindAll(".neo-location-validation"));
         form.Find("form").Submit();
@@ -146,12 +152,12 @@ public class MapsTests : TestBase
             .Add(x => x.RegionValues, values)
             .Add(x => x.ColorScale, scale)
             .Add(x => x.UseColorScale, true));
+        cut.WaitForAssertion(() => Assert.Contains("is-loaded", cut.Find(".neo-worldmap").ClassName));
 
         Assert.Same(values, module.Invocations.Single(i => i.Identifier == "NeoWorldMap.setRegionValues").Arguments[0]);
         Assert.Same(scale, module.Invocations.Last(i => i.Identifier == "NeoWorldMap.setColorScale").Arguments[0]);
         Assert.Equal(true, module.Invocations.Last(i => i.Identifier == "NeoWorldMap.setUseColorScale").Arguments[0]);
         Assert.Equal("World", module.Invocations.Last().Arguments[0]);
-        Assert.Contains("is-loaded", cut.Find(".neo-worldmap").ClassName);
 
         cut.Render(p => p.Add(x => x.RegionValues, new Dictionary<string, double>()));
         Assert.Single(module.Invocations, i => i.Identifier == "NeoWorldMap.setRegionValues");
@@ -194,7 +200,7 @@ public class MapsTests : TestBase
         var failing = JSInterop.SetupModule(WorldModule);
         failing.SetupVoid("NeoWorldMap.init", _ => true).SetException(new JSException("módulo ausente"));
         var broken = Render<NeoWorldMap>();
-        Assert.Equal(NeoMapLoadState.Error, broken.Instance.LoadState);
+        broken.WaitForAssertion(() => Assert.Equal(NeoMapLoadState.Error, broken.Instance.LoadState));
         Assert.Contains("módulo ausente", broken.Find(".neo-worldmap-state-error").TextContent);
     }
 }
