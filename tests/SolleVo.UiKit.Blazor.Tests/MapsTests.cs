@@ -52,8 +52,8 @@ public class MapsTests : TestBase
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".neo-location-suggestions li")), TimeSpan.FromSeconds(3));
         cut.Find(".neo-location-suggestions li").Click();
 
-        Assert.Equal(-12.1219, bound!.Latitude);
-        Assert.Equal("Parque Kennedy, Miraflores", bound.Address);
+        cut.WaitForAssertion(() => Assert.Equal(-12.1219, bound?.Latitude));
+        Assert.Equal("Parque Kennedy, Miraflores", bound!.Address);
         Assert.Equal("Miraflores", bound.District);
         Assert.Same(bound, changed);
         Assert.Contains("Lat. -12.121900", cut.Find(".neo-location-coordinates").TextContent);
