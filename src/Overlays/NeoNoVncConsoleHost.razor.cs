@@ -232,6 +232,8 @@ public partial class NeoNoVncConsoleHost : IAsyncDisposable, INeoVmConsoleTransp
                 await DisposeConnectionAsync();
             }
 
+            // Forgetting the key makes leaving Offline count as a change, so the session opens again.
+            _lastAssignmentKey = null;
             return;
         }
 

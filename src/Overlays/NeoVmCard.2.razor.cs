@@ -53,7 +53,9 @@ public enum NeoVmActionDisplayMode
     IconsOnly,
     IconsAndLabels,
     LabelsOnly,
-    Adaptive
+    Adaptive,
+    /// <summary>Same as <see cref="IconsAndLabels"/>: icon and visible label.</summary>
+    Expanded = IconsAndLabels
 }
 
 /// <summary>
