@@ -2,6 +2,8 @@ using Microsoft.FluentUI.AspNetCore.Components;
 using SolleVo.UiKit.Blazor.Example.Components;
 
 var builder = WebApplication.CreateBuilder(args);
+// Serves the library's _content files when the example runs from its build output in any environment.
+builder.WebHost.UseStaticWebAssets();
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 builder.Services.AddFluentUIComponents();
