@@ -177,20 +177,25 @@ function styleRegions() {
     }
     const selected = map.paths.get(s.selected);
     if (selected) map.regionLayer.appendChild(selected.path);
-    drawOverlays();
+    drawHalo();
+}
+
+// Hover and selection redraw only the halo; markers keep their elements under the pointer.
+function drawHalo() {
+    const halo = map.overlays[0], active = map.paths.get(s.selected ?? map.hovered);
+    halo.replaceChildren();
+    if (s.showHalo && active) {
+        const ring = el('path', { d: active.region.d, fill: 'none', 'vector-effect': 'non-scaling-stroke' }, halo);
+        Object.assign(ring.style, { stroke: s.haloBrush, strokeWidth: `${s.haloThickness}`, strokeOpacity: '0.45' });
+    }
 }
 
 function drawOverlays() {
     if (!map) return;
     const k = unitsPerPixel();
-    const [halo, heat, connections, markers, labels] = map.overlays;
-    for (const layer of map.overlays) layer.replaceChildren();
-
-    const active = map.paths.get(s.selected ?? map.hovered);
-    if (s.showHalo && active) {
-        const ring = el('path', { d: active.region.d, fill: 'none', 'vector-effect': 'non-scaling-stroke' }, halo);
-        Object.assign(ring.style, { stroke: s.haloBrush, strokeWidth: `${s.haloThickness}`, strokeOpacity: '0.45' });
-    }
+    const [, heat, connections, markers, labels] = map.overlays;
+    for (const layer of map.overlays.slice(1)) layer.replaceChildren();
+    drawHalo();
 
     if (s.showHeatmap && s.heatPoints.length) {
         // Points are summed per screen cell; each cell is one soft spot, its opacity from its weight.
@@ -413,9 +418,9 @@ export const NeoWorldMap = {
     setLabelMinZoom: overlay('labelMinZoom'),
     setLabelColor: overlay('labelColor'),
     setMaxLabelRegions: overlay('maxLabels'),
-    setShowHalo: overlay('showHalo'),
-    setHaloThickness: overlay('haloThickness'),
-    setHaloBrush: overlay('haloBrush'),
+    setShowHalo: setter('showHalo', () => drawHalo()),
+    setHaloThickness: setter('haloThickness', () => drawHalo()),
+    setHaloBrush: setter('haloBrush', () => drawHalo()),
     setShowConnections: overlay('showConnections'),
     setConnStroke: overlay('connStroke'),
     setConnThickness: overlay('connThickness'),
