@@ -39,6 +39,8 @@ public class NeoMenu : ComponentBase
     /// Text goes to the Fluent button only when no ButtonContent is given; the custom trigger
     /// content below draws Text itself in that case too.
     /// </summary>
+    private FluentMenuButton? _menuButton;
+
     private string ResolvedText => ButtonContent is null ? Text ?? string.Empty : string.Empty;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -55,7 +57,6 @@ public class NeoMenu : ComponentBase
 
         builder.OpenComponent<FluentMenuButton>(6);
         builder.AddComponentParameter(7, nameof(FluentMenuButton.Text), ResolvedText);
-        builder.AddAttribute(8, "disabled", Disabled);
         builder.AddComponentParameter(9, nameof(FluentMenuButton.ButtonAppearance), Appearance);
         builder.AddComponentParameter(10, nameof(FluentMenuButton.UseMenuService), true);
         // Forces square popup corners so the menu matches the square-dropdown class on the popup
@@ -118,9 +119,19 @@ public class NeoMenu : ComponentBase
 
             contentBuilder.CloseElement();
         }));
+        builder.AddComponentReferenceCapture(29, r => _menuButton = (FluentMenuButton)r);
         builder.CloseComponent();
 
         builder.CloseElement();
+    }
+
+    /// <summary>
+    /// FluentMenuButton 4.x has no Disabled parameter: its inner button is disabled here, so a
+    /// disabled menu cannot be opened.
+    /// </summary>
+    protected override void OnAfterRender(bool firstRender)
+    {
+        if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
     }
 
     /// <summary>

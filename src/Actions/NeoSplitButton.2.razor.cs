@@ -28,6 +28,8 @@ public class NeoSplitButton : ComponentBase
     [Parameter] public string? Style { get; set; }
     [Parameter] public string? Description { get; set; }
 
+    private FluentMenuButton? _menuButton;
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenElement(0, "div");
@@ -58,9 +60,8 @@ public class NeoSplitButton : ComponentBase
         builder.OpenComponent<FluentMenuButton>(18);
         // An empty Text leaves only the chevron content on the menu half.
         builder.AddComponentParameter(19, nameof(FluentMenuButton.Text), "");
-        // One Disabled flag turns off both halves together. Loading applies only to the main
-        // button.
-        builder.AddAttribute(20, "disabled", Disabled);
+        // One Disabled flag turns off both halves together (see OnAfterRender). Loading applies
+        // only to the main button.
         builder.AddComponentParameter(21, nameof(FluentMenuButton.ButtonAppearance), Appearance);
         builder.AddComponentParameter(22, nameof(FluentMenuButton.UseMenuService), true);
         builder.AddComponentParameter(23, nameof(FluentMenuButton.Class), "neo-split-button-menu");
@@ -88,9 +89,19 @@ public class NeoSplitButton : ComponentBase
                 }
             }
         }));
+        builder.AddComponentReferenceCapture(33, r => _menuButton = (FluentMenuButton)r);
         builder.CloseComponent();
 
         builder.CloseElement();
+    }
+
+    /// <summary>
+    /// FluentMenuButton 4.x has no Disabled parameter: its inner button is disabled here, so the
+    /// menu half of a disabled split button cannot be opened.
+    /// </summary>
+    protected override void OnAfterRender(bool firstRender)
+    {
+        if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
     }
 
     private string BuildClass()
