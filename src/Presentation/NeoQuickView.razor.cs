@@ -207,7 +207,8 @@ public class NeoQuickView : ComponentBase, IAsyncDisposable
     {
         if (string.IsNullOrWhiteSpace(value)) return null;
 
-        if (Uri.TryCreate(value, UriKind.Absolute, out var uri))
+        // A root-relative path is not taken for an absolute URI, which it is (file:) on Unix.
+        if (!value.StartsWith('/') && Uri.TryCreate(value, UriKind.Absolute, out var uri))
         {
             // Absolute URIs are accepted only with the http or https scheme; any other scheme
             // yields null.
