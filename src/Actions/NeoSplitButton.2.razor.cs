@@ -112,10 +112,10 @@ public class NeoSplitButton : ComponentBase
 
     /// <summary>
     /// Accent buttons have a filled background, so the chevron is forced white. Other appearances
-    /// use the neutral foreground token.
+    /// use the neutral foreground token. FluentIcon paints with fill, so the style sets fill.
     /// </summary>
     private string MenuIconStyle =>
         Appearance == Appearance.Accent
-            ? "color: white;"
-            : "color: var(--neutral-foreground-rest);";
+            ? "fill: white;"
+            : "fill: var(--neutral-foreground-rest);";
 }
