@@ -2,8 +2,7 @@ using Microsoft.FluentUI.AspNetCore.Components;
 using SolleVo.UiKit.Blazor.Example.Components;
 
 var builder = WebApplication.CreateBuilder(args);
-// Serves the library's and FluentUI's static web assets from the build output in any environment
-// (dotnet run without launch settings runs as Production).
+// Serves the library's _content files when the example runs from its build output in any environment.
 builder.WebHost.UseStaticWebAssets();
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
