@@ -106,23 +106,26 @@ public class RibbonTests : TestBase
     [Fact]
     public void Commands_run_from_every_control_and_from_the_declared_markup_form()
     {
-        Render<Microsoft.FluentUI.AspNetCore.Components.FluentMenuProvider>();
+        var menus = Render<Microsoft.FluentUI.AspNetCore.Components.FluentMenuProvider>();
         // A declared command that re-registered on every render would keep the ribbon rendering.
-        var rendering = Task.Run(() => Ribbon(Tab("t", All(
+        var cut = Ribbon(Tab("t", All(
             C<RibbonButton>(("Command", Cmd("button"))),
             C<NeoRibbonToggleButton>(("Command", Cmd("toggle"))),
+            C<NeoRibbonCheckBox>(("Command", Cmd("check")), ("Label", "Regla")),
+            C<NeoRibbonDropDownButton>(("Label", "Más"), ("MenuCommands", new[] { Cmd("dropdown") })),
             C<NeoRibbonSpinner>(("Command", Cmd("spinner")), ("Label", "Columnas")),
             C<NeoRibbonSplitButton>(("Command", Cmd("split"))),
             C<NeoRibbonColorPicker>(("Command", Cmd("color"))),
             C<NeoRibbonFontControl>(("Command", Cmd("font"))),
             C<DeclaredCommand>(("Id", "declared"), ("Label", "Declarado"), ("KeyTip", "D"),
                 ("OnExecute", EventCallback.Factory.Create<NeoRibbonCommandExecutedEventArgs>(this, _ => _ran.Add("declared")))))),
-            p => p.Add(x => x.HelpCommand, Cmd("help"))));
-        Assert.True(rendering.Wait(TimeSpan.FromSeconds(10)), "The ribbon never settled.");
-        var cut = rendering.Result;
+            p => p.Add(x => x.HelpCommand, Cmd("help")));
 
         cut.Find("button[title=button]").Click();
         cut.Find("button[title=toggle]").Click();
+        cut.Find(".neo-ribbon-checkbox fluent-checkbox").TriggerEvent("oncheckedchange", new Microsoft.FluentUI.AspNetCore.Components.CheckboxChangeEventArgs { Checked = true });
+        cut.Find(".neo-ribbon-dropdown-button-host fluent-button").Click();
+        menus.WaitForElement("fluent-menu-item").Click();
         cut.Find("button[aria-label='Aumentar Columnas']").Click();
         cut.Find(".neo-ribbon-split-button > button").Click();
         cut.Find(".neo-ribbon-color-picker-apply").Click();
@@ -132,7 +135,7 @@ public class RibbonTests : TestBase
         ribbon.KeyDown(new KeyboardEventArgs { Key = "Alt", AltKey = true });
         cut.Find(".neo-ribbon").KeyDown(new KeyboardEventArgs { Key = "d" });
 
-        Assert.Equal(["button", "toggle", "spinner", "split", "color", "font", "help", "declared"], _ran);
+        Assert.Equal(["button", "toggle", "check", "dropdown", "spinner", "split", "color", "font", "help", "declared"], _ran);
     }
 
     [Fact]
@@ -168,6 +171,15 @@ public class RibbonTests : TestBase
         inline.FindAll(".neo-ribbon-in-ribbon-gallery-item")[1].Click();
         Assert.Equal("titulo", value);
         Assert.False(preview.IsPreviewing);
+
+        var committed = new List<string>();
+        var combo = Render<NeoRibbonComboBox<string>>(p => p.Add(x => x.Items, values).Add(x => x.ValueChanged, v => committed.Add(v)));
+        combo.Find("[role=combobox]").KeyDown(new KeyboardEventArgs { Key = "ArrowDown" });
+        combo.Find("[role=combobox]").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+        combo.Find("fluent-button").Click();
+        combo.FindAll("[role=option]")[0].Click(new MouseEventArgs { Detail = 0 });
+        combo.FindAll("[role=option]")[1].Click(new MouseEventArgs { Detail = 1 });
+        Assert.Equal(["normal", "titulo"], committed);
 
         string? splitValue = null;
         var split = Render<NeoRibbonSplitButtonGallery<string>>(p => p.Add(x => x.Label, "Estilo").Add(x => x.Type, NeoRibbonGalleryType.Values)
