@@ -124,6 +124,7 @@ public class RibbonTests : TestBase
         cut.Find("button[title=button]").Click();
         cut.Find("button[title=toggle]").Click();
         cut.Find(".neo-ribbon-checkbox fluent-checkbox").TriggerEvent("oncheckedchange", new Microsoft.FluentUI.AspNetCore.Components.CheckboxChangeEventArgs { Checked = true });
+        cut.WaitForAssertion(() => Assert.Contains("check", _ran));
         cut.Find(".neo-ribbon-dropdown-button-host fluent-button").Click();
         menus.WaitForElement("fluent-menu-item").Click();
         cut.Find("button[aria-label='Aumentar Columnas']").Click();
