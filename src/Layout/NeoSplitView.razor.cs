@@ -89,7 +89,7 @@ public class NeoSplitView : ComponentBase
     private bool _effectiveIsPaneOpen;
 
     private bool IsCompact =>
-        DisplayMode is NeoSplitViewDisplayMode.Compact or NeoSplitViewDisplayMode.CompactOverlay;
+        DisplayMode is NeoSplitViewDisplayMode.CompactInline or NeoSplitViewDisplayMode.CompactOverlay;
 
     private bool IsOverlay =>
         DisplayMode is NeoSplitViewDisplayMode.Overlay or NeoSplitViewDisplayMode.CompactOverlay;

@@ -61,7 +61,7 @@ public class NeoNavigationPane : ComponentBase
     /// </summary>
     [Parameter]
     public NeoNavigationPaneDisplayMode DisplayMode { get; set; } =
-        NeoNavigationPaneDisplayMode.Inline;
+        NeoNavigationPaneDisplayMode.Push;
 
     /// <summary>
     /// Ancho visible cuando el panel está abierto.
