@@ -20,6 +20,10 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
     private bool _isMobileNavigationOpen;
     private bool _collapsedBeforeMobileNavigation;
     private string? _selectedFromRoute;
+    /// <summary>
+    /// Ids of the groups left open, kept across renders since the nav items are rebuilt each time.
+    /// </summary>
+    private readonly HashSet<string> _expandedGroupIds = new();
     private const string MobileNavigationId = "neo-application-shell-mobile-navigation";
 
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder) {
@@ -87,6 +91,7 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
             // matching when FooterTemplate is non-null.
             __builder2.AddComponentParameter(52, "ShowFooter", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(this.FooterActions != null || this.SecondaryNavigation?.Any() == true));
             __builder2.AddComponentParameter(53, "ItemInvoked", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<SolleVo.UiKit.Blazor.Components.Navigation.NeoNavItemData?>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<SolleVo.UiKit.Blazor.Components.Navigation.NeoNavItemData?>(this, InvokeEntryAsync)));
+            __builder2.AddComponentParameter(56, "GroupExpandedChanged", EventCallback.Factory.Create<NeoNavItemData>(this, RememberGroupExpansion));
             __builder2.CloseComponent();
             __builder2.CloseElement();
         }));
@@ -405,8 +410,26 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
         // before their children. So a prefix-matching parent can take the selection ahead of a
         // deeper child.
         var match = Flatten(AllEntries()).FirstOrDefault(entry => IsRouteMatch(entry, current));
+        // A newly matched child opens the groups above it; an unchanged match leaves them as the
+        // user set them.
+        if (match is not null && match.Id != _selectedFromRoute)
+            _expandedGroupIds.UnionWith(AllEntries().SelectMany(entry => AncestorIds(entry, match)));
         // Set to null when nothing matches, which clears the route-based selection.
         _selectedFromRoute = match?.Id;
+    }
+
+    private static IEnumerable<string> AncestorIds(NeoNavigationEntry entry, NeoNavigationEntry target)
+    {
+        var below = entry.Children.SelectMany(child => AncestorIds(child, target)).ToList();
+        return below.Count > 0 || entry.Children.Contains(target) ? below.Prepend(entry.Id) : below;
+    }
+
+    private void RememberGroupExpansion(NeoNavItemData item)
+    {
+        if (item.IsExpanded)
+            _expandedGroupIds.Add(item.Id);
+        else
+            _expandedGroupIds.Remove(item.Id);
     }
 
     private List<NeoNavItemData> BuildItems()
@@ -418,7 +441,7 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
         return items;
     }
 
-    private static void AddSection(
+    private void AddSection(
         List<NeoNavItemData> target,
         string label,
         IEnumerable<NeoNavigationEntry>? entries)
@@ -436,7 +459,7 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
         AddEntries(target, entries);
     }
 
-    private static void AddEntries(List<NeoNavItemData> target, IEnumerable<NeoNavigationEntry>? entries)
+    private void AddEntries(List<NeoNavItemData> target, IEnumerable<NeoNavigationEntry>? entries)
     {
         if (entries is null)
             return;
@@ -444,7 +467,7 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
         target.AddRange(entries.Select(ToNavItem));
     }
 
-    private static NeoNavItemData ToNavItem(NeoNavigationEntry entry) => new()
+    private NeoNavItemData ToNavItem(NeoNavigationEntry entry) => new()
     {
         Id = entry.Id,
         Text = entry.Label,
@@ -455,6 +478,7 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
         Tooltip = entry.Tooltip,
         Badge = entry.Badge,
         ItemType = entry.Children.Count > 0 ? NeoNavItemType.Group : NeoNavItemType.Item,
+        IsExpanded = _expandedGroupIds.Contains(entry.Id),
         Children = entry.Children.Select(ToNavItem).ToList()
     };
 

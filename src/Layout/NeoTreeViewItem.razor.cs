@@ -65,8 +65,10 @@ public partial class NeoTreeViewItem
 
     /// <summary>
     /// Compares by Value, not reference, so any item sharing the selected Value also highlights.
+    /// Without a selection nothing highlights; items without a Value match only themselves.
     /// </summary>
-    private bool IsSelected => SelectedItem?.Value == Item.Value;
+    private bool IsSelected => SelectedItem is not null
+        && (ReferenceEquals(SelectedItem, Item) || (SelectedItem.Value is not null && SelectedItem.Value == Item.Value));
 
     /// <summary>
     /// Uses list Contains, so highlighting follows the equality of NeoTreeViewItemData instances.
