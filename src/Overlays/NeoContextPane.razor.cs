@@ -358,7 +358,7 @@ namespace SolleVo.UiKit.Blazor.Components.Overlays
                     // The import happens only after the first render, because JS interop cannot
                     // run while prerendering. If it fails, _jsModule stays null and both resize
                     // handlers return early.
-                    _jsModule = await JS.InvokeAsync<IJSObjectReference>("import", "./js/neo-context-pane.js");
+                    _jsModule = await JS.InvokeAsync<IJSObjectReference>("import", "./_content/SolleVo.UiKit.Blazor/js/neo-context-pane.js");
                 }
                 catch
                 {

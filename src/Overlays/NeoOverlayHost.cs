@@ -35,6 +35,7 @@ public class NeoOverlayHost : ComponentBase, IDisposable
         foreach (var dialog in Dialogs.Dialogs.ToArray())
         {
             builder.OpenComponent<NeoDialog>(3);
+            builder.SetKey(dialog.Item1.Id);
             builder.AddComponentParameter(4, "Title", dialog.Item2.Title);
             builder.AddComponentParameter(5, "Description", dialog.Item2.Description);
             // Always open while the entry exists. Closing removes the entry through
@@ -51,8 +52,11 @@ public class NeoOverlayHost : ComponentBase, IDisposable
         foreach (var drawer in Dialogs.Drawers.ToArray())
         {
             builder.OpenComponent<NeoDrawer>(12);
+            builder.SetKey(drawer.Item1.Id);
             builder.AddComponentParameter(13, "Title", drawer.Item2.Title);
             builder.AddComponentParameter(14, "Width", drawer.Item2.Width);
+            // NeoDrawer applies Width only to a fixed size.
+            builder.AddComponentParameter(35, "Size", "Fixed");
             builder.AddComponentParameter(15, "Placement", drawer.Item2.Placement);
             builder.AddComponentParameter(16, "IsOpen", true);
             builder.AddComponentParameter(17, "CloseOnEscape", drawer.Item2.CloseOnEscape);

@@ -44,6 +44,7 @@ public class NeoToastContainer : ComponentBase, IDisposable
         foreach (var toast in _toasts.AsEnumerable().Reverse())
         {
             builder.OpenComponent<NeoToast>(3);
+            builder.SetKey(toast.Id);
             builder.AddComponentParameter(4, "Toast", toast);
             builder.AddComponentParameter(5, "OnDismiss", EventCallback.Factory.Create<string>(this, DismissToast));
             builder.CloseComponent();

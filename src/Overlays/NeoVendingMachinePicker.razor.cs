@@ -9,5 +9,8 @@ public enum MediaPermissionState
 {
     Prompt,
     Granted,
-    Denied
+    Denied,
+
+    /// <summary>Same as <see cref="Prompt"/>: not yet asked.</summary>
+    Unknown = Prompt
 }
