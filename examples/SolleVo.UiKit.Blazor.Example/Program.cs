@@ -1,10 +1,12 @@
 using Microsoft.FluentUI.AspNetCore.Components;
 using SolleVo.UiKit.Blazor.Example.Components;
+using SolleVo.UiKit.Blazor.Components.Overlays;
 
 var builder = WebApplication.CreateBuilder(args);
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 builder.Services.AddFluentUIComponents();
+builder.Services.AddNeoOverlays();
 
 var app = builder.Build();
 

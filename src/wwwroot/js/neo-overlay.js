@@ -95,23 +95,24 @@ export function activate(container, initialFocusSelector, restoreFocus) {
     const existing = traps.find(t => t.container === container);
     if (existing) release(existing, false);
     const active = document.activeElement;
-    const opener = active && active !== document.body && !container.contains(active) ? active : null;
-    traps.push({ container, initialFocusSelector: initialFocusSelector || null, opener, restoreFocus });
+    const opener = existing ? existing.opener
+        : active && active !== document.body && !container.contains(active) ? active : null;
+    traps.push({ container, initialFocusSelector: initialFocusSelector || null, opener, restoreFocus, previous: [] });
     updateListeners();
     focusInitial(container, initialFocusSelector);
 }
 
+function lastGone() {
+    return [...traps].reverse().find(t => !t.container.isConnected) || null;
+}
+
 /**
  * Releases the trap of container and gives focus back to its opener. A null container (already
- * removed from the page) releases every trap whose container is gone.
+ * removed from the page) releases the innermost trap whose container is gone.
  */
 export function deactivate(container, restoreFocus) {
-    const gone = container
-        ? traps.filter(t => t.container === container)
-        : traps.filter(t => !t.container.isConnected);
-    for (const trap of gone.reverse()) {
-        release(trap, restoreFocus ?? trap.restoreFocus);
-    }
+    const trap = container ? traps.find(t => t.container === container) : lastGone();
+    if (trap) release(trap, restoreFocus ?? trap.restoreFocus);
 }
 
 /** Remembers what had focus (or restoreFocusSelector) before drawerId was pushed. */
@@ -121,27 +122,39 @@ export function capturePushOrigin(drawerId, restoreFocusSelector) {
 }
 
 /**
- * Hands the trap from oldContainer to newContainer, keeping the first opener. When a drawer was
- * popped (restoreFocusDrawerId), focus goes back to the element that opened it.
+ * Hands the trap from oldContainer to newContainer, keeping the first opener. After a push the
+ * old container is remembered; after a pop (the new one is null or gone: it may not have been
+ * captured again) a trap whose container is gone goes back to the last remembered container
+ * still on the page. Repeated calls for the same move change nothing. When a
+ * drawer was popped (restoreFocusDrawerId), focus goes back to the element that opened it.
  */
 export function replace(oldContainer, newContainer, restoreFocusDrawerId) {
-    if (!newContainer) return;
-    let trap = (oldContainer && traps.find(t => t.container === oldContainer))
-        || traps.find(t => !t.container.isConnected)
-        || null;
-    if (!trap) {
-        activate(newContainer);
-        return;
-    }
-    trap.container = newContainer;
-    trap.initialFocusSelector = null;
-    updateListeners();
-
+    const trap = (oldContainer && traps.find(t => t.container === oldContainer))
+        || (newContainer && traps.find(t => t.container === newContainer))
+        || lastGone()
+        || topTrap();
     const origin = restoreFocusDrawerId ? pushOrigins.get(restoreFocusDrawerId) : null;
     if (restoreFocusDrawerId) pushOrigins.delete(restoreFocusDrawerId);
-    const target = typeof origin === 'string' ? document.querySelector(origin) : origin;
-    if (target && newContainer.contains(target) && focusElement(target)) return;
-    focusInitial(newContainer, null);
+    if (!trap) {
+        if (newContainer) activate(newContainer);
+        return;
+    }
+
+    const target = newContainer && newContainer.isConnected ? newContainer
+        : trap.container.isConnected ? trap.container
+        : trap.previous.filter(c => c.isConnected).pop();
+    if (!target) return;
+    if (trap.container !== target) {
+        if (trap.container.isConnected) trap.previous.push(trap.container);
+        trap.previous = trap.previous.filter(c => c.isConnected && c !== target);
+        trap.container = target;
+        trap.initialFocusSelector = null;
+    }
+    updateListeners();
+
+    const originElement = typeof origin === 'string' ? document.querySelector(origin) : origin;
+    if (originElement && target.contains(originElement) && focusElement(originElement)) return;
+    if (!target.contains(document.activeElement)) focusInitial(target, null);
 }
 
 // ---------- Keyboard helpers ----------
