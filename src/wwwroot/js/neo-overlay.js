@@ -238,8 +238,8 @@ function placeFixed(popup, anchor, width) {
     const rect = anchor.getBoundingClientRect();
     popup.style.position = 'fixed';
     popup.style.zIndex = '1000';
-    popup.style.left = Math.max(0, Math.min(rect.left, window.innerWidth - popup.offsetWidth)) + 'px';
     if (width) popup.style.width = width;
+    popup.style.left = Math.max(0, Math.min(rect.left, window.innerWidth - popup.offsetWidth)) + 'px';
     const height = popup.offsetHeight;
     const below = window.innerHeight - rect.bottom;
     const top = below < height && rect.top > below ? Math.max(0, rect.top - height) : rect.bottom;
@@ -308,25 +308,27 @@ export function disposeSelectPopup(host) {
     if (listbox) clearPlacement(listbox);
 }
 
-function datePickerParts(host) {
-    return {
-        popup: host.querySelector('.fluent-datepicker-popup, fluent-anchored-region'),
-        anchor: host.querySelector('fluent-text-field') || host
-    };
+function datePickerPopup(host) {
+    return host.querySelector('fluent-anchored-region');
 }
 
-/** Watches the date picker inside host so its calendar popup stays placed while shown. */
+/**
+ * While shown, the calendar's anchored region uses fixed placement, so a scrolling or clipping
+ * ancestor cannot cut it off, and is laid out again against its field.
+ */
+function placeDatePickerPopup(host) {
+    const popup = datePickerPopup(host);
+    if (!popup || popup.hasAttribute('fixed-placement')) return;
+    popup.setAttribute('fixed-placement', '');
+    popup.update?.();
+}
+
+/** Watches the date picker inside host so its calendar popup is placed whenever it is shown. */
 export function observeDatePickerPopup(host) {
     if (!host) return;
     unwatch(host);
     const state = watch(host, () => {
-        const { popup, anchor } = datePickerParts(host);
-        if (!popup) return;
-        if (state.shown) {
-            placeFixed(popup, anchor, null);
-        } else {
-            clearPlacement(popup);
-        }
+        if (state.shown) placeDatePickerPopup(host);
     });
     state.shown = false;
 }
@@ -344,7 +346,8 @@ export function hideDatePickerPopup(host) {
     if (!state) return;
     state.shown = false;
     host.classList.remove('neo-datepicker-open');
-    state.update();
+    const popup = datePickerPopup(host);
+    if (popup) popup.removeAttribute('fixed-placement');
 }
 
 export function disposeDatePickerPopup(host) {
