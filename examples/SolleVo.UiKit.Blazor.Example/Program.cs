@@ -3,6 +3,8 @@ using SolleVo.UiKit.Blazor.Example.Components;
 using SolleVo.UiKit.Blazor.Components.Overlays;
 
 var builder = WebApplication.CreateBuilder(args);
+// Serves the library's _content files when the example runs from its build output in any environment.
+builder.WebHost.UseStaticWebAssets();
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 builder.Services.AddFluentUIComponents();
