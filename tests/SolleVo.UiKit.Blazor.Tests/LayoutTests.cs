@@ -321,4 +321,30 @@ public class LayoutTests : TestBase
         Assert.False(cut.Find("fluent-text-field").HasAttribute("disabled"));
         Assert.Empty(cut.FindAll(".neo-toggle-wrapper.disabled"));
     }
+
+    private sealed record Order(string State);
+
+    [Fact]
+    public void WorkflowPanel_runs_a_transition_after_confirmation_and_shows_a_failed_one_as_an_error()
+    {
+        var ran = new List<string>();
+        var transitions = new List<WorkflowTransition>
+        {
+            new() { Label = "Aprobar", TargetState = "approved", RequiresConfirmation = true, Command = () => { ran.Add("approve"); return Task.CompletedTask; } },
+            new() { Label = "Anular", TargetState = "void", Command = () => throw new InvalidOperationException() },
+        };
+        var cut = Render<EstadoWorkflowPanel<Order>>(p => p.Add(x => x.Entity, new Order("draft")).Add(x => x.StateSelector, o => o.State)
+            .Add(x => x.StateLabels, new Dictionary<string, string> { ["draft"] = "Borrador" }).Add(x => x.Transitions, transitions));
+
+        Assert.Contains("Borrador", cut.Find(".neo-workflow-panel-state").TextContent);
+        cut.FindAll(".neo-workflow-panel-actions fluent-button")[0].Click();
+        Assert.Empty(ran);
+        Assert.Contains("¿Confirma la acción 'Aprobar'?", cut.Find(".neo-confirm-dialog-message").TextContent);
+        cut.FindAll(".neo-confirm-dialog-actions fluent-button")[^1].Click();
+        Assert.Equal(new[] { "approve" }, ran);
+        Assert.Empty(cut.FindAll(".neo-confirm-dialog-message"));
+
+        cut.FindAll(".neo-workflow-panel-actions fluent-button")[1].Click();
+        Assert.Contains("La transición no pudo completarse", cut.Markup);
+    }
 }
