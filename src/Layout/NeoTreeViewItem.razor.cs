@@ -163,6 +163,10 @@ public partial class NeoTreeViewItem
             await SelectedItemChanged.InvokeAsync(Item);
     }
 
+    /// <summary>
+    /// Not bound: key presses bubble to NeoTreeView, whose handler follows the tracked focus, so
+    /// binding this too would handle each key twice.
+    /// </summary>
     private async Task OnKeyDown(KeyboardEventArgs args)
     {
         if (Item.IsDisabled) return;

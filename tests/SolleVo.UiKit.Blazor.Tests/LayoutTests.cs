@@ -200,7 +200,9 @@ public class LayoutTests : TestBase
         string Focused() => cut.Find(".neo-treeview-item-header[tabindex='0'] .neo-treeview-item-text").TextContent;
 
         Assert.Equal("Ventas", Focused());
-        tree().KeyDown(new KeyboardEventArgs { Key = "ArrowRight" });
+        // Pressed on the row, as in the browser: it bubbles to the tree and must act once.
+        cut.Find(".neo-treeview-item-header").KeyDown(new KeyboardEventArgs { Key = "ArrowRight" });
+        Assert.Equal("Ventas", Focused());
         Assert.Equal(4, cut.FindAll("[role=treeitem]").Count);
         tree().KeyDown(new KeyboardEventArgs { Key = "ArrowRight" });
         Assert.Equal("Pedidos", Focused());
