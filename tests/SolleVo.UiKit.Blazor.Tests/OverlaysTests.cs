@@ -501,4 +501,27 @@ public class OverlaysTests : TestBase
         ClickButton(cut, button);
         Assert.Equal(expected, string.Join(",", events));
     }
+
+    [Fact]
+    public void SearchPanel_searches_only_past_the_minimum_length_and_clears()
+    {
+        string? text = null;
+        int searches = 0, clears = 0;
+        var cut = Render<SolleVo.UiKit.Blazor.Components.Overlays.NeoSearchPanel>(p => p
+            .Add(x => x.SearchTextChanged, (string v) => text = v)
+            .Add(x => x.SearchClicked, () => searches++)
+            .Add(x => x.ClearClicked, () => clears++));
+
+        cut.Find(".neo-searchbox-input").Input("a");
+        Assert.Contains("al menos 2 caracteres", cut.Markup);
+        cut.Find(".neo-searchbox-search-btn").Click();
+        Assert.Equal(0, searches);
+
+        cut.Find(".neo-searchbox-input").Input("ana");
+        cut.Find(".neo-searchbox-search-btn").Click();
+        Assert.Equal(("ana", 1), (text, searches));
+
+        cut.Find(".neo-searchbox-clear").Click();
+        Assert.Equal((null, 1), (text, clears));
+    }
 }
