@@ -184,6 +184,18 @@ namespace SolleVo.UiKit.Blazor.Components.Data;
         }
 
         /// <summary>
+        /// Hidden pages between the last added page and the next one: none adds nothing, a single
+        /// page is shown as itself (a gap would hide no more than the page), more become a gap.
+        /// </summary>
+        private static void AddGapOrPage(List<int?> pages, int hiddenCount)
+        {
+            if (hiddenCount <= 0)
+                return;
+
+            pages.Add(hiddenCount == 1 ? pages[^1] + 1 : null);
+        }
+
+        /// <summary>
         /// The window never drops below 3 pages, even when MaxVisiblePages is zero or negative.
         /// </summary>
         private int MaxWindowPages

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.FluentUI.AspNetCore.Components;
-using SolleVo.UiKit.Blazor.Components.Forms;
 using System.Linq.Expressions;
 
 namespace SolleVo.UiKit.Blazor.Components.Data;

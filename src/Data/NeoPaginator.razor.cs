@@ -15,8 +15,10 @@ namespace SolleVo.UiKit.Blazor.Components.Data;
 /// a un <see cref="PaginationState"/> compartido con un proveedor
 /// <c>IQueryable</c>.
 /// </summary>
-public class NeoPaginator : ComponentBase
+public class NeoPaginator : ComponentBase, IDisposable
 {
+    private PaginationState? _subscribedState;
+
     /// <summary>
     /// Estado de la paginación (página actual, total de páginas, filas totales).
     /// </summary>
@@ -98,6 +100,37 @@ public class NeoPaginator : ComponentBase
             .Distinct()
             .OrderBy(value => value)
             .ToArray();
+
+    /// <summary>
+    /// The grid that shares State sets its total after it loads, not through a parameter, so the
+    /// paginator listens for that change to update the summary, the page count and the buttons.
+    /// </summary>
+    protected override void OnParametersSet()
+    {
+        if (ReferenceEquals(_subscribedState, State))
+        {
+            return;
+        }
+
+        if (_subscribedState is not null)
+        {
+            _subscribedState.TotalItemCountChanged -= OnTotalItemCountChanged;
+        }
+
+        _subscribedState = State;
+        _subscribedState.TotalItemCountChanged += OnTotalItemCountChanged;
+    }
+
+    private void OnTotalItemCountChanged(object? sender, int? totalItemCount)
+        => _ = InvokeAsync(StateHasChanged);
+
+    public void Dispose()
+    {
+        if (_subscribedState is not null)
+        {
+            _subscribedState.TotalItemCountChanged -= OnTotalItemCountChanged;
+        }
+    }
 
     /// <summary>
     /// Sequence numbers must stay fixed for each source position so the diff can match elements

@@ -13,5 +13,7 @@ public enum NeoRadarSubType
     Filled,    // Líneas con relleno
     Polar,     // Estilo polar con grid circular
     Ring,      // Anillos concéntricos
-    PolarCoords // Estilo polar con líneas radiales
+    PolarCoords, // Estilo polar con líneas radiales
+    Raw,       // Relleno sobre grid circular
+    Circular   // Solo líneas sobre grid circular
 }
