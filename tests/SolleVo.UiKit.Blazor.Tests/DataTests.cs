@@ -4,6 +4,8 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
 using SolleVo.UiKit.Blazor.Components.Data;
+using SolleVo.UiKit.Blazor.Components.Inputs;
+using SolleVo.UiKit.Blazor.Components.Overlays;
 
 namespace SolleVo.UiKit.Blazor.Tests;
 
@@ -34,8 +36,8 @@ public class DataTests : TestBase
             .Add(x => x.SelectedItemChanged, (Person item) => selected?.Invoke(item))
             .Add(x => x.ChildContent, Column(x => x.Name, "Nombre") + Column(x => x.Age, "Edad")));
 
-    private static string[] Names(IRenderedComponent<NeoGrid<Person>> grid)
-        => grid.FindAll("tbody td[col-index='1']").Select(td => td.TextContent).ToArray();
+    private static string[] Names<T>(IRenderedComponent<T> cut) where T : IComponent
+        => cut.FindAll(".neo-grid tbody td[col-index='1']").Select(td => td.TextContent).ToArray();
 
     [Fact]
     public void Grid_column_filter_editor_narrows_the_rows()
@@ -72,6 +74,43 @@ public class DataTests : TestBase
         var none = RenderGrid(NeoGridSelectionMode.None, item => selected = item);
         none.FindAll("tbody tr")[2].Click();
         Assert.Equal("Ana", selected?.Name);
+    }
+
+    [Fact]
+    public void Lookup_dialog_with_columns_shows_results_in_the_grid_and_a_row_selects_the_item()
+    {
+        Person? selected = null;
+        var open = true;
+        var dialog = Render<NeoLookupDialog<Person>>(p => p
+            .Add(x => x.IsOpen, true)
+            .Add(x => x.Items, People)
+            .Add(x => x.Columns, Column(x => x.Name, "Nombre") + Column(x => x.Role, "Rol"))
+            .Add(x => x.ItemSelected, (Person item) => selected = item)
+            .Add(x => x.IsOpenChanged, (bool value) => open = value));
+        Assert.Equal(["Ana", "Bruno", "Carla"], Names(dialog));
+        Assert.Empty(dialog.FindAll("[role=listbox]"));
+
+        dialog.FindAll(".neo-grid tbody tr")[2].Click();
+        Assert.Equal("Carla", selected?.Name);
+        Assert.False(open);
+    }
+
+    [Fact]
+    public void Lookup_field_with_columns_picks_the_clicked_row()
+    {
+        Person? value = null;
+        var field = Render<NeoLookupField<Person>>(p => p
+            .Add(x => x.Items, People)
+            .Add(x => x.DisplayText, item => item.Name)
+            .Add(x => x.Columns, Column(x => x.Name, "Nombre"))
+            .Add(x => x.ValueChanged, (Person? item) => value = item));
+        field.Find(".neo-lookup-field-trigger").Click();
+        Assert.Equal(["Ana", "Bruno", "Carla"], Names(field));
+
+        field.FindAll(".neo-grid tbody tr")[1].Click();
+        Assert.Equal("Bruno", value?.Name);
+        Assert.Equal("Bruno", field.Find(".neo-lookup-field-value").TextContent);
+        Assert.Empty(field.FindAll(".neo-grid"));
     }
 
     private IRenderedComponent<NeoGridFilterEditor<Person>> RenderEditor(NeoGridFilterType type, Action<NeoGridFilterDescriptor> changed, bool multiple = true)
