@@ -44,3 +44,15 @@ public interface IWebRtcPhoneAdapter
     /// </summary>
     ValueTask SetDevicesAsync(string? inputDeviceId, string? outputDeviceId);
 }
+
+/// <summary>Client session handed to the adapter; the host refuses it once ExpiresAt has passed.</summary>
+public sealed record WebRtcClientSession(DateTimeOffset ExpiresAt);
+
+/// <summary>Error reported by the host or its adapter, with a machine-readable code.</summary>
+public sealed record WebRtcHostError(string Message, string Code);
+
+/// <summary>A host state transition with an optional detail text.</summary>
+public sealed record WebRtcHostStateChanged(WebRtcHostState State, string? Detail);
+
+/// <summary>An incoming call raised by the adapter's event source.</summary>
+public sealed record WebRtcIncomingCall;
