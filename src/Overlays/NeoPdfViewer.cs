@@ -445,7 +445,7 @@ public class NeoPdfViewer : ComponentBase, IAsyncDisposable
         {
             try
             {
-                _jsModule = await JS.InvokeAsync<IJSObjectReference>("import", "./js/neo-pdf-interop.js");
+                _jsModule = await JS.InvokeAsync<IJSObjectReference>("import", "./_content/SolleVo.UiKit.Blazor/js/neo-pdf-interop.js");
             }
             catch
             {
