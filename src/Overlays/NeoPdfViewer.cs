@@ -386,6 +386,9 @@ public class NeoPdfViewer : ComponentBase, IAsyncDisposable
         else if (!string.IsNullOrWhiteSpace(Source))
         {
             builder.OpenElement(27, "iframe");
+            // Keyed by its URL, so a new page or zoom loads a fresh frame: browsers' PDF viewers read
+            // the fragment only when the document loads.
+            builder.SetKey(BuildBrowserSource());
             builder.AddAttribute(28, "class", "neo-pdf-iframe");
             builder.AddAttribute(29, "src", BuildBrowserSource());
             builder.AddAttribute(30, "width", "100%");
