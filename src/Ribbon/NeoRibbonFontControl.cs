@@ -115,6 +115,10 @@ public class NeoRibbonFontControl : ComponentBase
     [Parameter] public string? Color { get; set; } = "var(--neutral-foreground-rest)";
     [Parameter] public EventCallback<string?> ColorChanged { get; set; }
     [Parameter] public NeoRibbonControlSize Size { get; set; }
+    [CascadingParameter] internal NeoRibbonGroupLayoutContext? GroupLayoutContext { get; set; }
+
+    protected override void OnParametersSet() => GroupLayoutContext?.Register(this, NeoRibbonLayoutControlFamily.FontControl);
+
     /// <summary>
     /// Large and ExtraLarge are clamped to Medium. Other sizes pass through unchanged.
     /// </summary>
@@ -126,7 +130,7 @@ public class NeoRibbonFontControl : ComponentBase
     /// FontFamily that is not in the list leaves nothing selected.
     /// </summary>
     private IReadOnlyList<NeoRibbonGalleryValueItem<string>> FontItems =>
-        [.. FontFamilies.Select(family => new NeoRibbonGalleryValueItem<string>(family, family, Selected: family == FontFamily))];
+        [.. FontFamilies.Select(family => new NeoRibbonGalleryValueItem<string>(family, family, isSelected: family == FontFamily))];
 
     /// <summary>
     /// A null command is a no-op, so the group still works as plain bound inputs.
