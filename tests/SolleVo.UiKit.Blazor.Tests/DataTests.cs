@@ -96,6 +96,32 @@ public class DataTests : TestBase
     }
 
     [Fact]
+    public void Lookup_dialog_list_searches_and_moves_with_the_keyboard_wrapping_around()
+    {
+        Person? selected = null;
+        string? requested = null;
+        var dialog = Render<NeoLookupDialog<Person>>(p => p
+            .Add(x => x.IsOpen, true)
+            .Add(x => x.Items, People)
+            .Add(x => x.ItemTextSelector, item => item.Name)
+            .Add(x => x.SearchRequested, (string? text) => requested = text)
+            .Add(x => x.ItemSelected, (Person item) => selected = item));
+
+        dialog.Find(".neo-searchbox-input").Input("car");
+        dialog.Find(".neo-searchbox-search-btn").Click();
+        Assert.Equal("car", requested);
+
+        var list = () => dialog.Find("[role=listbox]");
+        list().KeyDown(new KeyboardEventArgs { Key = "ArrowUp" });
+        Assert.EndsWith("-2", list().GetAttribute("aria-activedescendant"));
+        list().KeyDown(new KeyboardEventArgs { Key = "ArrowDown" });
+        Assert.EndsWith("-0", list().GetAttribute("aria-activedescendant"));
+        list().KeyDown(new KeyboardEventArgs { Key = "End" });
+        list().KeyDown(new KeyboardEventArgs { Key = "Enter" });
+        Assert.Equal("Carla", selected?.Name);
+    }
+
+    [Fact]
     public void Lookup_field_with_columns_picks_the_clicked_row()
     {
         Person? value = null;
