@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.JSInterop;
 
 namespace SolleVo.UiKit.Blazor.Components.Layout;
 
@@ -7,8 +8,10 @@ namespace SolleVo.UiKit.Blazor.Components.Layout;
 /// Árbol jerárquico reutilizable para menús dinámicos con soporte de iconos, badges,
 /// expansión colapsable y propagación de eventos.
 /// </summary>
-public partial class NeoTreeView : ComponentBase
+public partial class NeoTreeView : ComponentBase, IAsyncDisposable
 {
+    [Inject] private IJSRuntime JS { get; set; } = default!;
+
     #region Parameters
 
     /// <summary>Título del árbol.</summary>
@@ -90,6 +93,9 @@ public partial class NeoTreeView : ComponentBase
     private List<NeoTreeViewItemData>? _currentMultiselected;
     private CancellationTokenSource? _typeAheadCts;
     private string _typeAheadBuffer = "";
+    private ElementReference _tree;
+    private IJSObjectReference? _module;
+    private int? _focusBeforeKey;
 
     #endregion
 
@@ -148,6 +154,37 @@ public partial class NeoTreeView : ComponentBase
         }
     }
 
+    /// <summary>
+    /// Moves DOM focus to the roving tab stop after a key press moved it; clicks and parameter
+    /// changes leave DOM focus alone.
+    /// </summary>
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        var moved = _focusBeforeKey is { } before && before != _focusedFlatIndex;
+        _focusBeforeKey = null;
+        if (!moved) return;
+        try
+        {
+            _module ??= await JS.InvokeAsync<IJSObjectReference>("import", "./_content/SolleVo.UiKit.Blazor/js/neo-overlay.js");
+            await _module.InvokeVoidAsync("focusNavigationItem", _tree, GetVisibleItems().ElementAtOrDefault(_focusedFlatIndex)?.Id);
+        }
+        catch (JSException)
+        {
+        }
+    }
+
+    public async ValueTask DisposeAsync()
+    {
+        try
+        {
+            if (_module != null)
+                await _module.DisposeAsync();
+        }
+        catch (JSDisconnectedException)
+        {
+        }
+    }
+
     #endregion
 
     #region Events
@@ -157,9 +194,9 @@ public partial class NeoTreeView : ComponentBase
     /// </summary>
     async Task HandleExpandToggle(NeoTreeViewItemData item)
     {
-        // In single mode, opening a node first collapses every other node in the whole tree, not
-        // just its siblings. The order matters: the target is skipped by the collapse and then
-        // flipped open. Closing a node leaves the others untouched.
+        // In single mode, opening a node first collapses every node off its path, so its ancestors
+        // stay open. The order matters: the target is skipped by the collapse and then flipped
+        // open. Closing a node leaves the others untouched.
         if (ExpandMode == TreeViewExpandMode.Single && !item.IsExpanded)
             CollapseAllExcept(item);
 
@@ -180,18 +217,28 @@ public partial class NeoTreeView : ComponentBase
     {
         foreach (var item in list)
         {
-            if (!ReferenceEquals(item, target))
+            if (!IsOnPath(item, target))
                 item.IsExpanded = false;
             if (item.HasChildren)
                 Collapse(item.Children, target);
         }
     }
 
+    private static bool IsOnPath(NeoTreeViewItemData item, NeoTreeViewItemData? node) =>
+        node != null && (ReferenceEquals(item, node) || IsOnPath(item, node.Parent));
+
+    /// <summary>
+    /// Keeps the focus on the same node when rows above it open or close; a node that is no longer
+    /// visible leaves the focus clamped to the last item.
+    /// </summary>
     private void RebuildIndex()
     {
+        var focusedId = _itemIndexMap.FirstOrDefault(x => x.Value == _focusedFlatIndex).Key;
         var visible = GetVisibleItems();
         _itemIndexMap = visible.Select((it, idx) => (it.Id, idx)).ToDictionary(x => x.Id, x => x.idx);
-        if (_focusedFlatIndex >= visible.Count)
+        if (focusedId != null && _itemIndexMap.TryGetValue(focusedId, out var focusedIndex))
+            _focusedFlatIndex = focusedIndex;
+        else if (_focusedFlatIndex >= visible.Count)
             _focusedFlatIndex = Math.Max(0, visible.Count - 1);
     }
 
@@ -233,6 +280,7 @@ public partial class NeoTreeView : ComponentBase
     /// </summary>
     async Task HandleTreeKeyDown(KeyboardEventArgs args)
     {
+        _focusBeforeKey = _focusedFlatIndex;
         var visible = GetVisibleItems();
         if (visible.Count == 0) return;
 
@@ -316,6 +364,7 @@ public partial class NeoTreeView : ComponentBase
 
             case "*":
                 ExpandAllSiblings(focused);
+                RebuildIndex();
                 await InvokeAsync(StateHasChanged);
                 break;
 
@@ -394,7 +443,7 @@ public partial class NeoTreeView : ComponentBase
     void ExpandAllSiblings(NeoTreeViewItemData item)
     {
         // Root items have no Parent, so their siblings are the top-level Items. Only one level is
-        // expanded, never descendants. The index map is not rebuilt here.
+        // expanded, never descendants.
         var siblings = item.Parent?.Children ?? Items;
         if (siblings == null) return;
 

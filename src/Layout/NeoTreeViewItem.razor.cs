@@ -150,12 +150,14 @@ public partial class NeoTreeViewItem
 public partial class NeoTreeViewItem
 {
     /// <summary>
-    /// Branches toggle expansion before selection is reported, so both happen on a single click.
+    /// The click moves the keyboard position to this item; branches then toggle expansion before
+    /// selection is reported, so both happen on a single click.
     /// </summary>
     private async Task OnClick()
     {
         if (Item.IsDisabled) return;
 
+        await OnFocusMove.InvokeAsync((FlatIndex, "focus"));
         if (Item.HasChildren)
             await OnExpandToggle.InvokeAsync(Item);
 

@@ -219,6 +219,29 @@ public class LayoutTests : TestBase
     }
 
     [Fact]
+    public void Tree_single_expand_keeps_the_path_open_and_clicks_star_and_dom_focus_follow_the_keyboard_position()
+    {
+        var module = JSInterop.SetupModule("./_content/SolleVo.UiKit.Blazor/js/neo-overlay.js");
+        var items = Tree();
+        items[0].Children![0].Children = [new() { Id = "open", Text = "Abiertos" }];
+        var cut = Render<NeoTreeView>(p => p.Add(x => x.Items, items).Add(x => x.ExpandMode, TreeViewExpandMode.Single));
+        var tree = () => cut.Find("[role=tree]");
+        string Focused() => cut.Find(".neo-treeview-item-header[tabindex='0'] .neo-treeview-item-text").TextContent;
+
+        tree().KeyDown(new KeyboardEventArgs { Key = "End" });
+        tree().KeyDown(new KeyboardEventArgs { Key = "*" });
+        Assert.Equal("Compras", Focused());
+        tree().KeyDown(new KeyboardEventArgs { Key = "ArrowUp" });
+        Assert.Equal("Facturas", Focused());
+
+        cut.FindAll(".neo-treeview-item-header")[1].Click();
+        Assert.Equal(5, cut.FindAll("[role=treeitem]").Count);
+        tree().KeyDown(new KeyboardEventArgs { Key = "ArrowDown" });
+        Assert.Equal("Abiertos", Focused());
+        Assert.Equal("open", module.Invocations["focusNavigationItem"].Last().Arguments[1]);
+    }
+
+    [Fact]
     public void Tabs_toolbar_stack_and_divider_render_their_parts()
     {
         var tabs = Render<NeoTabs>(p => p.Add(x => x.Items, new[] { new NeoTabItem { Id = "a", Label = "Resumen" }, new NeoTabItem { Id = "b", Label = "Actividad", BadgeText = "3" } })
