@@ -406,10 +406,9 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
     private void ResolveSelectionFromRoute()
     {
         var current = Navigation.ToBaseRelativePath(Navigation.Uri);
-        // The first match in primary, then contextual, then secondary order wins, and parents come
-        // before their children. So a prefix-matching parent can take the selection ahead of a
-        // deeper child.
-        var match = Flatten(AllEntries()).FirstOrDefault(entry => IsRouteMatch(entry, current));
+        // The entry with the longest matching Href wins, so a deeper child beats a prefix-matching
+        // parent; among equally long ones, the first in primary, contextual, secondary order wins.
+        var match = Flatten(AllEntries()).Where(entry => IsRouteMatch(entry, current)).MaxBy(entry => entry.Href!.Length);
         // A newly matched child opens the groups above it; an unchanged match leaves them as the
         // user set them.
         if (match is not null && match.Id != _selectedFromRoute)
@@ -528,13 +527,14 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
         // Everything after the first '?' is treated as the query. A value with no '?' yields an
         // empty dictionary.
         var query = value.Split('?', 2).Skip(1).FirstOrDefault();
-        // Parts without '=' are dropped, and names and values are percent-decoded. A repeated key
-        // makes ToDictionary throw an ArgumentException.
+        // Parts without '=' are dropped, and names and values are percent-decoded. For a repeated
+        // key the first value wins.
         return query is null
             ? new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
             : query.Split('&', StringSplitOptions.RemoveEmptyEntries)
                 .Select(part => part.Split('=', 2))
                 .Where(parts => parts.Length == 2)
+                .DistinctBy(parts => Uri.UnescapeDataString(parts[0]), StringComparer.OrdinalIgnoreCase)
                 .ToDictionary(parts => Uri.UnescapeDataString(parts[0]), parts => Uri.UnescapeDataString(parts[1]), StringComparer.OrdinalIgnoreCase);
     }
 

@@ -61,6 +61,18 @@ public class LayoutTests : TestBase
     }
 
     [Fact]
+    public void Shell_selects_the_longest_matching_route_and_takes_the_first_value_of_a_repeated_query_key()
+    {
+        Services.GetRequiredService<NavigationManager>().NavigateTo("orders/open?estado=a&estado=b");
+        var cut = Render<NeoApplicationShell>(p => p.Add(x => x.PrimaryNavigation, new[]
+        {
+            new NeoNavigationEntry { Label = "Pedidos", Href = "orders", Children = [new() { Label = "Abiertos", Href = "orders/open?estado=a" }] },
+        }));
+
+        Assert.Equal("Abiertos", cut.Find("[aria-current=page]").TextContent.Trim());
+    }
+
+    [Fact]
     public void Shell_group_opened_by_the_user_stays_open_across_renders_and_invoking_a_child_navigates()
     {
         var cut = RenderShell();
