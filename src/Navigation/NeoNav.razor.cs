@@ -381,9 +381,30 @@ public class NeoNav : ComponentBase, IAsyncDisposable
         }
     }
 
+    /// <summary>
+    /// Blocks the browser default (page scrolling) of the keys that move between items on the key
+    /// press itself, as NeoFormNav does; Tab, Enter and Space keep theirs.
+    /// </summary>
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        if (Items == null)
+            return;
+        try
+        {
+            _overlayModule ??= await JS.InvokeAsync<IJSObjectReference>(
+                "import",
+                "./_content/SolleVo.UiKit.Blazor/js/neo-overlay.js");
+            await _overlayModule.InvokeVoidAsync("setHandledKeyboardDefaults", _navElement,
+                new[] { "ArrowUp", "ArrowDown", "ArrowLeft", "ArrowRight", "Home", "End" });
+        }
+        catch (JSException)
+        {
+        }
+    }
+
     public async ValueTask DisposeAsync()
     {
-        // Nothing to release if focus was never requested.
+        // Nothing to release if the module was never loaded.
         if (_overlayModule == null)
             return;
         try

@@ -81,16 +81,6 @@ public class NeoNavCategory : ComponentBase
     public string? Description { get; set; }
 
     /// <summary>
-    /// Indica si las teclas de navegación del header cat actual deben evitar el scroll del navegador.
-    /// </summary>
-    private bool preventDefaultForNavKeys = false;
-
-    /// <summary>
-    /// Indica si las teclas de navegación de subitems deben evitar el scroll del navegador.
-    /// </summary>
-    private bool childPreventDefault = false;
-
-    /// <summary>
     /// Clave del subitem actualmente enfocado con flechas.
     /// Solo se usa cuando el foco está dentro del submenú de esta categoría.
     /// </summary>
@@ -111,9 +101,6 @@ public class NeoNavCategory : ComponentBase
         __builder.AddAttribute(4, "class", "neo-nav-category-btn");
         __builder.AddAttribute(5, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleToggle));
         __builder.AddAttribute(6, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleKeyDown));
-        // The flag is assigned inside HandleKeyDown and only reaches the DOM on the following
-        // render, so each value takes effect from the next keydown onward.
-        __builder.AddEventPreventDefaultAttribute(7, "onkeydown", preventDefaultForNavKeys);
         __builder.AddAttribute(8, "type", "button");
         __builder.AddAttribute(9, "aria-expanded", Item.IsExpanded ? "true" : "false");
         __builder.AddAttribute(10, "aria-controls", SubitemsId);
@@ -192,7 +179,6 @@ public class NeoNavCategory : ComponentBase
                 var capturedChildIdx = childVisibleIdx;
                 __builder.AddAttribute(37, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleChildClick(capturedChildKey!)));
                 __builder.AddAttribute(38, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, (KeyboardEventArgs e) => HandleChildKeyDown(e, capturedChildKey!, capturedChildIdx)));
-                __builder.AddEventPreventDefaultAttribute(39, "onkeydown", childPreventDefault);
                 __builder.AddAttribute(40, "type", "button");
                 __builder.AddAttribute(41, "aria-current", childSelected ? "page" : null);
                 __builder.AddAttribute(42, "aria-disabled", child.IsDisabled ? "true" : null);
@@ -296,21 +282,10 @@ public class NeoNavCategory : ComponentBase
             return;
         }
 
-        // Arrow, Home and End keys suppress browser scrolling. Enter and Space are never prevented
-        // here.
-        preventDefaultForNavKeys = args.Key switch
-        {
-            "ArrowUp" or "ArrowDown" or "Home" or "End" or "ArrowLeft" or "ArrowRight" => true,
-            _ => false
-        };
-
+        // Enter and Space reach HandleToggle through the button's own click; NeoNav blocks the
+        // browser default of the arrow, Home and End keys.
         switch (args.Key)
         {
-            case "Enter":
-            case " ":
-                await HandleToggle();
-                break;
-
             case "ArrowRight":
                 // Expandir si está colapsado
                 if (!Item.IsExpanded && NavExpanded && OnToggleGroup is not null)
@@ -396,13 +371,6 @@ public class NeoNavCategory : ComponentBase
     /// </summary>
     private async Task HandleChildKeyDown(KeyboardEventArgs args, string childKey, int childIdx)
     {
-        // ArrowRight is not suppressed inside the submenu, unlike on the header.
-        childPreventDefault = args.Key switch
-        {
-            "ArrowUp" or "ArrowDown" or "Home" or "End" or "ArrowLeft" => true,
-            _ => false
-        };
-
         // Rebuilt on every keystroke so childIdx refers to the current visible order.
         var visibleChildren = GetVisibleChildren().ToList();
 

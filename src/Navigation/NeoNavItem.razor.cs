@@ -13,12 +13,6 @@ namespace SolleVo.UiKit.Blazor.Components.Navigation;
 /// </summary>
 public class NeoNavItem : ComponentBase
 {
-    /// <summary>
-    /// Set on each keydown and read at the next render, so it decides whether the browser default
-    /// runs for the following key press, not the one that set it.
-    /// </summary>
-    private bool preventDefaultForNavKeys;
-
     [Parameter]
     public NeoNavItemData Item { get; set; } = new();
 
@@ -115,9 +109,6 @@ public class NeoNavItem : ComponentBase
             builder.AddAttribute(28, "class", "neo-nav-item-btn");
             builder.AddAttribute(29, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleClick));
             builder.AddAttribute(30, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleKeyDown));
-            // Suppresses page scrolling for arrow, Home and End keys once the flag is set, so the
-            // keys move between items instead.
-            builder.AddEventPreventDefaultAttribute(31, "onkeydown", preventDefaultForNavKeys);
             builder.AddAttribute(32, "type", "button");
             builder.AddAttribute(33, "aria-current", IsSelected ? "page" : null);
             builder.AddAttribute(34, "aria-disabled", Item.IsDisabled ? "true" : null);
@@ -184,9 +175,6 @@ public class NeoNavItem : ComponentBase
         {
             return;
         }
-
-        // Track if we should prevent default for navigation keys
-        preventDefaultForNavKeys = args.Key is "ArrowUp" or "ArrowDown" or "Home" or "End";
 
         switch (args.Key)
         {

@@ -63,6 +63,19 @@ public class NavigationTests : TestBase
     }
 
     [Fact]
+    public void Nav_group_opens_once_on_enter_and_the_nav_blocks_the_default_of_its_arrow_keys()
+    {
+        var module = JSInterop.SetupModule(OverlayModule);
+        var cut = Render<NeoNav>(p => p.Add(x => x.Items, NavItems()));
+
+        // As in the browser: the keydown, then the button's own click.
+        cut.Find(".neo-nav-category-btn").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+        cut.Find(".neo-nav-category-btn").Click();
+        Assert.Equal("true", cut.Find(".neo-nav-category-btn").GetAttribute("aria-expanded"));
+        Assert.Contains("ArrowDown", (string[])module.Invocations["setHandledKeyboardDefaults"].Last().Arguments[1]!);
+    }
+
+    [Fact]
     public void NavigationPane_folds_to_a_rail_and_back()
     {
         bool? open = null;
