@@ -61,6 +61,18 @@ public class LayoutTests : TestBase
     }
 
     [Fact]
+    public void Shell_selects_the_longest_matching_route_and_takes_the_first_value_of_a_repeated_query_key()
+    {
+        Services.GetRequiredService<NavigationManager>().NavigateTo("orders/open?estado=a&estado=b");
+        var cut = Render<NeoApplicationShell>(p => p.Add(x => x.PrimaryNavigation, new[]
+        {
+            new NeoNavigationEntry { Label = "Pedidos", Href = "orders", Children = [new() { Label = "Abiertos", Href = "orders/open?estado=a" }] },
+        }));
+
+        Assert.Equal("Abiertos", cut.Find("[aria-current=page]").TextContent.Trim());
+    }
+
+    [Fact]
     public void Shell_group_opened_by_the_user_stays_open_across_renders_and_invoking_a_child_navigates()
     {
         var cut = RenderShell();
@@ -216,6 +228,29 @@ public class LayoutTests : TestBase
         Assert.Equal(2, cut.FindAll("[role=treeitem]").Count);
         tree().KeyDown(new KeyboardEventArgs { Key = "c" });
         Assert.Equal("Compras", Focused());
+    }
+
+    [Fact]
+    public void Tree_single_expand_keeps_the_path_open_and_clicks_star_and_dom_focus_follow_the_keyboard_position()
+    {
+        var module = JSInterop.SetupModule("./_content/SolleVo.UiKit.Blazor/js/neo-overlay.js");
+        var items = Tree();
+        items[0].Children![0].Children = [new() { Id = "open", Text = "Abiertos" }];
+        var cut = Render<NeoTreeView>(p => p.Add(x => x.Items, items).Add(x => x.ExpandMode, TreeViewExpandMode.Single));
+        var tree = () => cut.Find("[role=tree]");
+        string Focused() => cut.Find(".neo-treeview-item-header[tabindex='0'] .neo-treeview-item-text").TextContent;
+
+        tree().KeyDown(new KeyboardEventArgs { Key = "End" });
+        tree().KeyDown(new KeyboardEventArgs { Key = "*" });
+        Assert.Equal("Compras", Focused());
+        tree().KeyDown(new KeyboardEventArgs { Key = "ArrowUp" });
+        Assert.Equal("Facturas", Focused());
+
+        cut.FindAll(".neo-treeview-item-header")[1].Click();
+        Assert.Equal(5, cut.FindAll("[role=treeitem]").Count);
+        tree().KeyDown(new KeyboardEventArgs { Key = "ArrowDown" });
+        Assert.Equal("Abiertos", Focused());
+        Assert.Equal("open", module.Invocations["focusNavigationItem"].Last().Arguments[1]);
     }
 
     [Fact]
