@@ -163,9 +163,8 @@ public class NeoToast : ComponentBase, IDisposable
 
     protected override void OnInitialized()
     {
-        // A Duration of zero or less falls back to 7000 ms here, yet the mouse handlers treat it
-        // as "no timer" and never pause or restart it.
-        _remainingMs = Toast.Duration > 0 ? Toast.Duration : 7000;
+        // A Duration of zero or less means no timer: the toast stays until it is closed.
+        _remainingMs = Toast.Duration;
         _startTime = DateTime.UtcNow;
         StartTimer();
     }

@@ -210,6 +210,16 @@ public class OverlaysTests : TestBase
     }
 
     [Fact]
+    public async Task A_progress_toast_has_no_timer_and_outlives_a_7500_ms_toast()
+    {
+        var host = Render<NeoToastContainer>();
+        await host.InvokeAsync(() => Toasts.ShowProgress("exportando", 40));
+        await host.InvokeAsync(() => Toasts.ShowInfo("larga", duration: 7500));
+
+        host.WaitForAssertion(() => Assert.Equal(["exportando"], host.FindAll(".neo-toast-title").Select(t => t.TextContent)), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
     public async Task Hovering_a_toast_pauses_its_countdown()
     {
         var host = Render<NeoToastContainer>();
