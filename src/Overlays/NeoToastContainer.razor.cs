@@ -68,13 +68,14 @@ public class NeoToastContainer : ComponentBase, IDisposable
     {
         lock (_lock)
         {
-            // A message whose non-blank DeduplicationKey matches one already shown is dropped, not
-            // replaced.
-            if (!string.IsNullOrWhiteSpace(message.DeduplicationKey) &&
-                _toasts.Any(existing => existing.DeduplicationKey == message.DeduplicationKey))
-                return;
-
-            _toasts.Add(message);
+            // A message whose non-blank DeduplicationKey matches one already shown replaces it in
+            // place, e.g. a progress toast by its success or error.
+            var shown = string.IsNullOrWhiteSpace(message.DeduplicationKey) ? -1 :
+                _toasts.FindIndex(existing => existing.DeduplicationKey == message.DeduplicationKey);
+            if (shown >= 0)
+                _toasts[shown] = message;
+            else
+                _toasts.Add(message);
 
             // Only one is removed because exactly one was added; with the default 4, the fifth
             // message evicts the oldest.

@@ -154,19 +154,19 @@ public class OverlaysTests : TestBase
     // ---------- Toasts ----------
 
     [Fact]
-    public async Task Toasts_show_newest_first_keep_at_most_MaxToasts_and_drop_duplicates()
+    public async Task Toasts_show_newest_first_keep_at_most_MaxToasts_and_replace_duplicates_in_place()
     {
         var host = Render<NeoOverlayHost>(p => p.Add(x => x.MaxVisibleToasts, 3));
         await host.InvokeAsync(() =>
         {
             Toasts.ShowSuccess("1");
             Toasts.ShowWarning("2", deduplicationKey: "red");
-            Toasts.ShowWarning("2 otra vez", deduplicationKey: "red");
             Toasts.ShowError("3");
+            Toasts.ShowWarning("2 otra vez", deduplicationKey: "red");
             Toasts.ShowInfo("4");
         });
 
-        host.WaitForAssertion(() => Assert.Equal(["4", "3", "2"], host.FindAll(".neo-toast-title").Select(t => t.TextContent)));
+        host.WaitForAssertion(() => Assert.Equal(["4", "3", "2 otra vez"], host.FindAll(".neo-toast-title").Select(t => t.TextContent)));
         Assert.Contains("intent-error", host.FindAll(".neo-toast")[1].ClassName);
 
         await host.InvokeAsync(() => Toasts.ClearAll());
