@@ -503,17 +503,22 @@ public class NeoDrawerStack : ComponentBase, IAsyncDisposable
     }
 
     /// <summary>
-    /// Replacing the top skips CanCloseAsync and the Opening and Pushing events. It also skips the
-    /// DrawerId checks and the parent assignment that PushAsync does. DrawerClosed is still
-    /// reported for the replaced item.
+    /// Replacing the top confirms it through CanCloseAsync but skips the Opening and Pushing
+    /// events. It also skips the DrawerId checks and the parent assignment that PushAsync does.
+    /// DrawerClosed is still reported for the replaced item.
     /// </summary>
-    public Task ReplaceAsync(NeoDrawerStackItem item)
+    public async Task ReplaceAsync(NeoDrawerStackItem item)
     {
         if (Items.Count == 0)
-            return PushAsync(item);
+        {
+            await PushAsync(item);
+            return;
+        }
 
+        NeoDrawerStackItem replaced = Items[^1];
         NeoDrawerStackItem[] next = Items.Take(Items.Count - 1).Append(item).ToArray();
-        return RequestItemsAsync(next, [Items[^1]], false);
+        if (await CanCloseAsync([replaced]))
+            await RequestItemsAsync(next, [replaced], false);
     }
 
     public Task CloseAsync(string drawerId, bool isCanceled = false)
@@ -523,30 +528,13 @@ public class NeoDrawerStack : ComponentBase, IAsyncDisposable
     }
 
     /// <summary>
-    /// This is the only path that applies CloseBehavior. Only the target item is confirmed, not the
-    /// descendants that close with it.
+    /// This is the only path that applies CloseBehavior. Every item that would close with the
+    /// target is confirmed, not only the target.
     /// </summary>
     private async Task CloseItemAsync(NeoDrawerStackItem item, bool isCanceled)
     {
-        if (!item.CanClose)
+        if (!await CanCloseAsync(GetItemsToClose(item, FindItemIndex(item))))
             return;
-
-        if (item.HasUnsavedChanges)
-        {
-            // Unsaved changes with no confirmation handler block the close rather than discarding
-            // silently.
-            if (!CloseConfirmationRequested.HasDelegate)
-                return;
-
-            NeoDrawerCloseConfirmationEventArgs args = new()
-            {
-                Item = item,
-                Message = item.CloseConfirmationMessage
-            };
-            await CloseConfirmationRequested.InvokeAsync(args);
-            if (args.Cancel)
-                return;
-        }
 
         // Looked up by reference after the awaited confirmation. If the handler already caused the
         // item to be removed, the close is dropped.
@@ -609,7 +597,7 @@ public class NeoDrawerStack : ComponentBase, IAsyncDisposable
     /// <summary>
     /// Checks run from the top of the stack downward. The first item that cannot close, lacks a
     /// handler, or is canceled stops the check, so later items are never asked. Every closing path
-    /// except ReplaceAsync and CloseAsync(string) goes through here.
+    /// goes through here.
     /// </summary>
     private async Task<bool> CanCloseAsync(IEnumerable<NeoDrawerStackItem> items)
     {

@@ -383,6 +383,21 @@ public class OverlaysTests : TestBase
     }
 
     [Fact]
+    public async Task DrawerStack_CloseAsync_by_id_and_ReplaceAsync_confirm_every_drawer_that_would_close()
+    {
+        var h = new StackHarness();
+        h.Items = [Item("a"), Item("b", "a"), Item("d", "b", unsaved: true)];
+        var cut = RenderStack(h);
+
+        // The handler leaves Cancel at its default (true): nothing closes.
+        await cut.InvokeAsync(() => cut.Instance.CloseAsync("b"));
+        await cut.InvokeAsync(() => cut.Instance.ReplaceAsync(Item("c")));
+
+        Assert.Equal(["¿Descartar d?", "¿Descartar d?"], h.Asked);
+        Assert.Equal("a,b,d", string.Join(",", h.Items.Select(i => i.DrawerId)));
+    }
+
+    [Fact]
     public void DrawerStack_refuses_duplicate_ids_and_a_non_right_placement()
     {
         Assert.Throws<InvalidOperationException>(() => Render<NeoDrawerStack>(p => p.Add(x => x.Items, [Item("a"), Item("a")])));
