@@ -113,12 +113,12 @@ public class NeoAttachmentPanel : ComponentBase
     public IReadOnlyDictionary<string, object>? AdditionalAttributes { get; set; }
 
     /// <summary>
-    /// At least one file is always requested, so a MaxFiles of 0 or below still allows a single
-    /// file. GetMultipleFiles throws if the user picks more files than this limit.
+    /// At least one file is always taken, so a MaxFiles of 0 or below still allows a single
+    /// file. Files picked past this limit are left out.
     /// </summary>
     private async Task HandleFilesSelected(InputFileChangeEventArgs args)
     {
-        await FilesSelected.InvokeAsync(args.GetMultipleFiles(Math.Max(1, MaxFiles)));
+        await FilesSelected.InvokeAsync(args.GetMultipleFiles(args.FileCount).Take(Math.Max(1, MaxFiles)).ToArray());
     }
 
     private async Task DownloadAsync(NeoAttachmentItem item)
@@ -330,9 +330,8 @@ public class NeoAttachmentPanel : ComponentBase
                     __builder.AddAttribute(61, "class", "neo-attachment-panel-progress");
                     __builder.AddAttribute(62, "aria-label", GetStatusText(item.Status));
                     __builder.OpenElement(63, "span");
-                    // The width is concatenated with the current culture, so a fractional value
-                    // may render with a comma decimal separator that CSS rejects.
-                    __builder.AddAttribute(64, "style", "width:" + GetProgress(item) + "%");
+                    // Written invariant: a comma decimal separator would be rejected by CSS.
+                    __builder.AddAttribute(64, "style", FormattableString.Invariant($"width:{GetProgress(item)}%"));
                     __builder.CloseElement();
                     __builder.CloseElement();
                 }

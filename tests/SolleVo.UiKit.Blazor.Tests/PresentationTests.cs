@@ -1,4 +1,6 @@
+using System.Globalization;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
 using SolleVo.UiKit.Blazor.Components.Presentation;
@@ -263,6 +265,21 @@ public class PresentationTests : TestBase
         cut.Render(p => p.Add(x => x.Disabled, true));
         Assert.Empty(cut.FindAll("[aria-label^=Eliminar]"));
         Assert.Empty(cut.FindAll("input[type=file]"));
+    }
+
+    [Fact]
+    public async Task Attachment_panel_takes_at_most_MaxFiles_and_writes_the_progress_width_invariant()
+    {
+        // Set inside an async test, so the culture does not leak to other tests.
+        CultureInfo.CurrentCulture = new CultureInfo("es-ES");
+        IReadOnlyList<IBrowserFile>? picked = null;
+        var cut = Render<NeoAttachmentPanel>(p => p.Add(x => x.MaxFiles, 2).Add(x => x.FilesSelected, f => picked = f)
+            .Add(x => x.Items, [new NeoAttachmentItem { Name = "a.pdf", Status = NeoAttachmentStatus.Uploading, Progress = 12.5 }]));
+        Assert.Equal("width:12.5%", cut.Find(".neo-attachment-panel-progress span").GetAttribute("style"));
+
+        await cut.InvokeAsync(() => cut.FindComponent<InputFile>().UploadFiles(
+            InputFileContent.CreateFromText("1", "1.txt"), InputFileContent.CreateFromText("2", "2.txt"), InputFileContent.CreateFromText("3", "3.txt")));
+        Assert.Equal(["1.txt", "2.txt"], picked!.Select(f => f.Name));
     }
 
     private IRenderedComponent<NeoCarousel> Carousel(bool circular, List<string?> changes) =>
