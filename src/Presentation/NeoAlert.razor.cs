@@ -14,8 +14,8 @@ namespace SolleVo.UiKit.Blazor.Components.Presentation;
 public class NeoAlert : ComponentBase
 {
     /// <summary>
-    /// Set once by the close button and never reset in the shown code, so a dismissed alert stays
-    /// hidden even if the parent later sets Visible back to true.
+    /// Set by the close button and reset while the parent hides the alert, so setting Visible back
+    /// to true shows a dismissed alert again.
     /// </summary>
     private bool _dismissed;
 
@@ -145,6 +145,12 @@ public class NeoAlert : ComponentBase
     private void Dismiss()
     {
         _dismissed = true;
+    }
+
+    protected override void OnParametersSet()
+    {
+        if (!Visible)
+            _dismissed = false;
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)

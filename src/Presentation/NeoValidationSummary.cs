@@ -21,19 +21,19 @@ public class NeoValidationSummary : ComponentBase
     [Parameter] public string? Description { get; set; }
 
     /// <summary>
-    /// Dismissal is kept per component instance and never reset. After closing, the summary stays
-    /// hidden even if Errors later changes, until the component is recreated.
+    /// The errors shown when the summary was closed. It stays hidden while Errors holds the same
+    /// messages, and shows again when new Errors arrive.
     /// </summary>
-    private bool _dismissed = false;
+    private List<string>? _dismissed;
 
     /// <summary>
     /// An empty list renders nothing at all, so no empty alert region is left on the page.
     /// </summary>
-    private bool HasErrors => Errors.Count > 0 && !_dismissed;
+    private bool HasErrors => Errors.Count > 0 && !(_dismissed?.SequenceEqual(Errors) ?? false);
     private int ErrorsCount => Errors.Count;
     private string? FirstErrorMessage => Errors.FirstOrDefault();
 
-    private void Dismiss() => _dismissed = true;
+    private void Dismiss() => _dismissed = [.. Errors];
 
     private string GetClasses()
     {

@@ -51,6 +51,23 @@ public class PresentationTests : TestBase
     }
 
     [Fact]
+    public void A_closed_alert_shows_again_when_Visible_returns_and_a_closed_summary_when_new_Errors_arrive()
+    {
+        var alert = Render<NeoAlert>(p => p.Add(x => x.Message, "Aviso"));
+        alert.Find(".neo-alert-close").Click();
+        alert.Render(p => p.Add(x => x.Visible, false));
+        alert.Render(p => p.Add(x => x.Visible, true));
+        Assert.Equal("Aviso", alert.Find(".neo-alert-message").TextContent);
+
+        var summary = Render<NeoValidationSummary>(p => p.Add(x => x.IsDismissible, true).Add(x => x.Errors, ["Falta el nombre"]));
+        summary.Find(".neo-validation-summary-dismiss").Click();
+        summary.Render(p => p.Add(x => x.Errors, ["Falta el nombre"]));
+        Assert.Empty(summary.Markup.Trim());
+        summary.Render(p => p.Add(x => x.Errors, ["Falta el correo"]));
+        Assert.Equal("1", summary.Find(".neo-validation-summary-count").TextContent);
+    }
+
+    [Fact]
     public void Inline_message_renders_a_message_bar_with_its_text()
     {
         var cut = Render<NeoInlineMessage>(p => p.Add(x => x.Intent, MessageIntent.Warning).Add(x => x.Title, "Atención")
