@@ -40,10 +40,10 @@ public class NeoProgressOverlay : ComponentBase
         builder.AddAttribute(1, "class", GetClasses());
         builder.AddAttribute(2, "style", Style);
         builder.AddMultipleAttributes(3, AdditionalAttributes);
-        // The aria-label falls back to the default text when Message is null, but a whitespace
+        // The aria-label is Description, else Message, else the default text; a whitespace
         // Message is kept as the label even though no message span is shown.
         builder.AddAttribute(4, "role", "progressbar");
-        builder.AddAttribute(5, "aria-label", Message ?? "Cargando...");
+        builder.AddAttribute(5, "aria-label", Description ?? Message ?? "Cargando...");
 
         builder.OpenElement(6, "div");
         builder.AddAttribute(7, "class", "neo-progress-overlay-content");

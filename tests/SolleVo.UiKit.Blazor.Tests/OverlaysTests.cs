@@ -484,6 +484,13 @@ public class OverlaysTests : TestBase
     }
 
     [Fact]
+    public void Progress_overlay_takes_its_aria_label_from_Description()
+    {
+        var cut = Render<NeoProgressOverlay>(p => p.Add(x => x.Message, "Guardando").Add(x => x.Description, "Guardando la factura"));
+        Assert.Equal("Guardando la factura", cut.Find("[role=progressbar]").GetAttribute("aria-label"));
+    }
+
+    [Fact]
     public void PwaPrompt_postpones_unless_the_update_is_mandatory()
     {
         var events = new List<string>();
