@@ -154,19 +154,19 @@ public class OverlaysTests : TestBase
     // ---------- Toasts ----------
 
     [Fact]
-    public async Task Toasts_show_newest_first_keep_at_most_MaxToasts_and_drop_duplicates()
+    public async Task Toasts_show_newest_first_keep_at_most_MaxToasts_and_replace_duplicates_in_place()
     {
         var host = Render<NeoOverlayHost>(p => p.Add(x => x.MaxVisibleToasts, 3));
         await host.InvokeAsync(() =>
         {
             Toasts.ShowSuccess("1");
             Toasts.ShowWarning("2", deduplicationKey: "red");
-            Toasts.ShowWarning("2 otra vez", deduplicationKey: "red");
             Toasts.ShowError("3");
+            Toasts.ShowWarning("2 otra vez", deduplicationKey: "red");
             Toasts.ShowInfo("4");
         });
 
-        host.WaitForAssertion(() => Assert.Equal(["4", "3", "2"], host.FindAll(".neo-toast-title").Select(t => t.TextContent)));
+        host.WaitForAssertion(() => Assert.Equal(["4", "3", "2 otra vez"], host.FindAll(".neo-toast-title").Select(t => t.TextContent)));
         Assert.Contains("intent-error", host.FindAll(".neo-toast")[1].ClassName);
 
         await host.InvokeAsync(() => Toasts.ClearAll());
@@ -207,6 +207,16 @@ public class OverlaysTests : TestBase
         await host.InvokeAsync(() => Toasts.ShowInfo("larga", duration: 60000));
 
         host.WaitForAssertion(() => Assert.Equal(["larga"], host.FindAll(".neo-toast-title").Select(t => t.TextContent)), TimeSpan.FromSeconds(5));
+    }
+
+    [Fact]
+    public async Task A_progress_toast_has_no_timer_and_outlives_a_7500_ms_toast()
+    {
+        var host = Render<NeoToastContainer>();
+        await host.InvokeAsync(() => Toasts.ShowProgress("exportando", 40));
+        await host.InvokeAsync(() => Toasts.ShowInfo("larga", duration: 7500));
+
+        host.WaitForAssertion(() => Assert.Equal(["exportando"], host.FindAll(".neo-toast-title").Select(t => t.TextContent)), TimeSpan.FromSeconds(10));
     }
 
     [Fact]
@@ -373,6 +383,21 @@ public class OverlaysTests : TestBase
     }
 
     [Fact]
+    public async Task DrawerStack_CloseAsync_by_id_and_ReplaceAsync_confirm_every_drawer_that_would_close()
+    {
+        var h = new StackHarness();
+        h.Items = [Item("a"), Item("b", "a"), Item("d", "b", unsaved: true)];
+        var cut = RenderStack(h);
+
+        // The handler leaves Cancel at its default (true): nothing closes.
+        await cut.InvokeAsync(() => cut.Instance.CloseAsync("b"));
+        await cut.InvokeAsync(() => cut.Instance.ReplaceAsync(Item("c")));
+
+        Assert.Equal(["¿Descartar d?", "¿Descartar d?"], h.Asked);
+        Assert.Equal("a,b,d", string.Join(",", h.Items.Select(i => i.DrawerId)));
+    }
+
+    [Fact]
     public void DrawerStack_refuses_duplicate_ids_and_a_non_right_placement()
     {
         Assert.Throws<InvalidOperationException>(() => Render<NeoDrawerStack>(p => p.Add(x => x.Items, [Item("a"), Item("a")])));
@@ -456,6 +481,13 @@ public class OverlaysTests : TestBase
         var passive = Render<NeoProgressOverlay>(p => p.Add(x => x.IsBlocking, false).Add(x => x.Message, " "));
         Assert.DoesNotContain("is-blocking", passive.Find(".neo-progress-overlay").ClassName);
         Assert.Empty(passive.FindAll(".neo-progress-overlay-message"));
+    }
+
+    [Fact]
+    public void Progress_overlay_takes_its_aria_label_from_Description()
+    {
+        var cut = Render<NeoProgressOverlay>(p => p.Add(x => x.Message, "Guardando").Add(x => x.Description, "Guardando la factura"));
+        Assert.Equal("Guardando la factura", cut.Find("[role=progressbar]").GetAttribute("aria-label"));
     }
 
     [Fact]
