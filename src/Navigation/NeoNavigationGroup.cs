@@ -16,16 +16,7 @@ public class NeoNavigationGroup : ComponentBase
     [Parameter] public string? Description { get; set; }
     [Parameter] public RenderFragment? HeaderActions { get; set; }
     [Parameter] public bool ShowHeader { get; set; } = true;
-    /// <summary>
-    /// Backed by a local field. A parent render that passes a value overwrites any toggle made here
-    /// unless the parent updates its value from IsExpandedChanged.
-    /// </summary>
-    [Parameter]
-    public bool IsExpanded
-    {
-        get => _isExpanded;
-        set => _isExpanded = value;
-    }
+    [Parameter] public bool IsExpanded { get; set; } = true;
 
     [Parameter] public EventCallback<bool> IsExpandedChanged { get; set; }
     [Parameter] public bool ShowCount { get; set; }
@@ -48,6 +39,19 @@ public class NeoNavigationGroup : ComponentBase
     private int EffectiveItemCount => ItemsSource is not null ? ItemsSource.Count() : ItemCount;
     private bool HasItemsValue => ChildContent is not null || ItemsSource is not null || ItemCount > 0;
     private bool _isExpanded = true;
+    private bool _lastIsExpandedParameter = true;
+
+    /// <summary>
+    /// The parameter replaces the local state only when the parent changes it, so a parent re-render
+    /// with the same stale value does not undo a toggle made here.
+    /// </summary>
+    protected override void OnParametersSet()
+    {
+        if (IsExpanded != _lastIsExpandedParameter)
+        {
+            _isExpanded = _lastIsExpandedParameter = IsExpanded;
+        }
+    }
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {

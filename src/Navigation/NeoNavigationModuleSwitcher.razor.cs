@@ -13,9 +13,10 @@ public class NeoNavigationModuleSwitcher : ComponentBase
 {
     /// <summary>
     /// Holds the expanded state locally so the header can toggle even when the parent does not bind
-    /// IsExpandedChanged; a parent re-render with a stale IsExpanded overwrites it.
+    /// IsExpandedChanged.
     /// </summary>
     private bool _isExpanded;
+    private bool _lastIsExpandedParameter;
 
     /// <summary>
     /// Texto del módulo actual.
@@ -33,11 +34,7 @@ public class NeoNavigationModuleSwitcher : ComponentBase
     /// Indica si el switcher está expandido.
     /// </summary>
     [Parameter]
-    public bool IsExpanded
-    {
-        get => _isExpanded;
-        set => _isExpanded = value;
-    }
+    public bool IsExpanded { get; set; }
 
     /// <summary>
     /// Callback para two-way binding del estado expandido.
@@ -109,6 +106,18 @@ public class NeoNavigationModuleSwitcher : ComponentBase
     /// </summary>
     [Parameter]
     public bool ShowChevron { get; set; } = true;
+
+    /// <summary>
+    /// The parameter replaces the local state only when the parent changes it, so a parent re-render
+    /// with the same stale value does not undo a toggle made here.
+    /// </summary>
+    protected override void OnParametersSet()
+    {
+        if (IsExpanded != _lastIsExpandedParameter)
+        {
+            _isExpanded = _lastIsExpandedParameter = IsExpanded;
+        }
+    }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {

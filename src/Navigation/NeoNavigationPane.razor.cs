@@ -12,6 +12,8 @@ public class NeoNavigationPane : ComponentBase
 {
     private readonly string _contentId =
         $"neo-navigation-pane-content-{Guid.NewGuid():N}";
+    private bool _isOpen;
+    private bool _lastIsOpenParameter;
 
     /// <summary>
     /// Indica si el panel está abierto.
@@ -138,7 +140,7 @@ public class NeoNavigationPane : ComponentBase
     /// </summary>
     private string EffectiveToggleTooltip =>
         ToggleTooltip ??
-        (IsOpen
+        (_isOpen
             ? $"Contraer {Title ?? "panel"}"
             : $"Expandir {Title ?? "panel"}");
 
@@ -155,6 +157,18 @@ public class NeoNavigationPane : ComponentBase
             ? "chevron-left"
             : "chevron-right";
 
+    /// <summary>
+    /// The parameter replaces the local state only when the parent changes it, so a parent re-render
+    /// with the same stale value does not undo a toggle made here.
+    /// </summary>
+    protected override void OnParametersSet()
+    {
+        if (IsOpen != _lastIsOpenParameter)
+        {
+            _isOpen = _lastIsOpenParameter = IsOpen;
+        }
+    }
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenElement(0, "aside");
@@ -167,7 +181,7 @@ public class NeoNavigationPane : ComponentBase
         // The collapsed rail and the open header/content use disjoint sequence ranges, so toggling
         // swaps the subtrees wholesale. The content, with its ChildContent, is not rendered at all
         // while collapsed, so child component state is lost on collapse.
-        if (!IsOpen)
+        if (!_isOpen)
         {
             builder.OpenElement(6, "div");
             builder.AddAttribute(7, "class", "neo-navigation-pane-rail");
@@ -253,8 +267,7 @@ public class NeoNavigationPane : ComponentBase
     }
 
     /// <summary>
-    /// Mutates the parameter directly so the pane toggles without two-way binding; a parent
-    /// re-render with an unchanged IsOpen value resets it.
+    /// Flips the local state so the pane toggles without two-way binding.
     /// </summary>
     private async Task ToggleAsync()
     {
@@ -263,8 +276,8 @@ public class NeoNavigationPane : ComponentBase
             return;
         }
 
-        IsOpen = !IsOpen;
-        await IsOpenChanged.InvokeAsync(IsOpen);
+        _isOpen = !_isOpen;
+        await IsOpenChanged.InvokeAsync(_isOpen);
     }
 
     private string GetPaneClasses()
@@ -272,7 +285,7 @@ public class NeoNavigationPane : ComponentBase
         var classes = new List<string>
         {
             "neo-navigation-pane",
-            IsOpen
+            _isOpen
                 ? "neo-navigation-pane--open"
                 : "neo-navigation-pane--collapsed",
             Position == NeoNavigationPanePosition.Left

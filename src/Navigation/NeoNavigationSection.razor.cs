@@ -11,10 +11,10 @@ namespace SolleVo.UiKit.Blazor.Components.Navigation;
 public class NeoNavigationSection : ComponentBase
 {
     /// <summary>
-    /// Backing field for IsCollapsed; toggling writes it directly, and the next parameter set from
-    /// the parent overwrites it with the value the parent passes.
+    /// Local collapsed state; toggling writes it directly.
     /// </summary>
     private bool _isCollapsed;
+    private bool _lastIsCollapsedParameter;
 
     /// <summary>
     /// Título de la sección.
@@ -56,11 +56,7 @@ public class NeoNavigationSection : ComponentBase
     /// Sección colapsada.
     /// </summary>
     [Parameter]
-    public bool IsCollapsed
-    {
-        get => _isCollapsed;
-        set => _isCollapsed = value;
-    }
+    public bool IsCollapsed { get; set; }
 
     /// <summary>
     /// Evento cuando cambia el estado colapsado.
@@ -96,6 +92,18 @@ public class NeoNavigationSection : ComponentBase
     /// The root carries is-collapsed or is-expanded; the content div is removed from the DOM when
     /// collapsed, not just hidden.
     /// </summary>
+    /// <summary>
+    /// The parameter replaces the local state only when the parent changes it, so a parent re-render
+    /// with the same stale value does not undo a toggle made here.
+    /// </summary>
+    protected override void OnParametersSet()
+    {
+        if (IsCollapsed != _lastIsCollapsedParameter)
+        {
+            _isCollapsed = _lastIsCollapsedParameter = IsCollapsed;
+        }
+    }
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenElement(0, "div");

@@ -129,6 +129,30 @@ public class NavigationTests : TestBase
     }
 
     [Fact]
+    public void NavigationPane_parts_keep_a_toggle_when_the_parent_re_renders_the_same_value()
+    {
+        var group = Render<NeoNavigationGroup>(p => p.Add(x => x.Header, "Documentos").Add(x => x.IsExpanded, true).Add(x => x.ChildContent, "<p id=\"d\">doc</p>"));
+        group.Find(".neo-navigation-group-header").Click();
+        group.Render(p => p.Add(x => x.IsExpanded, true));
+        Assert.Empty(group.FindAll("#d"));
+
+        var section = Render<NeoNavigationSection>(p => p.Add(x => x.Title, "Operaciones").Add(x => x.IsCollapsed, false).Add(x => x.ChildContent, "<p id=\"o\">op</p>"));
+        section.Find(".neo-navigation-section-header").Click();
+        section.Render(p => p.Add(x => x.IsCollapsed, false));
+        Assert.Empty(section.FindAll("#o"));
+
+        var switcher = Render<NeoNavigationModuleSwitcher>(p => p.Add(x => x.CurrentModuleText, "Ventas").Add(x => x.IsExpanded, false));
+        switcher.Find(".neo-navigation-module-switcher-header").Click();
+        switcher.Render(p => p.Add(x => x.IsExpanded, false));
+        Assert.NotEmpty(switcher.FindAll(".neo-navigation-module-switcher-empty-text"));
+
+        var pane = Render<NeoNavigationPane>(p => p.Add(x => x.Title, "Ventas").Add(x => x.IsOpen, true).Add(x => x.ChildContent, "<p id=\"c\">contenido</p>"));
+        pane.Find(".neo-navigation-pane-collapse").Click();
+        pane.Render(p => p.Add(x => x.IsOpen, true));
+        Assert.Empty(pane.FindAll("#c"));
+    }
+
+    [Fact]
     public void FormNav_selects_by_click_and_wraps_with_arrows_and_folds()
     {
         string? key = null;
