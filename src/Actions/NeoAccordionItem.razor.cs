@@ -16,6 +16,7 @@ public class NeoAccordionItem : ComponentBase
 
     private string _panelId = string.Empty;
     private string _headerId = string.Empty;
+    private bool _lastIsExpanded;
 
     [Parameter]
     public string Id { get; set; } = string.Empty;
@@ -60,8 +61,20 @@ public class NeoAccordionItem : ComponentBase
         _headerId = $"{Id}-header";
         _panelId = $"{Id}-panel";
 
-        // Runs once, so a later change to IsExpanded does not reach the parent's set.
+        // Registers the initial state; OnParametersSet passes later changes of IsExpanded on.
         Parent?.RegisterItem(Id, IsExpanded);
+        _lastIsExpanded = IsExpanded;
+    }
+
+    protected override void OnParametersSet()
+    {
+        // The parent already holds the value when the change comes back from this item's own click.
+        if (Parent is not null && IsExpanded != _lastIsExpanded && Parent.IsItemExpanded(Id) != IsExpanded)
+        {
+            Parent.ToggleItem(Id);
+        }
+
+        _lastIsExpanded = IsExpanded;
     }
 
     private async Task OnHeaderClick()

@@ -168,4 +168,22 @@ public class ActionsTests : TestBase
         Assert.Equal(["Contenido a", "Contenido b"], Expanded(cut));
         Assert.Equal([("b", true)], changes);
     }
+
+    [Fact]
+    public void Accordion_item_follows_a_later_change_of_its_bound_IsExpanded()
+    {
+        var open = false;
+        var cut = Render<NeoAccordion>(p => p.AddChildContent(b =>
+        {
+            b.OpenComponent<NeoAccordionItem>(0);
+            b.AddComponentParameter(1, "Title", "Sección a");
+            b.AddComponentParameter(2, "IsExpanded", open);
+            b.AddComponentParameter(3, "ChildContent", (RenderFragment)(c => c.AddContent(0, "Contenido a")));
+            b.CloseComponent();
+        }));
+        Assert.Empty(Expanded(cut));
+        open = true;
+        cut.Render();
+        Assert.Equal(["Contenido a"], Expanded(cut));
+    }
 }
