@@ -84,8 +84,8 @@ public class NeoRibbonHelpButton : ComponentBase
     {
         // Checked again at click time because the command state can change after the last render.
         if (IsDisabled) return;
-        // A bound command runs instead of OnClick, which fires only when there is no command.
-        if (Command is not null) await Command.ExecuteAsync(this);
-        else if (OnClick.HasDelegate) await OnClick.InvokeAsync();
+        // OnClick takes precedence; the command runs only when no OnClick is supplied.
+        if (OnClick.HasDelegate) await OnClick.InvokeAsync();
+        else if (Command is not null) await Command.ExecuteAsync(this);
     }
 }

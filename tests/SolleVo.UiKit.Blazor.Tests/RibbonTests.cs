@@ -140,6 +140,14 @@ public class RibbonTests : TestBase
     }
 
     [Fact]
+    public void Help_button_onclick_takes_precedence_over_its_command()
+    {
+        var cut = Render<NeoRibbonHelpButton>(p => p.Add(x => x.Command, Cmd("help")).Add(x => x.OnClick, () => _ran.Add("click")));
+        cut.Find(".neo-ribbon-help-button").Click();
+        Assert.Equal(["click"], _ran);
+    }
+
+    [Fact]
     public void Galleries_select_once_per_key_or_click_and_preview_live()
     {
         var items = new[] { new NeoRibbonGalleryItem("Uno"), new NeoRibbonGalleryItem("Dos"), new NeoRibbonGalleryItem("Tres") };
