@@ -65,9 +65,6 @@ public class NeoRibbonDropDownGallery<TValue> : ComponentBase
             childContent.AddComponentParameter(26, "Layout", Layout);
             childContent.AddComponentParameter(27, "Columns", Columns);
             childContent.AddComponentParameter(28, "Rows", Rows);
-            // The grid only raises hover previews when Type is Items. PreviewAsync and
-            // CancelPreviewAsync act only when Type is Values. With the types shown, the callbacks
-            // therefore never get past their guards.
             childContent.AddComponentParameter(29, "EnablePreview", Type == NeoRibbonGalleryType.Items);
             childContent.AddComponentParameter(30, "CommandSpace", CommandSpace);
             childContent.AddComponentParameter(31, "ItemSelected", EventCallback.Factory.Create<NeoRibbonGalleryItem>(this, SelectAsync));

@@ -198,6 +198,19 @@ public class RibbonTests : TestBase
     }
 
     [Fact]
+    public void In_ribbon_gallery_cancels_the_preview_when_the_pointer_leaves_the_row()
+    {
+        string? shown = null;
+        var values = new[] { new NeoRibbonGalleryValueItem<string>("normal", "Normal"), new NeoRibbonGalleryValueItem<string>("cita", "Cita") };
+        var cut = Render<NeoRibbonInRibbonGallery<string>>(p => p.Add(x => x.Items, values).Add(x => x.AvailableWidth, 400d)
+            .Add(x => x.OnPreview, item => shown = item.Value).Add(x => x.OnCancelPreview, () => shown = null));
+        cut.FindAll(".neo-ribbon-in-ribbon-gallery-item")[1].MouseEnter();
+        Assert.Equal("cita", shown);
+        cut.Find(".neo-ribbon-in-ribbon-gallery-items").MouseLeave();
+        Assert.Null(shown);
+    }
+
+    [Fact]
     public void Quick_access_toolbar_adds_from_a_tab_button_customises_and_moves_below_the_ribbon()
     {
         var save = Cmd("guardar");
