@@ -407,8 +407,8 @@ public class NeoSplitter : ComponentBase, IAsyncDisposable
 
     /// <summary>
     /// The module's "dispose" export is called before the module reference is released. A
-    /// JSException, such as when the circuit is already gone, is ignored so that disposal can
-    /// always finish and the .NET reference is still released.
+    /// JSException, or a JSDisconnectedException when the circuit is already gone, is ignored so
+    /// that disposal can always finish and the .NET reference is still released.
     /// </summary>
     public async ValueTask DisposeAsync()
     {
@@ -420,6 +420,9 @@ public class NeoSplitter : ComponentBase, IAsyncDisposable
                 await _jsModule.DisposeAsync();
             }
             catch (JSException)
+            {
+            }
+            catch (JSDisconnectedException)
             {
             }
         }

@@ -411,5 +411,8 @@ public class NeoFormNav : ComponentBase, IAsyncDisposable
         catch (JSException)
         {
         }
+        catch (JSDisconnectedException)
+        {
+        }
     }
 }

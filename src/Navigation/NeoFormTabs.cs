@@ -338,5 +338,8 @@ public class NeoFormTabs : ComponentBase, IAsyncDisposable
         catch (JSException)
         {
         }
+        catch (JSDisconnectedException)
+        {
+        }
     }
 }

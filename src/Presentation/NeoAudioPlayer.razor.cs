@@ -267,14 +267,17 @@ public class NeoAudioPlayer : ComponentBase, IAsyncDisposable
             return;
         }
 
-        // JSException is swallowed so that disposal does not fail when the JS side can no longer
-        // take the calls.
+        // JSException and JSDisconnectedException are swallowed so that disposal does not fail
+        // when the JS side can no longer take the calls.
         try
         {
             await _module.InvokeVoidAsync("dispose", _audio);
             await _module.DisposeAsync();
         }
         catch (JSException)
+        {
+        }
+        catch (JSDisconnectedException)
         {
         }
     }

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
 using SolleVo.UiKit.Blazor.Components.Domain;
 using SolleVo.UiKit.Blazor.Components.Inputs;
 using SolleVo.UiKit.Blazor.Components.Layout;
@@ -280,6 +281,13 @@ public class LayoutTests : TestBase
         cut.InvokeAsync(() => cut.Instance.UpdatePrimarySize(900));
         Assert.Equal(320, size);
         Assert.Contains("width:320px", cut.Find(".neo-splitter-primary").GetAttribute("style"));
+    }
+
+    [Fact]
+    public async Task Splitter_disposes_quietly_once_the_circuit_is_gone()
+    {
+        JSInterop.SetupModule("./_content/SolleVo.UiKit.Blazor/js/neo-splitter.js").SetupVoid("dispose").SetException(new JSDisconnectedException("gone"));
+        await Render<NeoSplitter>().Instance.DisposeAsync();
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using AngleSharp.Dom;
+using Microsoft.JSInterop;
 using SolleVo.UiKit.Blazor.Components.Overlays;
 using SolleVo.UiKit.Blazor.Components.Presentation;
 
@@ -68,6 +69,13 @@ public class MediaTests : TestBase
         audio.TriggerEvent("onended", EventArgs.Empty);
         audio.TriggerEvent("onerror", new Microsoft.AspNetCore.Components.Web.ErrorEventArgs());
         Assert.Equal(["play", "pause", "ended", "No se pudo reproducir el audio."], events);
+    }
+
+    [Fact]
+    public async Task Audio_player_disposes_quietly_once_the_circuit_is_gone()
+    {
+        AppModule("neo-audio-player.js").SetupVoid("dispose", _ => true).SetException(new JSDisconnectedException("gone"));
+        await Render<NeoAudioPlayer>(p => p.Add(x => x.Source, new Uri("https://example.test/a.wav"))).Instance.DisposeAsync();
     }
 
     [Theory]

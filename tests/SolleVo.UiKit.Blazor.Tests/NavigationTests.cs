@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.JSInterop;
 using SolleVo.UiKit.Blazor.Components.Navigation;
 
 namespace SolleVo.UiKit.Blazor.Tests;
@@ -188,5 +189,13 @@ public class NavigationTests : TestBase
         tab("Datos").Click();
         Assert.Equal("true", tab("Datos").GetAttribute("aria-selected"));
         Assert.NotNull(cut.Find(".neo-form-tab-error"));
+    }
+
+    [Fact]
+    public async Task FormNav_and_FormTabs_dispose_quietly_once_the_circuit_is_gone()
+    {
+        JSInterop.SetupModule(OverlayModule).SetupVoid("removeHandledKeyboardDefaults", _ => true).SetException(new JSDisconnectedException("gone"));
+        await Render<NeoFormNav>(p => p.Add(x => x.Items, [new NeoFormNavItem("a", "General")])).Instance.DisposeAsync();
+        await Render<NeoFormTabs>(p => p.Add(x => x.Items, [new NeoFormTabItem("a", "Datos"), new NeoFormTabItem("b", "Notas")])).Instance.DisposeAsync();
     }
 }
