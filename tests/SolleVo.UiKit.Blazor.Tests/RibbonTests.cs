@@ -140,6 +140,14 @@ public class RibbonTests : TestBase
     }
 
     [Fact]
+    public void Help_button_onclick_takes_precedence_over_its_command()
+    {
+        var cut = Render<NeoRibbonHelpButton>(p => p.Add(x => x.Command, Cmd("help")).Add(x => x.OnClick, () => _ran.Add("click")));
+        cut.Find(".neo-ribbon-help-button").Click();
+        Assert.Equal(["click"], _ran);
+    }
+
+    [Fact]
     public void Galleries_select_once_per_key_or_click_and_preview_live()
     {
         var items = new[] { new NeoRibbonGalleryItem("Uno"), new NeoRibbonGalleryItem("Dos"), new NeoRibbonGalleryItem("Tres") };
@@ -187,6 +195,19 @@ public class RibbonTests : TestBase
             .Add(x => x.Items, values).Add(x => x.ValueChanged, v => splitValue = v));
         split.Find(".neo-ribbon-split-button-gallery > button").Click();
         Assert.Equal("titulo", splitValue);
+    }
+
+    [Fact]
+    public void In_ribbon_gallery_cancels_the_preview_when_the_pointer_leaves_the_row()
+    {
+        string? shown = null;
+        var values = new[] { new NeoRibbonGalleryValueItem<string>("normal", "Normal"), new NeoRibbonGalleryValueItem<string>("cita", "Cita") };
+        var cut = Render<NeoRibbonInRibbonGallery<string>>(p => p.Add(x => x.Items, values).Add(x => x.AvailableWidth, 400d)
+            .Add(x => x.OnPreview, item => shown = item.Value).Add(x => x.OnCancelPreview, () => shown = null));
+        cut.FindAll(".neo-ribbon-in-ribbon-gallery-item")[1].MouseEnter();
+        Assert.Equal("cita", shown);
+        cut.Find(".neo-ribbon-in-ribbon-gallery-items").MouseLeave();
+        Assert.Null(shown);
     }
 
     [Fact]
