@@ -89,10 +89,6 @@ public class NeoNavigationSection : ComponentBase
     public Dictionary<string, object>? AdditionalAttributes { get; set; }
 
     /// <summary>
-    /// The root carries is-collapsed or is-expanded; the content div is removed from the DOM when
-    /// collapsed, not just hidden.
-    /// </summary>
-    /// <summary>
     /// The parameter replaces the local state only when the parent changes it, so a parent re-render
     /// with the same stale value does not undo a toggle made here.
     /// </summary>
@@ -104,6 +100,10 @@ public class NeoNavigationSection : ComponentBase
         }
     }
 
+    /// <summary>
+    /// The root carries is-collapsed or is-expanded; the content div is removed from the DOM when
+    /// collapsed, not just hidden.
+    /// </summary>
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenElement(0, "div");
