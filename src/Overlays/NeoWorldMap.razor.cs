@@ -404,34 +404,17 @@ public class NeoWorldMap :
         await js.InvokeVoidAsync("NeoWorldMap.setBorderThickness", CountryBorderThickness);
         await js.InvokeVoidAsync("NeoWorldMap.setShowBorders", ShowCountryBorders);
 
-        // A null or empty RegionFills, RegionValues, Markers, ConnectionLines or HeatPoints is not
-        // sent at all. Clearing one of them therefore leaves the last values that were sent still
-        // in place on the JS side.
-        if (RegionFills is not null && RegionFills.Count > 0)
-        {
-            await js.InvokeVoidAsync("NeoWorldMap.setRegionFills", RegionFills);
-        }
-
-        if (RegionValues is not null && RegionValues.Count > 0)
-        {
-            await js.InvokeVoidAsync("NeoWorldMap.setRegionValues", RegionValues);
-        }
+        // Null and empty collections and a null SelectedCountryCode are sent too, so clearing one
+        // clears it on the JS side.
+        await js.InvokeVoidAsync("NeoWorldMap.setRegionFills", RegionFills);
+        await js.InvokeVoidAsync("NeoWorldMap.setRegionValues", RegionValues);
 
         await js.InvokeVoidAsync("NeoWorldMap.setColorScale", ColorScale);
         await js.InvokeVoidAsync("NeoWorldMap.setUseColorScale", UseColorScale);
         await js.InvokeVoidAsync("NeoWorldMap.setShowRegionTooltips", ShowRegionTooltips);
 
-        // A blank SelectedCountryCode is skipped in the same way, so setting it to null does not
-        // send a deselect.
-        if (!string.IsNullOrWhiteSpace(SelectedCountryCode))
-        {
-            await js.InvokeVoidAsync("NeoWorldMap.setSelectedCountry", SelectedCountryCode);
-        }
-
-        if (Markers is not null)
-        {
-            await js.InvokeVoidAsync("NeoWorldMap.setMarkers", Markers);
-        }
+        await js.InvokeVoidAsync("NeoWorldMap.setSelectedCountry", SelectedCountryCode);
+        await js.InvokeVoidAsync("NeoWorldMap.setMarkers", Markers);
 
         await js.InvokeVoidAsync("NeoWorldMap.setShowMarkers", ShowMarkers);
         await js.InvokeVoidAsync("NeoWorldMap.setMarkerFill", MarkerFill);
@@ -453,10 +436,7 @@ public class NeoWorldMap :
         await js.InvokeVoidAsync("NeoWorldMap.setConnStroke", ConnectionLineDefaultStroke);
         await js.InvokeVoidAsync("NeoWorldMap.setConnThickness", ConnectionLineDefaultThickness);
 
-        if (ConnectionLines is not null)
-        {
-            await js.InvokeVoidAsync("NeoWorldMap.setConnectionLines", ConnectionLines);
-        }
+        await js.InvokeVoidAsync("NeoWorldMap.setConnectionLines", ConnectionLines);
 
         await js.InvokeVoidAsync("NeoWorldMap.setShowHeatmap", ShowHeatmap);
         await js.InvokeVoidAsync("NeoWorldMap.setHeatRadius", HeatRadius);
@@ -465,10 +445,7 @@ public class NeoWorldMap :
         await js.InvokeVoidAsync("NeoWorldMap.setHeatMaxPoints", HeatMaxPoints);
         await js.InvokeVoidAsync("NeoWorldMap.setHeatIntensity", HeatIntensity);
 
-        if (HeatPoints is not null)
-        {
-            await js.InvokeVoidAsync("NeoWorldMap.setHeatPoints", HeatPoints);
-        }
+        await js.InvokeVoidAsync("NeoWorldMap.setHeatPoints", HeatPoints);
 
         await js.InvokeVoidAsync("NeoWorldMap.setZoomStep", ZoomStep);
 

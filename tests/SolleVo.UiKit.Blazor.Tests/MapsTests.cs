@@ -139,7 +139,7 @@ public class MapsTests : TestBase
     }
 
     [Fact]
-    public void World_map_sends_region_values_and_colour_scale_and_skips_empty_values()
+    public void World_map_sends_region_values_and_colour_scale_and_clears_them_and_the_selection()
     {
         var module = JSInterop.SetupModule(WorldModule);
         var scale = new NeoMapColorScale
@@ -150,6 +150,7 @@ public class MapsTests : TestBase
         var values = new Dictionary<string, double> { ["PE"] = 95, ["CL"] = 40 };
         var cut = Render<NeoWorldMap>(p => p
             .Add(x => x.RegionValues, values)
+            .Add(x => x.SelectedCountryCode, "PE")
             .Add(x => x.ColorScale, scale)
             .Add(x => x.UseColorScale, true));
         cut.WaitForAssertion(() => Assert.Contains("is-loaded", cut.Find(".neo-worldmap").ClassName));
@@ -159,8 +160,9 @@ public class MapsTests : TestBase
         Assert.Equal(true, module.Invocations.Last(i => i.Identifier == "NeoWorldMap.setUseColorScale").Arguments[0]);
         Assert.Equal("World", module.Invocations.Last().Arguments[0]);
 
-        cut.Render(p => p.Add(x => x.RegionValues, new Dictionary<string, double>()));
-        Assert.Single(module.Invocations, i => i.Identifier == "NeoWorldMap.setRegionValues");
+        cut.Render(p => p.Add(x => x.RegionValues, new Dictionary<string, double>()).Add(x => x.SelectedCountryCode, null));
+        Assert.Empty((Dictionary<string, double>)module.Invocations.Last(i => i.Identifier == "NeoWorldMap.setRegionValues").Arguments[0]!);
+        Assert.Null(module.Invocations.Last(i => i.Identifier == "NeoWorldMap.setSelectedCountry").Arguments[0]);
     }
 
     [Fact]
