@@ -246,19 +246,14 @@ public class NeoVmActionBar : ComponentBase
                 actions = actions.Where(a => a == NeoVmAction.Console || a == NeoVmAction.Maximize || a == NeoVmAction.Minimize);
             }
 
-            // The limit is applied after the permission and read-only filters. With a limit of 3,
-            // a read-only bar that shows only Console, Maximize and Minimize keeps all three. A
-            // limit of 0 or less, or UseOverflow set to false, shows every remaining action.
-            if (UseOverflow && PrimaryActionsLimit > 0)
-            {
-                // Actions beyond the limit are dropped here. Nothing else in this component
-                // renders them.
-                return actions.Take(PrimaryActionsLimit);
-            }
-
             return actions;
         }
     }
+
+    /// <summary>
+    /// Estado abierto del menú "Más"; como en NeoVmConsoleMoreMenu, el summary anula el cambio del navegador.
+    /// </summary>
+    private bool _moreOpen;
 
     /// <summary>
     /// Indica si se debe mostrar la etiqueta de texto basándose en la configuración visual.
@@ -278,8 +273,33 @@ public class NeoVmActionBar : ComponentBase
         // attribute with one of those names replaces the value set above.
         builder.AddMultipleAttributes(4, AdditionalAttributes);
 
+        // The limit is applied after the permission and read-only filters; the actions past it go
+        // into a "Más" menu. A limit of 0 or less, or UseOverflow set to false, shows every action.
+        var primary = UseOverflow && PrimaryActionsLimit > 0 ? PrimaryActionsLimit : int.MaxValue;
+        var count = 0;
         foreach (var action in VisibleActions)
         {
+            if (count++ == primary)
+            {
+                builder.OpenElement(19, "details");
+                builder.AddAttribute(20, "class", "neo-vmconsole-more");
+                builder.AddAttribute(21, "open", _moreOpen);
+                builder.OpenElement(22, "summary");
+                builder.AddAttribute(23, "class", "neo-vm-action-btn action-more");
+                builder.AddAttribute(24, "title", "Más acciones");
+                builder.AddAttribute(25, "aria-label", "Más acciones");
+                builder.AddEventPreventDefaultAttribute(26, "onclick", true);
+                builder.AddAttribute(27, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => _moreOpen = !_moreOpen));
+                builder.OpenComponent<NeoIcon>(28);
+                builder.AddComponentParameter(29, "Name", "more-vertical");
+                builder.AddComponentParameter(30, "Class", "neo-vm-action-icon");
+                builder.CloseComponent();
+                builder.AddMarkupContent(31, "<span class=\"neo-vm-action-label\">Más</span>");
+                builder.CloseElement();
+                builder.OpenElement(32, "div");
+                builder.AddAttribute(33, "class", "neo-vmconsole-more-popover");
+            }
+
             // Every button reuses the same sequence numbers inside the loop. The renderer then
             // matches buttons by their position in the list.
             builder.OpenElement(5, "button");
@@ -307,6 +327,12 @@ public class NeoVmActionBar : ComponentBase
                 builder.CloseElement();
             }
 
+            builder.CloseElement();
+        }
+
+        if (count > primary)
+        {
+            builder.CloseElement();
             builder.CloseElement();
         }
 
@@ -392,6 +418,8 @@ public class NeoVmActionBar : ComponentBase
         {
             return;
         }
+
+        _moreOpen = false;
 
         // The command runs first and synchronously. Then ActionRequested is awaited, and only
         // after that does the per-action callback run. Handlers that rely on this order will break

@@ -265,16 +265,24 @@ public class VmConsoleTests : TestBase
     }
 
     [Fact]
-    public void Action_bar_filters_by_permissions_keeps_the_order_and_cuts_at_the_limit()
+    public void Action_bar_filters_by_permissions_keeps_the_order_and_puts_the_rest_in_a_more_menu()
     {
-        string[] Buttons(IRenderedComponent<NeoVmActionBar> bar) =>
-            bar.FindAll("button").Select(b => b.GetAttribute("aria-label")!).ToArray();
+        string[] Buttons(IRenderedComponent<NeoVmActionBar> bar, string selector = "button") =>
+            bar.FindAll(selector).Select(b => b.GetAttribute("aria-label")!).ToArray();
         var permissions = NeoVmActionPermissions.Delete | NeoVmActionPermissions.Console | NeoVmActionPermissions.Stop | NeoVmActionPermissions.Start;
+        var deleted = new List<int>();
 
-        var cut = Render<NeoVmActionBar>(p => p.Add(x => x.Permissions, permissions).Add(x => x.PrimaryActionsLimit, 2));
-        Assert.Equal(["Encender", "Apagar"], Buttons(cut));
+        var cut = Render<NeoVmActionBar>(p => p.Add(x => x.VmId, 7).Add(x => x.Permissions, permissions)
+            .Add(x => x.PrimaryActionsLimit, 2).Add(x => x.DeleteRequested, id => deleted.Add(id)));
+        Assert.Equal(["Encender", "Apagar"], Buttons(cut, "[role=toolbar] > button"));
+        cut.Find("summary").Click();
+        Assert.True(cut.Find("details").HasAttribute("open"));
+        Assert.Equal(["Consola", "Eliminar"], Buttons(cut, "details button"));
+        cut.Find("details .action-delete").Click();
+        Assert.Equal([7], deleted);
+        Assert.False(cut.Find("details").HasAttribute("open"));
         cut.Render(p => p.Add(x => x.UseOverflow, false));
-        Assert.Equal(["Encender", "Apagar", "Consola", "Eliminar"], Buttons(cut));
+        Assert.Equal(["Encender", "Apagar", "Consola", "Eliminar"], Buttons(cut, "[role=toolbar] > button"));
         cut.Render(p => p.Add(x => x.IsReadOnly, true));
         Assert.Equal(["Consola"], Buttons(cut));
         Assert.Equal("Solo lectura", cut.Find(".neo-vm-action-readonly").TextContent);
