@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 
@@ -7,6 +8,7 @@ namespace SolleVo.UiKit.Blazor.Components.Overlays;
 public class NeoWebRtcPhoneHost : ComponentBase, IAsyncDisposable
 {
     private IWebRtcPhoneEventSource? _eventSource;
+    private Timer? _expiryTimer;
 
     [Parameter]
     public WebRtcClientSession? Session { get; set; }
@@ -107,12 +109,18 @@ public class NeoWebRtcPhoneHost : ComponentBase, IAsyncDisposable
             await Adapter.InitializeAsync(Session, InputDeviceId, OutputDeviceId);
             await PublishAsync(WebRtcHostState.Ready, "Adaptador listo");
 
-            // The expiry warning fires once, right after Ready, when five minutes or less remain;
-            // for example, a session ending 3 minutes from now triggers it, and one ending in 10
-            // minutes does not.
-            if (Session.ExpiresAt - DateTimeOffset.UtcNow <= TimeSpan.FromMinutes(5))
+            // The expiry warning fires once when five minutes remain: right after Ready if that point
+            // has passed, otherwise from a timer (a session ending in 10 minutes warns 5 minutes on).
+            _expiryTimer?.Dispose();
+            var expiresAt = Session.ExpiresAt;
+            var warnIn = expiresAt - DateTimeOffset.UtcNow - TimeSpan.FromMinutes(5);
+            if (warnIn <= TimeSpan.Zero)
             {
-                await OnSessionExpiring.InvokeAsync(Session.ExpiresAt);
+                await OnSessionExpiring.InvokeAsync(expiresAt);
+            }
+            else
+            {
+                _expiryTimer = new Timer(_ => _ = InvokeAsync(() => OnSessionExpiring.InvokeAsync(expiresAt)), null, warnIn, Timeout.InfiniteTimeSpan);
             }
         }
         catch (Exception)
@@ -189,6 +197,7 @@ public class NeoWebRtcPhoneHost : ComponentBase, IAsyncDisposable
     public async ValueTask DisposeAsync()
     {
         Unsubscribe();
+        _expiryTimer?.Dispose();
         // Dispose detaches events first, so no adapter event can publish after Disposed. Disposed
         // is published at most once even if disposal is repeated.
         if (State != WebRtcHostState.Disposed)

@@ -207,6 +207,21 @@ public class MediaTests : TestBase
         Assert.Equal(error == "" ? 1 : 0, adapter.Calls.Count);
     }
 
+    [Fact]
+    public async Task Phone_host_warns_later_when_the_session_reaches_its_last_five_minutes()
+    {
+        var warnings = new List<DateTimeOffset>();
+        var session = new WebRtcClientSession(DateTimeOffset.UtcNow.AddMinutes(5).AddSeconds(1));
+        var cut = Render<NeoWebRtcPhoneHost>(p => p.Add(x => x.Adapter, new FakeAdapter()).Add(x => x.Session, session)
+            .Add(x => x.OnSessionExpiring, e => warnings.Add(e)));
+
+        await cut.InvokeAsync(() => cut.Instance.InitializeAsync().AsTask());
+
+        Assert.Empty(warnings);
+        SpinWait.SpinUntil(() => warnings.Count > 0, TimeSpan.FromSeconds(3));
+        Assert.Equal([session.ExpiresAt], warnings);
+    }
+
     [Theory]
     [InlineData(65, "1:05")]
     [InlineData(4505, "1:15:05")]
