@@ -16,6 +16,7 @@ public class NeoCarousel : ComponentBase, IDisposable
     private readonly List<NeoCarouselItem> _items = new();
     private Timer? _timer;
     private bool _isPaused;
+    private (bool Autoplay, int Interval) _timerSettings;
     /// <summary>
     /// Set when items register or unregister, so the carousel renders again once it knows its
     /// items.
@@ -285,9 +286,13 @@ public class NeoCarousel : ComponentBase, IDisposable
     /// <inheritdoc />
     protected override void OnParametersSet()
     {
-        // Every parameter update restarts the timer, so a parent re-render resets the autoplay
-        // countdown.
-        RestartTimer();
+        // Only a change of Autoplay or AutoplayInterval restarts the timer, so a parent re-render
+        // keeps the autoplay countdown running.
+        if (_timerSettings != (Autoplay, AutoplayInterval))
+        {
+            _timerSettings = (Autoplay, AutoplayInterval);
+            RestartTimer();
+        }
     }
 
     /// <inheritdoc />

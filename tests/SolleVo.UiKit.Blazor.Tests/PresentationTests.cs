@@ -305,6 +305,21 @@ public class PresentationTests : TestBase
     }
 
     [Fact]
+    public void Carousel_autoplay_advances_while_the_parent_re_renders()
+    {
+        var changes = new List<string?>();
+        var cut = Carousel(false, changes);
+        cut.Render(p => p.Add(x => x.Autoplay, true).Add(x => x.AutoplayInterval, 300));
+        for (var i = 0; i < 8; i++)
+        {
+            Thread.Sleep(100);
+            cut.Render(p => p.Add(x => x.Title, $"Novedades {i}"));
+        }
+
+        Assert.Equal("dos", changes.FirstOrDefault());
+    }
+
+    [Fact]
     public void Quick_view_lays_out_fields_in_a_clamped_grid()
     {
         var fields = new List<NeoQuickViewField>
