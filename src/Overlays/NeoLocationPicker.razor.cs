@@ -36,8 +36,8 @@ public partial class NeoLocationPicker : NeoInputBase<NeoLocationValue>, IAsyncD
     [Parameter] public string? GoogleMapsMapId { get; set; }
     [Parameter] public string TileUrlTemplate { get; set; } = "https://tile.openstreetmap.org/{z}/{x}/{y}.png";
     [Parameter] public string TileAttribution { get; set; } = "© <a href='https://www.openstreetmap.org/copyright' target='_blank' rel='noopener'>OpenStreetMap contributors</a>";
-    [Parameter] public string LeafletCssUrl { get; set; } = "https://unpkg.com/leaflet@1.9.4/dist/leaflet.css";
-    [Parameter] public string LeafletScriptUrl { get; set; } = "https://unpkg.com/leaflet@1.9.4/dist/leaflet.js";
+    [Parameter] public string LeafletCssUrl { get; set; } = "_content/SolleVo.UiKit.Blazor/lib/leaflet/leaflet.css";
+    [Parameter] public string LeafletScriptUrl { get; set; } = "_content/SolleVo.UiKit.Blazor/lib/leaflet/leaflet.js";
     [Parameter] public string SearchEndpoint { get; set; } = "https://photon.komoot.io/api/";
     [Parameter] public string ReverseGeocodeEndpoint { get; set; } = "https://photon.komoot.io/reverse";
     [Parameter] public string Language { get; set; } = "es";

@@ -61,6 +61,17 @@ public class MapsTests : TestBase
     }
 
     [Fact]
+    public void Picker_loads_the_Leaflet_the_library_ships_by_default()
+    {
+        var module = SetupPicker();
+        WaitForMap(Render<NeoLocationPicker>(p => p.Add(x => x.ValueExpression, Field)));
+
+        var options = System.Text.Json.JsonSerializer.Serialize(module.Invocations.Single(i => i.Identifier == "NeoLocationPicker.init").Arguments[1]);
+        Assert.Contains("\"leafletCssUrl\":\"_content/SolleVo.UiKit.Blazor/lib/leaflet/leaflet.css\"", options);
+        Assert.Contains("\"leafletScriptUrl\":\"_content/SolleVo.UiKit.Blazor/lib/leaflet/leaflet.js\"", options);
+    }
+
+    [Fact]
     public async Task Map_click_takes_the_reverse_lookups_address_with_the_clicked_point_and_confirm_sends_it()
     {
         var module = SetupPicker();
