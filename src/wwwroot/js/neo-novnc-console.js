@@ -12,7 +12,7 @@ const result = (handled, ok, error = null) => ({ handled, ok, error });
 export function mount(host, wsUrl, viewOnly, allowClipboard, allowFullscreen, focusOnConnect, dotNetRef, password) {
     dispose(host);
     const rfb = new RFB(host, wsUrl, { credentials: { password } });
-    const session = { rfb, connected: false, wasConnected: false, failed: false, remoteText: null };
+    const session = { rfb, connected: false, wasConnected: false, failed: false, closed: false, remoteText: null };
     sessions.set(host, session);
     rfb.viewOnly = viewOnly;
     rfb.focusOnClick = !viewOnly;
@@ -34,6 +34,7 @@ export function mount(host, wsUrl, viewOnly, allowClipboard, allowFullscreen, fo
     });
     rfb.addEventListener('disconnect', e => {
         session.connected = false;
+        session.closed = true;
         if (e.detail.clean) {
             notify('NotifyDisconnected');
         } else if (!session.failed) {
@@ -62,10 +63,9 @@ export function dispose(host) {
     }
 
     sessions.delete(host);
-    try {
+    // A session the server already closed is left alone: noVNC logs an error on a second disconnect.
+    if (!session.closed) {
         session.rfb.disconnect();
-    } catch {
-        // Already disconnected by the server.
     }
 }
 
