@@ -61,6 +61,17 @@ public class MapsTests : TestBase
     }
 
     [Fact]
+    public void Picker_loads_the_Leaflet_the_library_ships_by_default()
+    {
+        var module = SetupPicker();
+        WaitForMap(Render<NeoLocationPicker>(p => p.Add(x => x.ValueExpression, Field)));
+
+        var options = System.Text.Json.JsonSerializer.Serialize(module.Invocations.Single(i => i.Identifier == "NeoLocationPicker.init").Arguments[1]);
+        Assert.Contains("\"leafletCssUrl\":\"_content/SolleVo.UiKit.Blazor/lib/leaflet/leaflet.css\"", options);
+        Assert.Contains("\"leafletScriptUrl\":\"_content/SolleVo.UiKit.Blazor/lib/leaflet/leaflet.js\"", options);
+    }
+
+    [Fact]
     public async Task Map_click_takes_the_reverse_lookups_address_with_the_clicked_point_and_confirm_sends_it()
     {
         var module = SetupPicker();
@@ -139,7 +150,7 @@ public class MapsTests : TestBase
     }
 
     [Fact]
-    public void World_map_sends_region_values_and_colour_scale_and_skips_empty_values()
+    public void World_map_sends_region_values_and_colour_scale_and_clears_them_and_the_selection()
     {
         var module = JSInterop.SetupModule(WorldModule);
         var scale = new NeoMapColorScale
@@ -150,6 +161,7 @@ public class MapsTests : TestBase
         var values = new Dictionary<string, double> { ["PE"] = 95, ["CL"] = 40 };
         var cut = Render<NeoWorldMap>(p => p
             .Add(x => x.RegionValues, values)
+            .Add(x => x.SelectedCountryCode, "PE")
             .Add(x => x.ColorScale, scale)
             .Add(x => x.UseColorScale, true));
         cut.WaitForAssertion(() => Assert.Contains("is-loaded", cut.Find(".neo-worldmap").ClassName));
@@ -159,8 +171,9 @@ public class MapsTests : TestBase
         Assert.Equal(true, module.Invocations.Last(i => i.Identifier == "NeoWorldMap.setUseColorScale").Arguments[0]);
         Assert.Equal("World", module.Invocations.Last().Arguments[0]);
 
-        cut.Render(p => p.Add(x => x.RegionValues, new Dictionary<string, double>()));
-        Assert.Single(module.Invocations, i => i.Identifier == "NeoWorldMap.setRegionValues");
+        cut.Render(p => p.Add(x => x.RegionValues, new Dictionary<string, double>()).Add(x => x.SelectedCountryCode, null));
+        Assert.Empty((Dictionary<string, double>)module.Invocations.Last(i => i.Identifier == "NeoWorldMap.setRegionValues").Arguments[0]!);
+        Assert.Null(module.Invocations.Last(i => i.Identifier == "NeoWorldMap.setSelectedCountry").Arguments[0]);
     }
 
     [Fact]
