@@ -54,7 +54,7 @@ public class NeoRibbonFontControl : ComponentBase
 
             builder.OpenComponent<NeoRibbonToggleButton>(23);
             builder.AddComponentParameter(24, "Label", "Negrita");
-            builder.AddComponentParameter(25, "IconName", "text-description");
+            builder.AddComponentParameter(25, "IconName", "text-bold");
             builder.AddComponentParameter(26, "Checked", Bold);
             builder.AddComponentParameter(27, "CheckedChanged", EventCallback.Factory.Create<bool>(this, SetBoldAsync));
             builder.AddComponentParameter(28, "Size", EffectiveSize);
@@ -64,7 +64,7 @@ public class NeoRibbonFontControl : ComponentBase
 
             builder.OpenComponent<NeoRibbonToggleButton>(31);
             builder.AddComponentParameter(32, "Label", "Cursiva");
-            builder.AddComponentParameter(33, "IconName", "text-description");
+            builder.AddComponentParameter(33, "IconName", "text-italic");
             builder.AddComponentParameter(34, "Checked", Italic);
             builder.AddComponentParameter(35, "CheckedChanged", EventCallback.Factory.Create<bool>(this, SetItalicAsync));
             builder.AddComponentParameter(36, "Size", EffectiveSize);
@@ -74,7 +74,7 @@ public class NeoRibbonFontControl : ComponentBase
 
             builder.OpenComponent<NeoRibbonToggleButton>(39);
             builder.AddComponentParameter(40, "Label", "Subrayado");
-            builder.AddComponentParameter(41, "IconName", "text-description");
+            builder.AddComponentParameter(41, "IconName", "text-underline");
             builder.AddComponentParameter(42, "Checked", Underline);
             builder.AddComponentParameter(43, "CheckedChanged", EventCallback.Factory.Create<bool>(this, SetUnderlineAsync));
             builder.AddComponentParameter(44, "Size", EffectiveSize);

@@ -489,4 +489,14 @@ public class RibbonTests : TestBase
         page.Find(".neo-ribbon-topbar-actions fluent-button").Click();
         Assert.Equal(1, newClicks);
     }
+
+    // Issue 18 item 10
+    [Fact]
+    public void Font_control_draws_the_bold_italic_and_underline_icons()
+    {
+        var drawn = Render<NeoRibbonFontControl>().FindAll(".neo-ribbon-toggle-button svg").Select(svg => svg.InnerHtml);
+        var expected = new[] { "text-bold", "text-italic", "text-underline" }.Select(name =>
+            Render<Components.Presentation.NeoIcon>(p => p.Add(x => x.Name, name)).Find("svg").InnerHtml);
+        Assert.Equal(expected, drawn);
+    }
 }
