@@ -149,6 +149,8 @@ public class NeoRibbonPage : ComponentBase
     [Parameter(CaptureUnmatchedValues = true)]
     public IReadOnlyDictionary<string, object>? AdditionalAttributes { get; set; }
 
+    private bool _appLauncherOpen;
+
     /// <summary>
     /// Builds the page as a wrapper div holding the header, then the ribbon when there are tabs,
     /// then a body row of left panel, main area and right panel.
@@ -180,6 +182,8 @@ public class NeoRibbonPage : ComponentBase
                 leading.AddAttribute(11, "type", "button");
                 leading.AddAttribute(12, "class", "neo-ribbon-page-app-launcher");
                 leading.AddAttribute(13, "aria-label", "Aplicaciones");
+                leading.AddAttribute(74, "aria-expanded", _appLauncherOpen ? "true" : "false");
+                leading.AddAttribute(75, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => _appLauncherOpen = !_appLauncherOpen));
                 leading.OpenComponent<SolleVo.UiKit.Blazor.Components.Presentation.NeoIcon>(14);
                 leading.AddComponentParameter(15, "Name", "apps");
                 leading.CloseComponent();
@@ -189,6 +193,7 @@ public class NeoRibbonPage : ComponentBase
                 leading.OpenElement(17, "div");
                 leading.AddAttribute(18, "class", "neo-ribbon-page-app-list");
                 leading.AddAttribute(19, "role", "list");
+                leading.AddAttribute(76, "hidden", !_appLauncherOpen);
 
                 // Disabled items are left out of the list entirely rather than shown inactive. If
                 // every item is disabled, the button and an empty list still render, because the

@@ -490,6 +490,20 @@ public class RibbonTests : TestBase
         Assert.Equal(1, newClicks);
     }
 
+    // Issue 18 item 8
+    [Fact]
+    public void Ribbon_page_launcher_button_opens_and_closes_its_list()
+    {
+        var page = Render<NeoRibbonPage>(p => p.Add(x => x.ShowSearch, false)
+            .Add(x => x.AppLauncherItems, [new NeoRibbonPageAppLauncherItem { Id = "a", Text = "Agenda", Url = "/agenda" }]));
+        foreach (var open in new[] { false, true, false })
+        {
+            Assert.Equal(open ? "true" : "false", page.Find(".neo-ribbon-page-app-launcher").GetAttribute("aria-expanded"));
+            Assert.Equal(!open, page.Find(".neo-ribbon-page-app-list").HasAttribute("hidden"));
+            page.Find(".neo-ribbon-page-app-launcher").Click();
+        }
+    }
+
     // Issue 18 item 10
     [Fact]
     public void Font_control_draws_the_bold_italic_and_underline_icons()
