@@ -23,6 +23,9 @@ public partial class NeoRibbonContextMenu : ComponentBase
 
     private int _activeIndex;
     private bool _keyActivated;
+    private readonly Dictionary<int, ElementReference> _items = [];
+    // True on opening and after an arrow key, so the next render moves DOM focus to the active item.
+    private bool _focusActive = true;
 
     private int ActiveIndex
     {
@@ -91,6 +94,22 @@ public partial class NeoRibbonContextMenu : ComponentBase
             };
 
             _activeIndex = enabled[nextIndex].index;
+            _focusActive = true;
+        }
+    }
+
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        if (_focusActive && _items.TryGetValue(ActiveIndex, out var item))
+        {
+            _focusActive = false;
+            try
+            {
+                await item.FocusAsync();
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
     }
 

@@ -22,6 +22,7 @@ public partial class NeoRibbonContextPopup : ComponentBase
     public IReadOnlyList<NeoRibbonCommand> MenuCommands { get; set; } = [];
 
     private bool _isOpen;
+    private bool _focusOnRender;
     private ElementReference _popup;
     private ElementReference _origin;
     private string _xpx = "0px";
@@ -34,6 +35,7 @@ public partial class NeoRibbonContextPopup : ComponentBase
         _ypx = $"{args.ClientY}px";
         // Without a cascading Ribbon the popup never opens.
         _isOpen = Ribbon is not null;
+        _focusOnRender = _isOpen;
         return Task.CompletedTask;
     }
 
@@ -60,12 +62,14 @@ public partial class NeoRibbonContextPopup : ComponentBase
     }
 
     /// <summary>
-    /// Moves focus into the open popup after each render so it receives Escape key presses.
+    /// Moves focus into the popup once, on the render that opens it, so it receives Escape key
+    /// presses; the menu then moves focus on to its first item.
     /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
-        if (_isOpen)
+        if (_focusOnRender)
         {
+            _focusOnRender = false;
             try
             {
                 await _popup.FocusAsync();

@@ -490,6 +490,23 @@ public class RibbonTests : TestBase
         Assert.Equal(1, newClicks);
     }
 
+    // Issue 18 item 7
+    [Fact]
+    public void Context_menu_takes_focus_on_opening_and_arrows_move_it_so_enter_runs_the_focused_command()
+    {
+        var cut = Ribbon(Tab("a", C<NeoRibbonContextPopup>(
+            ("TargetContent", (RenderFragment)(b => b.AddContent(0, "Documento"))),
+            ("MenuCommands", new[] { Cmd("copiar"), Cmd("pegar") }))));
+        cut.Find(".neo-ribbon-context-popup-host").ContextMenu();
+        // A re-render leaves the captured ids out of the markup, so they are read on opening.
+        var items = cut.FindAll("[role=menuitem]").Select(item => item.GetAttribute("blazor:elementreference")).ToArray();
+        Assert.Equal(items[0], ((ElementReference)JSInterop.VerifyFocusAsyncInvoke(2)[1].Arguments[0]!).Id);
+        cut.Find("[role=menu]").KeyDown(new KeyboardEventArgs { Key = "ArrowDown" });
+        Assert.Equal(items[1], ((ElementReference)JSInterop.VerifyFocusAsyncInvoke(3)[2].Arguments[0]!).Id);
+        cut.Find("[role=menu]").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+        Assert.Equal(["pegar"], _ran);
+    }
+
     // Issue 18 item 8
     [Fact]
     public void Ribbon_page_launcher_button_opens_and_closes_its_list()
