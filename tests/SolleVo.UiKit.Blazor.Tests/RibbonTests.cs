@@ -489,4 +489,45 @@ public class RibbonTests : TestBase
         page.Find(".neo-ribbon-topbar-actions fluent-button").Click();
         Assert.Equal(1, newClicks);
     }
+
+    // Issue 18 item 7
+    [Fact]
+    public void Context_menu_takes_focus_on_opening_and_arrows_move_it_so_enter_runs_the_focused_command()
+    {
+        var cut = Ribbon(Tab("a", C<NeoRibbonContextPopup>(
+            ("TargetContent", (RenderFragment)(b => b.AddContent(0, "Documento"))),
+            ("MenuCommands", new[] { Cmd("copiar"), Cmd("pegar") }))));
+        cut.Find(".neo-ribbon-context-popup-host").ContextMenu();
+        // A re-render leaves the captured ids out of the markup, so they are read on opening.
+        var items = cut.FindAll("[role=menuitem]").Select(item => item.GetAttribute("blazor:elementreference")).ToArray();
+        Assert.Equal(items[0], ((ElementReference)JSInterop.VerifyFocusAsyncInvoke(2)[1].Arguments[0]!).Id);
+        cut.Find("[role=menu]").KeyDown(new KeyboardEventArgs { Key = "ArrowDown" });
+        Assert.Equal(items[1], ((ElementReference)JSInterop.VerifyFocusAsyncInvoke(3)[2].Arguments[0]!).Id);
+        cut.Find("[role=menu]").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+        Assert.Equal(["pegar"], _ran);
+    }
+
+    // Issue 18 item 8
+    [Fact]
+    public void Ribbon_page_launcher_button_opens_and_closes_its_list()
+    {
+        var page = Render<NeoRibbonPage>(p => p.Add(x => x.ShowSearch, false)
+            .Add(x => x.AppLauncherItems, [new NeoRibbonPageAppLauncherItem { Id = "a", Text = "Agenda", Url = "/agenda" }]));
+        foreach (var open in new[] { false, true, false })
+        {
+            Assert.Equal(open ? "true" : "false", page.Find(".neo-ribbon-page-app-launcher").GetAttribute("aria-expanded"));
+            Assert.Equal(!open, page.Find(".neo-ribbon-page-app-list").HasAttribute("hidden"));
+            page.Find(".neo-ribbon-page-app-launcher").Click();
+        }
+    }
+
+    // Issue 18 item 10
+    [Fact]
+    public void Font_control_draws_the_bold_italic_and_underline_icons()
+    {
+        var drawn = Render<NeoRibbonFontControl>().FindAll(".neo-ribbon-toggle-button svg").Select(svg => svg.InnerHtml);
+        var expected = new[] { "text-bold", "text-italic", "text-underline" }.Select(name =>
+            Render<Components.Presentation.NeoIcon>(p => p.Add(x => x.Name, name)).Find("svg").InnerHtml);
+        Assert.Equal(expected, drawn);
+    }
 }
