@@ -15,6 +15,8 @@ public class NeoAccordion : ComponentBase
     /// </summary>
     private readonly HashSet<string> _expandedIds = new();
 
+    private readonly Dictionary<string, NeoAccordionItem> _items = new();
+
     [Parameter]
     public string ExpandMode { get; set; } = "Single";
 
@@ -51,8 +53,9 @@ public class NeoAccordion : ComponentBase
     /// A later item registered as initially expanded in Single mode replaces an earlier one, so
     /// with several such items only the last stays open.
     /// </summary>
-    internal void RegisterItem(string id, bool initiallyExpanded)
+    internal void RegisterItem(string id, bool initiallyExpanded, NeoAccordionItem item)
     {
+        _items[id] = item;
         if (initiallyExpanded)
         {
             if (string.Equals(ExpandMode, "Single", StringComparison.OrdinalIgnoreCase))
@@ -68,8 +71,9 @@ public class NeoAccordion : ComponentBase
     }
 
     /// <summary>
-    /// Single mode closes every other item when one opens; clicking the open item leaves none open.
-    /// Other modes flip just this id.
+    /// Single mode closes every other item when one opens, and each item it closes reports false
+    /// through its own IsExpandedChanged; clicking the open item leaves none open. Other modes flip
+    /// just this id.
     /// </summary>
     internal void ToggleItem(string id)
     {
@@ -81,8 +85,13 @@ public class NeoAccordion : ComponentBase
             }
             else
             {
+                var closedIds = _expandedIds.ToList();
                 _expandedIds.Clear();
                 _expandedIds.Add(id);
+                foreach (var closedId in closedIds)
+                {
+                    _ = _items[closedId].IsExpandedChanged.InvokeAsync(false);
+                }
             }
         }
         else

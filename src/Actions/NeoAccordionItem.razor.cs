@@ -62,7 +62,7 @@ public class NeoAccordionItem : ComponentBase
         _panelId = $"{Id}-panel";
 
         // Registers the initial state; OnParametersSet passes later changes of IsExpanded on.
-        Parent?.RegisterItem(Id, IsExpanded);
+        Parent?.RegisterItem(Id, IsExpanded, this);
         _lastIsExpanded = IsExpanded;
     }
 

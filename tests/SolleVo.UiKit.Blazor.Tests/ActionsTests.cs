@@ -155,7 +155,7 @@ public class ActionsTests : TestBase
 
         cut.Find("#b-header").Click();
         Assert.Empty(Expanded(cut));
-        Assert.Equal([("b", true), ("b", false)], changes);
+        Assert.Equal([("a", false), ("b", true), ("b", false)], changes);
     }
 
     [Fact]
@@ -185,5 +185,32 @@ public class ActionsTests : TestBase
         open = true;
         cut.Render();
         Assert.Equal(["Contenido a"], Expanded(cut));
+    }
+
+    // Issue 19 item 6
+    [Fact]
+    public void Accordion_single_mode_item_it_closes_reports_false_so_a_later_bound_true_opens_it()
+    {
+        var open = new Dictionary<string, bool> { ["a"] = true, ["b"] = false };
+        var cut = Render<NeoAccordion>(p => p.AddChildContent(b =>
+        {
+            foreach (var id in open.Keys.ToList())
+            {
+                b.OpenComponent<NeoAccordionItem>(0);
+                b.AddComponentParameter(1, "Id", id);
+                b.AddComponentParameter(2, "Title", "Sección " + id);
+                b.AddComponentParameter(3, "IsExpanded", open[id]);
+                b.AddComponentParameter(4, "IsExpandedChanged", EventCallback.Factory.Create<bool>(this, v => open[id] = v));
+                b.AddComponentParameter(5, "ChildContent", (RenderFragment)(c => c.AddContent(0, "Contenido " + id)));
+                b.CloseComponent();
+            }
+        }));
+        cut.Find("#b-header").Click();
+        Assert.False(open["a"]);
+
+        open["a"] = true;
+        cut.Render();
+        Assert.Equal(["Contenido a"], Expanded(cut));
+        Assert.False(open["b"]);
     }
 }
