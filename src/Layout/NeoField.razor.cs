@@ -86,6 +86,7 @@ public class NeoField : ComponentBase {
         if (!string.IsNullOrWhiteSpace(Label)) {
             builder.OpenElement(4, "label");
             builder.AddAttribute(5, "class", "neo-field-label");
+            builder.AddAttribute(17, "style", double.IsNaN(LabelWidth) ? null : FormattableString.Invariant($"display:inline-block;width:{LabelWidth}px"));
             builder.AddContent(6, Label);
             if (Required) {
                 // The asterisk is fixed markup with a constant aria-label, so screen readers do

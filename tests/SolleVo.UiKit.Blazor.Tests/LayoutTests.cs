@@ -392,4 +392,12 @@ public class LayoutTests : TestBase
         cut.FindAll(".neo-workflow-panel-actions fluent-button")[1].Click();
         Assert.Contains("La transición no pudo completarse", cut.Markup);
     }
+
+    // Issue 19 item 7
+    [Fact]
+    public void Field_LabelWidth_sets_the_label_width()
+    {
+        var field = Render<NeoField>(p => p.Add(x => x.Label, "Teléfono").Add(x => x.Orientation, "Horizontal").Add(x => x.LabelWidth, 120.5));
+        Assert.Contains("width:120.5px", field.Find(".neo-field-label").GetAttribute("style"));
+    }
 }
