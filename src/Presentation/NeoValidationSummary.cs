@@ -22,9 +22,14 @@ public class NeoValidationSummary : ComponentBase
 
     /// <summary>
     /// The errors shown when the summary was closed. It stays hidden while Errors holds the same
-    /// messages, and shows again when new Errors arrive.
+    /// messages, and shows again when new Errors arrive or after Errors has been empty.
     /// </summary>
     private List<string>? _dismissed;
+
+    protected override void OnParametersSet()
+    {
+        if (Errors.Count == 0) _dismissed = null;
+    }
 
     /// <summary>
     /// An empty list renders nothing at all, so no empty alert region is left on the page.

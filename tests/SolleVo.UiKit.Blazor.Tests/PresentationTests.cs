@@ -419,4 +419,15 @@ public class PresentationTests : TestBase
         Assert.Equal(["width: 100%; height: 0.9rem;", "width: 100%; height: 0.9rem;", "width: 68%; height: 0.9rem;"],
             skeleton.FindAll(".neo-skeleton-item").Select(x => x.GetAttribute("style")));
     }
+
+    // Issue 19 item 9
+    [Fact]
+    public void ValidationSummary_closed_errors_show_again_after_Errors_was_emptied()
+    {
+        var summary = Render<NeoValidationSummary>(p => p.Add(x => x.IsDismissible, true).Add(x => x.Errors, ["Falta el nombre"]));
+        summary.Find(".neo-validation-summary-dismiss").Click();
+        summary.Render(p => p.Add(x => x.Errors, []));
+        summary.Render(p => p.Add(x => x.Errors, ["Falta el nombre"]));
+        Assert.Equal("Falta el nombre", summary.Find(".neo-validation-summary-item").TextContent);
+    }
 }
