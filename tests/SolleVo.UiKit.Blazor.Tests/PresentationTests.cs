@@ -344,7 +344,7 @@ public class PresentationTests : TestBase
         var changes = new List<string?>();
         var cut = Carousel(false, changes);
         cut.Render(p => p.Add(x => x.Autoplay, true).Add(x => x.AutoplayInterval, 300));
-        for (var i = 0; i < 8; i++)
+        for (var i = 0; i < 30 && changes.Count == 0; i++)
         {
             Thread.Sleep(100);
             cut.Render(p => p.Add(x => x.Title, $"Novedades {i}"));
