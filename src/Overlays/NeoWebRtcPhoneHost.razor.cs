@@ -111,6 +111,7 @@ public class NeoWebRtcPhoneHost : ComponentBase, IAsyncDisposable
 
             // The expiry warning fires once when five minutes remain: right after Ready if that point
             // has passed, otherwise from a timer (a session ending in 10 minutes warns 5 minutes on).
+            // A warning past the timer's limit (about 49.7 days) is not scheduled.
             _expiryTimer?.Dispose();
             var expiresAt = Session.ExpiresAt;
             var warnIn = expiresAt - DateTimeOffset.UtcNow - TimeSpan.FromMinutes(5);
@@ -118,7 +119,7 @@ public class NeoWebRtcPhoneHost : ComponentBase, IAsyncDisposable
             {
                 await OnSessionExpiring.InvokeAsync(expiresAt);
             }
-            else
+            else if (warnIn.TotalMilliseconds <= 0xFFFFFFFE)
             {
                 _expiryTimer = new Timer(_ => _ = InvokeAsync(() => OnSessionExpiring.InvokeAsync(expiresAt)), null, warnIn, Timeout.InfiniteTimeSpan);
             }

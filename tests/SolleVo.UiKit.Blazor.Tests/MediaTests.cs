@@ -260,4 +260,20 @@ public class MediaTests : TestBase
         cut.Render(p => p.Add(x => x.State, ConnectivityState.Online));
         Assert.Empty(cut.Markup.Trim());
     }
+
+    // Issue 19 item 1
+    [Fact]
+    public async Task Phone_host_with_a_session_past_the_timer_limit_starts_and_dials()
+    {
+        var adapter = new FakeAdapter();
+        var errors = new List<string>();
+        var cut = Render<NeoWebRtcPhoneHost>(p => p.Add(x => x.Adapter, adapter)
+            .Add(x => x.Session, new WebRtcClientSession(DateTimeOffset.MaxValue)).Add(x => x.OnError, e => errors.Add(e.Code)));
+
+        await cut.InvokeAsync(() => cut.Instance.InitializeAsync().AsTask());
+        await cut.InvokeAsync(() => cut.Instance.DialAsync("100").AsTask());
+
+        Assert.Empty(errors);
+        Assert.Equal(["init ", "dial 100"], adapter.Calls);
+    }
 }
