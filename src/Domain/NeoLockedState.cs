@@ -200,6 +200,7 @@ public class NeoLockedState : ComponentBase, IAsyncDisposable
         if (_module is null) return;
         try { await _module.InvokeVoidAsync("removeInteractionGuard", _lockedContent); }
         catch (JSException) { }
+        catch (JSDisconnectedException) { }
         // The flag is cleared even if the JS call failed, so a later lock can try again.
         _interactionGuardActive = false;
     }
@@ -212,5 +213,6 @@ public class NeoLockedState : ComponentBase, IAsyncDisposable
         if (_module is null) return;
         try { await _module.DisposeAsync(); }
         catch (JSException) { }
+        catch (JSDisconnectedException) { }
     }
 }

@@ -146,6 +146,15 @@ public class NeoNoVncConsoleFrame : ComponentBase, IAsyncDisposable
         // The module is only non-null if a method was called, so a frame that was never used
         // disposes without any JS round trip.
         if (_module is not null)
-            await _module.DisposeAsync();
+        {
+            try
+            {
+                await _module.DisposeAsync();
+            }
+            catch (JSDisconnectedException)
+            {
+                // The circuit is already gone.
+            }
+        }
     }
 }

@@ -755,8 +755,19 @@ public partial class NeoNoVncConsoleHost : IAsyncDisposable, INeoVmConsoleTransp
             {
                 // La conexión ya no existe o el circuito terminó; Dispose es idempotente.
             }
+            catch (JSDisconnectedException)
+            {
+                // El circuito ya no existe.
+            }
 
-            await _module.DisposeAsync();
+            try
+            {
+                await _module.DisposeAsync();
+            }
+            catch (JSDisconnectedException)
+            {
+                // El circuito ya no existe.
+            }
             _module = null;
         }
 
@@ -784,6 +795,10 @@ public partial class NeoNoVncConsoleHost : IAsyncDisposable, INeoVmConsoleTransp
             {
                 // El circuito ya no existe o el módulo se liberó.
             }
+            catch (JSDisconnectedException)
+            {
+                // El circuito ya no existe.
+            }
             catch (InvalidOperationException)
             {
                 // El módulo se liberó entre la comprobación y la llamada.
@@ -794,6 +809,10 @@ public partial class NeoNoVncConsoleHost : IAsyncDisposable, INeoVmConsoleTransp
                 await _fullscreenModule.DisposeAsync();
             }
             catch (JSException)
+            {
+                // El circuito ya no existe.
+            }
+            catch (JSDisconnectedException)
             {
                 // El circuito ya no existe.
             }

@@ -1,6 +1,9 @@
 using System.Windows.Input;
 using Bunit.JSInterop;
 using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
+using SolleVo.UiKit.Blazor.Components.Domain;
 using SolleVo.UiKit.Blazor.Components.Overlays;
 
 namespace SolleVo.UiKit.Blazor.Tests;
@@ -322,5 +325,38 @@ public class VmConsoleTests : TestBase
             Executed.Add((int)parameter!);
             onExecute?.Invoke();
         }
+    }
+
+    // Issue 19 item 2
+    [Fact]
+    public async Task Host_frame_and_locked_state_dispose_quietly_once_the_circuit_is_gone()
+    {
+        var circuit = new GoneCircuit();
+        Services.AddSingleton<IJSRuntime>(circuit);
+        var host = await RenderConnectedHostAsync();
+        var frame = Render<NeoNoVncConsoleFrame>(p => p.Add(x => x.ConsoleUrl, "/vnc.html"));
+        await frame.InvokeAsync(frame.Instance.ToggleFullscreenAsync);
+        var locked = Render<NeoLockedState>(p => p.Add(x => x.IsLocked, true));
+
+        circuit.Gone = true;
+        await host.Instance.DisposeAsync();
+        await frame.Instance.DisposeAsync();
+        await locked.Instance.DisposeAsync();
+        // dispose, module, unwatchFullscreen, fullscreen module; the frame's module; the guard, its module.
+        Assert.Equal(7, circuit.Failures);
+    }
+
+    /// <summary>The JS runtime and every module it imports; once Gone, each call fails as on a closed tab.</summary>
+    private sealed class GoneCircuit : IJSRuntime, IJSObjectReference
+    {
+        public bool Gone { get; set; }
+        public int Failures { get; private set; }
+
+        public ValueTask<T> InvokeAsync<T>(string identifier, object?[]? args) =>
+            identifier == "import" ? ValueTask.FromResult((T)(object)this)
+            : Gone && ++Failures > 0 ? ValueTask.FromException<T>(new JSDisconnectedException("gone")) : ValueTask.FromResult(default(T)!);
+
+        public ValueTask<T> InvokeAsync<T>(string identifier, CancellationToken cancellationToken, object?[]? args) => InvokeAsync<T>(identifier, args);
+        public ValueTask DisposeAsync() => new(InvokeAsync<object>("DisposeAsync", null).AsTask());
     }
 }
