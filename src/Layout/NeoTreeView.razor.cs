@@ -156,17 +156,22 @@ public partial class NeoTreeView : ComponentBase, IAsyncDisposable
 
     /// <summary>
     /// Moves DOM focus to the roving tab stop after a key press moved it; clicks and parameter
-    /// changes leave DOM focus alone.
+    /// changes leave DOM focus alone. The first render blocks the browser default (page scrolling)
+    /// of the keys the tree handles, on the key press itself, as NeoNav does.
     /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
         var moved = _focusBeforeKey is { } before && before != _focusedFlatIndex;
         _focusBeforeKey = null;
-        if (!moved) return;
+        if (!moved && !firstRender) return;
         try
         {
             _module ??= await JS.InvokeAsync<IJSObjectReference>("import", "./_content/SolleVo.UiKit.Blazor/js/neo-overlay.js");
-            await _module.InvokeVoidAsync("focusNavigationItem", _tree, GetVisibleItems().ElementAtOrDefault(_focusedFlatIndex)?.Id);
+            if (firstRender)
+                await _module.InvokeVoidAsync("setHandledKeyboardDefaults", _tree,
+                    new[] { "ArrowUp", "ArrowDown", "ArrowLeft", "ArrowRight", "Home", "End", " ", "*" });
+            if (moved)
+                await _module.InvokeVoidAsync("focusNavigationItem", _tree, GetVisibleItems().ElementAtOrDefault(_focusedFlatIndex)?.Id);
         }
         catch (JSException)
         {

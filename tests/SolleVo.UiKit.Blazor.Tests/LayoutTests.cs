@@ -392,4 +392,14 @@ public class LayoutTests : TestBase
         cut.FindAll(".neo-workflow-panel-actions fluent-button")[1].Click();
         Assert.Contains("La transición no pudo completarse", cut.Markup);
     }
+
+    // Issue 19 item 3
+    [Fact]
+    public void Tree_blocks_the_browser_default_of_the_keys_it_handles()
+    {
+        var module = JSInterop.SetupModule("./_content/SolleVo.UiKit.Blazor/js/neo-overlay.js");
+        Render<NeoTreeView>(p => p.Add(x => x.Items, Tree()));
+        Assert.Equal(new[] { "ArrowUp", "ArrowDown", "ArrowLeft", "ArrowRight", "Home", "End", " ", "*" },
+            module.VerifyInvoke("setHandledKeyboardDefaults").Arguments[1]);
+    }
 }
