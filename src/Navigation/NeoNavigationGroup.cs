@@ -69,7 +69,7 @@ public class NeoNavigationGroup : ComponentBase
             __builder.AddAttribute(7, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleKeyDownAsync));
             __builder.AddAttribute(8, "role", "button");
             __builder.AddAttribute(9, "tabindex", "0");
-            __builder.AddAttribute(10, "aria-expanded", _isExpanded);
+            __builder.AddAttribute(10, "aria-expanded", _isExpanded ? "true" : "false");
             
             __builder.OpenElement(11, "div");
             __builder.AddAttribute(12, "class", "neo-navigation-group-header-content");

@@ -135,9 +135,7 @@ public class NeoNavigationModuleSwitcher : ComponentBase
         builder.AddAttribute(8, "role", "button");
         // Unlike NeoNavigationItem, the header has no disabled state and is always focusable.
         builder.AddAttribute(9, "tabindex", "0");
-        // Blazor renders a bool attribute only when true, so aria-expanded is omitted rather than
-        // "false" while collapsed.
-        builder.AddAttribute(10, "aria-expanded", _isExpanded);
+        builder.AddAttribute(10, "aria-expanded", _isExpanded ? "true" : "false");
 
         builder.OpenElement(11, "div");
         builder.AddAttribute(12, "class", "neo-navigation-module-switcher-header-content");

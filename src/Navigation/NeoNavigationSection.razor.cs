@@ -121,9 +121,8 @@ public class NeoNavigationSection : ComponentBase
             builder.AddAttribute(7, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleKeyDownAsync));
             builder.AddAttribute(8, "role", "button");
             builder.AddAttribute(9, "tabindex", "0");
-            // Passed as a bool; Blazor renders a true/false value for aria-* attributes, so
-            // aria-expanded always reflects the current state.
-            builder.AddAttribute(10, "aria-expanded", !_isCollapsed);
+            // A string: Blazor renders a bool attribute empty when true and drops it when false.
+            builder.AddAttribute(10, "aria-expanded", _isCollapsed ? "false" : "true");
 
             builder.OpenElement(11, "div");
             builder.AddAttribute(12, "class", "neo-navigation-section-header-content");

@@ -211,4 +211,18 @@ public class NavigationTests : TestBase
         await Render<NeoFormNav>(p => p.Add(x => x.Items, [new NeoFormNavItem("a", "General")])).Instance.DisposeAsync();
         await Render<NeoFormTabs>(p => p.Add(x => x.Items, [new NeoFormTabItem("a", "Datos"), new NeoFormTabItem("b", "Notas")])).Instance.DisposeAsync();
     }
+
+    // Issue 19 item 4
+    [Fact]
+    public void Navigation_headers_render_aria_expanded_as_true_or_false()
+    {
+        var group = Render<NeoNavigationGroup>(p => p.Add(x => x.Header, "Documentos"));
+        var section = Render<NeoNavigationSection>(p => p.Add(x => x.Title, "Operaciones"));
+        var switcher = Render<NeoNavigationModuleSwitcher>(p => p.Add(x => x.CurrentModuleText, "Ventas"));
+
+        Assert.Equal("true", group.Find(".neo-navigation-group-header").GetAttribute("aria-expanded"));
+        Assert.Equal("true", section.Find(".neo-navigation-section-header").GetAttribute("aria-expanded"));
+        Assert.Equal("false", switcher.Find(".neo-navigation-module-switcher-header").GetAttribute("aria-expanded"));
+    }
+
 }
