@@ -28,10 +28,9 @@ public class NeoNavigationFavorites : ComponentBase
     public bool ShowEmptyState { get; set; } = true;
 
     /// <summary>
-    /// This checks presence, not count. An empty ItemsSource still counts as having items, so the
-    /// empty state is not shown for it.
+    /// An empty ItemsSource counts as no items, so the empty state is shown for it.
     /// </summary>
-    public bool HasItems => ItemsSource is not null || ChildContent is not null;
+    public bool HasItems => ItemsSource?.Any() == true || ChildContent is not null;
 
     [Parameter]
     public IEnumerable<object>? ItemsSource { get; set; }

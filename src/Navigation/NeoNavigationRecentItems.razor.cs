@@ -85,7 +85,7 @@ public class NeoNavigationRecentItems : ComponentBase
     /// <summary>
     /// Indica si hay elementos.
     /// </summary>
-    public bool HasItems => ItemsSource != null || ChildContent != null;
+    public bool HasItems => ItemsSource?.Any() == true || ChildContent != null;
 
     /// <summary>
     /// Sequence numbers are fixed literals so Blazor's diff can match elements across renders; a
@@ -146,8 +146,6 @@ public class NeoNavigationRecentItems : ComponentBase
         builder.OpenElement(17, "div");
         builder.AddAttribute(18, "class", "neo-navigation-recent-items-content");
 
-        // HasItems only checks for non-null sources, so an empty ItemsSource still takes this
-        // branch and the empty state is not shown for it.
         if (HasItems)
         {
             // A template is needed to render items; with ItemsSource but no ItemTemplate, the else
@@ -208,8 +206,7 @@ public class NeoNavigationRecentItems : ComponentBase
             classes.Add("show-empty-state");
         }
 
-        // Mirrors the branch taken in BuildRenderTree: an empty ItemsSource still adds
-        // "has-items".
+        // Mirrors the branch taken in BuildRenderTree.
         if (HasItems)
         {
             classes.Add("has-items");

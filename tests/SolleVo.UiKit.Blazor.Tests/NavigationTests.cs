@@ -225,4 +225,14 @@ public class NavigationTests : TestBase
         Assert.Equal("false", switcher.Find(".neo-navigation-module-switcher-header").GetAttribute("aria-expanded"));
     }
 
+    // Issue 19 item 5
+    [Fact]
+    public void Favorites_and_recent_items_show_their_empty_text_for_an_empty_list()
+    {
+        var favorites = Render<NeoNavigationFavorites>(p => p.Add(x => x.ItemsSource, Array.Empty<object>()).Add(x => x.ItemTemplate, item => $"<span>{item}</span>"));
+        var recent = Render<NeoNavigationRecentItems>(p => p.Add(x => x.ItemsSource, Array.Empty<object>()).Add(x => x.ItemTemplate, item => $"<span>{item}</span>"));
+
+        Assert.Equal("No hay favoritos configurados.", favorites.Find(".neo-navigation-favorites-empty-text").TextContent);
+        Assert.Equal("No hay elementos recientes.", recent.Find(".neo-navigation-recent-items-empty-text").TextContent);
+    }
 }
