@@ -400,4 +400,14 @@ public class LayoutTests : TestBase
         var field = Render<NeoField>(p => p.Add(x => x.Label, "Teléfono").Add(x => x.Orientation, "Horizontal").Add(x => x.LabelWidth, 120.5));
         Assert.Contains("width:120.5px", field.Find(".neo-field-label").GetAttribute("style"));
     }
+
+    // Issue 19 item 3
+    [Fact]
+    public void Tree_blocks_the_browser_default_of_the_keys_it_handles()
+    {
+        var module = JSInterop.SetupModule("./_content/SolleVo.UiKit.Blazor/js/neo-overlay.js");
+        Render<NeoTreeView>(p => p.Add(x => x.Items, Tree()));
+        Assert.Equal(new[] { "ArrowUp", "ArrowDown", "ArrowLeft", "ArrowRight", "Home", "End", " ", "*" },
+            module.VerifyInvoke("setHandledKeyboardDefaults").Arguments[1]);
+    }
 }

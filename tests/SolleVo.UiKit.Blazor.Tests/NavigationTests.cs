@@ -211,4 +211,28 @@ public class NavigationTests : TestBase
         await Render<NeoFormNav>(p => p.Add(x => x.Items, [new NeoFormNavItem("a", "General")])).Instance.DisposeAsync();
         await Render<NeoFormTabs>(p => p.Add(x => x.Items, [new NeoFormTabItem("a", "Datos"), new NeoFormTabItem("b", "Notas")])).Instance.DisposeAsync();
     }
+
+    // Issue 19 item 4
+    [Fact]
+    public void Navigation_headers_render_aria_expanded_as_true_or_false()
+    {
+        var group = Render<NeoNavigationGroup>(p => p.Add(x => x.Header, "Documentos"));
+        var section = Render<NeoNavigationSection>(p => p.Add(x => x.Title, "Operaciones"));
+        var switcher = Render<NeoNavigationModuleSwitcher>(p => p.Add(x => x.CurrentModuleText, "Ventas"));
+
+        Assert.Equal("true", group.Find(".neo-navigation-group-header").GetAttribute("aria-expanded"));
+        Assert.Equal("true", section.Find(".neo-navigation-section-header").GetAttribute("aria-expanded"));
+        Assert.Equal("false", switcher.Find(".neo-navigation-module-switcher-header").GetAttribute("aria-expanded"));
+    }
+
+    // Issue 19 item 5
+    [Fact]
+    public void Favorites_and_recent_items_show_their_empty_text_for_an_empty_list()
+    {
+        var favorites = Render<NeoNavigationFavorites>(p => p.Add(x => x.ItemsSource, Array.Empty<object>()).Add(x => x.ItemTemplate, item => $"<span>{item}</span>"));
+        var recent = Render<NeoNavigationRecentItems>(p => p.Add(x => x.ItemsSource, Array.Empty<object>()).Add(x => x.ItemTemplate, item => $"<span>{item}</span>"));
+
+        Assert.Equal("No hay favoritos configurados.", favorites.Find(".neo-navigation-favorites-empty-text").TextContent);
+        Assert.Equal("No hay elementos recientes.", recent.Find(".neo-navigation-recent-items-empty-text").TextContent);
+    }
 }
