@@ -14,6 +14,7 @@ namespace SolleVo.UiKit.Blazor.Components.Ribbon;
 public class NeoRibbonDropDownGallery<TValue> : ComponentBase
 {
     private bool _isOpen;
+    private FluentMenuButton? _menuButton;
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // Each command is registered before the trigger is rendered, so commands that are hidden
@@ -73,6 +74,7 @@ public class NeoRibbonDropDownGallery<TValue> : ComponentBase
             childContent.AddComponentParameter(34, "DismissRequested", EventCallback.Factory.Create(this, DismissAsync));
             childContent.CloseComponent();
         }));
+        builder.AddComponentReferenceCapture(35, r => _menuButton = (FluentMenuButton)r);
         builder.CloseComponent();
         builder.CloseElement();
     }
@@ -108,6 +110,8 @@ public class NeoRibbonDropDownGallery<TValue> : ComponentBase
     private async Task SelectAsync(NeoRibbonGalleryItem item)
     {
         if (Disabled) return;
+        // A pick closes the menu, as the combo box closes its list.
+        if (_menuButton?.Menu is { } menu) await menu.CloseAsync();
         // A command that is hidden, disabled or of the wrong type is not executed and falls
         // through to the value check below. A command item is not a value item, so nothing happens
         // for it.

@@ -47,6 +47,7 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
     private string ExpandLabel => _isExpanded ? $"Cerrar {EffectiveLabel}" : $"Expandir {EffectiveLabel}";
     private double _measuredWidth;
     private ElementReference _root;
+    private FluentMenuButton? _menuButton;
     private IJSObjectReference? _resizeModule;
     private DotNetObjectReference<NeoRibbonInRibbonGallery<TValue>>? _resizeReference;
     protected override void OnParametersSet()
@@ -123,7 +124,12 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
     /// <summary>
     /// The grid hands back the base type; items not of this TValue are ignored.
     /// </summary>
-    private Task SelectFromGridAsync(NeoRibbonGalleryItem item) => item is NeoRibbonGalleryValueItem<TValue> value ? SelectAsync(value) : Task.CompletedTask;
+    private async Task SelectFromGridAsync(NeoRibbonGalleryItem item)
+    {
+        if (item is NeoRibbonGalleryValueItem<TValue> value) await SelectAsync(value);
+        // A pick closes the expanded grid, as the combo box closes its list.
+        if (_menuButton?.Menu is { } menu) await menu.CloseAsync();
+    }
     private Task PreviewFromGridAsync(NeoRibbonGalleryItem item) => item is NeoRibbonGalleryValueItem<TValue> value ? PreviewAsync(value) : Task.CompletedTask;
     private async Task CancelPreviewAsync() { if (LivePreview is not null) await LivePreview.CancelAsync(); await OnCancelPreview.InvokeAsync(); }
     private Task ToggleExpandedAsync() { _isExpanded = !_isExpanded; return Task.CompletedTask; }

@@ -489,4 +489,24 @@ public class RibbonTests : TestBase
         page.Find(".neo-ribbon-topbar-actions fluent-button").Click();
         Assert.Equal(1, newClicks);
     }
+
+    // Issue 18 item 4
+    [Fact]
+    public void A_pick_closes_the_drop_down_gallery_and_the_expanded_in_ribbon_gallery()
+    {
+        string? table = null, style = null;
+        var gallery = Render<NeoRibbonDropDownGallery<string>>(p => p.Add(x => x.Label, "Tabla").Add(x => x.Type, NeoRibbonGalleryType.Values)
+            .Add(x => x.Items, [new("a", "A"), new("b", "B")]).Add(x => x.ValueChanged, v => table = v));
+        gallery.Find("fluent-button").Click();
+        gallery.FindAll("[role=gridcell]")[1].Click();
+        Assert.Equal("b", table);
+        Assert.Empty(gallery.FindAll("[role=gridcell]"));
+
+        var inline = Render<NeoRibbonInRibbonGallery<string>>(p => p.Add(x => x.Items, [new("a", "A"), new("b", "B")])
+            .Add(x => x.AvailableWidth, 400d).Add(x => x.ValueChanged, v => style = v));
+        inline.Find(".neo-ribbon-in-ribbon-gallery-expand").Click();
+        inline.FindAll("[role=gridcell]")[1].Click();
+        Assert.Equal("b", style);
+        Assert.Empty(inline.FindAll("[role=gridcell]"));
+    }
 }
