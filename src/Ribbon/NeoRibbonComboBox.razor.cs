@@ -314,6 +314,15 @@ public partial class NeoRibbonComboBox<TValue>
         await OnCancelPreview.InvokeAsync();
     }
 
+    /// <summary>
+    /// FluentMenuButton 4.x has no Disabled parameter: its inner button is disabled here, so a
+    /// disabled combo box cannot be opened.
+    /// </summary>
+    protected override void OnAfterRender(bool firstRender)
+    {
+        if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
+    }
+
     private Task ToggleOpenStateAsync()
     {
         _isOpen = !_isOpen;

@@ -35,7 +35,6 @@ public class NeoRibbonDropDownGallery<TValue> : ComponentBase
         builder.AddAttribute(5, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleOpenState));
         builder.OpenComponent<FluentMenuButton>(6);
         builder.AddComponentParameter(7, "Text", Label);
-        builder.AddComponentParameter(8, "Disabled", Disabled);
         builder.AddComponentParameter(9, "ButtonAppearance", Appearance.Neutral);
         // The menu is rendered inline by this button rather than through the shared menu service.
         builder.AddComponentParameter(10, "UseMenuService", false);
@@ -78,6 +77,15 @@ public class NeoRibbonDropDownGallery<TValue> : ComponentBase
         builder.CloseComponent();
         builder.CloseElement();
     }
+
+    /// <summary>
+    /// FluentMenuButton 4.x has no Disabled parameter: its inner button is disabled here, so a
+    /// disabled gallery cannot be opened.
+    /// </summary>
+    protected override void OnAfterRender(bool firstRender)
+    {
+        if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
+    }
     [Parameter] public string Label { get; set; } = default!;
     [Parameter] public string? IconName { get; set; }
     [Parameter] public bool Disabled { get; set; }
@@ -110,6 +118,9 @@ public class NeoRibbonDropDownGallery<TValue> : ComponentBase
     private async Task SelectAsync(NeoRibbonGalleryItem item)
     {
         if (Disabled) return;
+        // Selection is exclusive and by reference, and comes after the Disabled check so a
+        // disabled gallery shows no choice it did not take.
+        foreach (var candidate in EffectiveItems) candidate.IsSelected = ReferenceEquals(candidate, item);
         // A pick closes the menu, as the combo box closes its list.
         if (_menuButton?.Menu is { } menu) await menu.CloseAsync();
         // A command that is hidden, disabled or of the wrong type is not executed and falls

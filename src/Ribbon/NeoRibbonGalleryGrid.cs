@@ -297,9 +297,7 @@ public class NeoRibbonGalleryGrid : ComponentBase
 
     private async Task SelectAsync(NeoRibbonGalleryItem item)
     {
-        // Selection is exclusive and by reference: the chosen item is marked and every other item
-        // is cleared, so items must be distinct instances.
-        foreach (var candidate in EffectiveItems) candidate.IsSelected = ReferenceEquals(candidate, item);
+        // The owning gallery marks the chosen item, after its own Disabled check.
         // Selecting ends the preview, so a later mouse leave raises no PreviewCancelled.
         _isPreviewing = false;
         await ItemSelected.InvokeAsync(item);

@@ -134,8 +134,13 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
     private async Task CancelPreviewAsync() { if (LivePreview is not null) await LivePreview.CancelAsync(); await OnCancelPreview.InvokeAsync(); }
     private Task ToggleExpandedAsync() { _isExpanded = !_isExpanded; return Task.CompletedTask; }
     private Task DismissAsync() { _isExpanded = false; return Task.CompletedTask; }
+    /// <summary>
+    /// FluentMenuButton 4.x has no Disabled parameter: its inner button is disabled after every
+    /// render, so a disabled gallery cannot be expanded.
+    /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
+        if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
         // Measurement runs only when neither the parameter nor the ribbon provides a width.
         if (!firstRender || AvailableWidth > 0 || RibbonContext?.AvailableWidth > 0) return;
         try

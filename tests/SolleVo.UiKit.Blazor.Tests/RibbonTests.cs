@@ -155,12 +155,13 @@ public class RibbonTests : TestBase
         var cancelled = 0;
         var grid = Render<NeoRibbonGalleryGrid>(p => p.Add(x => x.Items, items).Add(x => x.EnablePreview, true)
             .Add(x => x.ItemSelected, item => selected.Add(item.Label)).Add(x => x.PreviewCancelled, () => cancelled++));
+        // A click focuses its item first, as the browser does; the arrows move on from there.
+        grid.FindAll("[role=gridcell]")[1].Focus();
         grid.FindAll("[role=gridcell]")[1].Click(new MouseEventArgs { Detail = 1 });
         grid.Find("[role=grid]").KeyDown(new KeyboardEventArgs { Key = "ArrowRight" });
         grid.Find("[role=grid]").KeyDown(new KeyboardEventArgs { Key = "Enter" });
         grid.FindAll("[role=gridcell]")[2].Click(new MouseEventArgs { Detail = 0 });
         Assert.Equal(["Dos", "Tres"], selected);
-        Assert.Contains("is-selected", grid.FindAll("[role=gridcell]")[2].ClassName);
         grid.FindAll("[role=gridcell]")[0].MouseEnter();
         grid.Find("[role=grid]").MouseLeave();
         Assert.Equal(1, cancelled);
@@ -488,6 +489,30 @@ public class RibbonTests : TestBase
         Assert.Equal("true", page.FindAll("[role=tab]")[1].GetAttribute("aria-selected"));
         page.Find(".neo-ribbon-topbar-actions fluent-button").Click();
         Assert.Equal(1, newClicks);
+    }
+
+    // Issue 18 item 1
+    [Fact]
+    public void Disabled_combo_and_galleries_do_not_open_and_a_disabled_gallery_marks_no_pick()
+    {
+        var combo = Render<NeoRibbonComboBox<string>>(p => p.Add(x => x.Items, [new("a", "A")]).Add(x => x.Disabled, true));
+        combo.Find("fluent-button").Click();
+        Assert.True(combo.Find("fluent-button").HasAttribute("disabled"));
+        Assert.Empty(combo.FindAll("[role=option]"));
+        var inline = Render<NeoRibbonInRibbonGallery<string>>(p => p.Add(x => x.Items, [new("a", "A")]).Add(x => x.AvailableWidth, 400d).Add(x => x.Disabled, true));
+        Assert.True(inline.Find(".neo-ribbon-in-ribbon-gallery-expand").HasAttribute("disabled"));
+
+        var picked = 0;
+        var gallery = Render<NeoRibbonDropDownGallery<string>>(p => p.Add(x => x.Label, "Tabla").Add(x => x.Type, NeoRibbonGalleryType.Values)
+            .Add(x => x.Items, [new("a", "A"), new("b", "B")]).Add(x => x.ValueChanged, _ => picked++));
+        gallery.Find("fluent-button").Click();
+        gallery.FindAll("[role=gridcell]")[1].Click();
+        gallery.Find("fluent-button").Click();
+        gallery.Render(p => p.Add(x => x.Disabled, true));
+        gallery.FindAll("[role=gridcell]")[0].Click();
+        Assert.Equal(1, picked);
+        Assert.Equal("B", gallery.Find(".is-selected").TextContent);
+        Assert.True(gallery.Find("fluent-button").HasAttribute("disabled"));
     }
 
     // Issue 18 item 4
