@@ -282,6 +282,8 @@ public partial class NeoRibbonComboBox<TValue>
         // again.
         _previewActive = false;
         _isOpen = false;
+        // The next Enter on the trigger opens the list rather than committing the same item again.
+        _activeIndex = -1;
         LivePreview?.Confirm();
         await ValueChanged.InvokeAsync(Value);
         var menu = _menuButton?.Menu;
@@ -323,10 +325,20 @@ public partial class NeoRibbonComboBox<TValue>
         if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
     }
 
-    private Task ToggleOpenStateAsync()
+    /// <summary>
+    /// The click the browser makes on the focused trigger (Detail 0) from the Enter that already
+    /// committed an item has reopened the list, so it is closed again.
+    /// </summary>
+    private async Task ToggleOpenStateAsync(MouseEventArgs args)
     {
+        if (_keyActivated && args.Detail == 0)
+        {
+            _keyActivated = false;
+            if (_menuButton?.Menu is { } menu) await menu.CloseAsync();
+            return;
+        }
+
         _isOpen = !_isOpen;
-        return Task.CompletedTask;
     }
 
     private Microsoft.FluentUI.AspNetCore.Components.FluentMenuButton? _menuButton;

@@ -515,6 +515,22 @@ public class RibbonTests : TestBase
         Assert.True(gallery.Find("fluent-button").HasAttribute("disabled"));
     }
 
+    // Issue 18 item 2
+    [Fact]
+    public void Combo_list_stays_closed_after_a_key_commit_and_a_mouse_click_still_opens_it()
+    {
+        var committed = new List<string>();
+        var combo = Render<NeoRibbonComboBox<string>>(p => p.Add(x => x.Items, [new("a", "A"), new("b", "B")]).Add(x => x.ValueChanged, v => committed.Add(v)));
+        combo.Find("[role=combobox]").KeyDown(new KeyboardEventArgs { Key = "ArrowDown" });
+        combo.Find("[role=combobox]").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+        combo.Find("fluent-button").Click(new MouseEventArgs { Detail = 0 });
+        Assert.Equal(["a"], committed);
+        Assert.Empty(combo.FindAll("[role=option]"));
+        Assert.Equal("false", combo.Find("[role=combobox]").GetAttribute("aria-expanded"));
+        combo.Find("fluent-button").Click(new MouseEventArgs { Detail = 1 });
+        Assert.NotEmpty(combo.FindAll("[role=option]"));
+    }
+
     // Issue 18 item 4
     [Fact]
     public void A_pick_closes_the_drop_down_gallery_and_the_expanded_in_ribbon_gallery()
