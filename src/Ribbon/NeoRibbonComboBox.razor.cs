@@ -94,6 +94,8 @@ public partial class NeoRibbonComboBox<TValue>
 
     private int _activeIndex = -1;
     private TValue? _valueBeforePreview;
+    private TValue? _lastValue;
+    private bool _valueSeen;
     private bool _previewActive;
     private bool _keyActivated;
     private string _editText = string.Empty;
@@ -170,6 +172,15 @@ public partial class NeoRibbonComboBox<TValue>
             return;
         }
 
+        // The text follows Value only when Value itself changed, so a re-render of the ribbon (each
+        // key press bubbles to it) keeps what the user is typing.
+        if (_valueSeen && EqualityComparer<TValue?>.Default.Equals(Value, _lastValue))
+        {
+            return;
+        }
+
+        _valueSeen = true;
+        _lastValue = Value;
         // With no matching item, the raw value's text is shown, or an empty string when Value is
         // null.
         _editText = SelectedItem?.Label ?? Value?.ToString() ?? string.Empty;

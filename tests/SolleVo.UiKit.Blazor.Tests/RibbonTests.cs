@@ -531,6 +531,17 @@ public class RibbonTests : TestBase
         Assert.NotEmpty(combo.FindAll("[role=option]"));
     }
 
+    // Issue 18 item 3
+    [Fact]
+    public void Editable_combo_keeps_the_typed_text_when_its_ribbon_re_renders()
+    {
+        var cut = Ribbon(Tab("a", Group("g", 1, C<NeoRibbonComboBox<string>>(("Editable", true), ("Value", "11"),
+            ("Items", new NeoRibbonGalleryValueItem<string>[] { new("11", "11"), new("12", "12") })))));
+        cut.Find(".neo-ribbon-combobox-input").Input("16");
+        cut.Find(".neo-ribbon").KeyDown(new KeyboardEventArgs { Key = "ArrowLeft" });
+        Assert.Equal("16", cut.Find(".neo-ribbon-combobox-input").GetAttribute("value"));
+    }
+
     // Issue 18 item 4
     [Fact]
     public void A_pick_closes_the_drop_down_gallery_and_the_expanded_in_ribbon_gallery()
