@@ -47,6 +47,7 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
     private string ExpandLabel => _isExpanded ? $"Cerrar {EffectiveLabel}" : $"Expandir {EffectiveLabel}";
     private double _measuredWidth;
     private ElementReference _root;
+    private ElementReference _row;
     private FluentMenuButton? _menuButton;
     private IJSObjectReference? _resizeModule;
     private DotNetObjectReference<NeoRibbonInRibbonGallery<TValue>>? _resizeReference;
@@ -132,6 +133,15 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
     }
     private Task PreviewFromGridAsync(NeoRibbonGalleryItem item) => item is NeoRibbonGalleryValueItem<TValue> value ? PreviewAsync(value) : Task.CompletedTask;
     private async Task CancelPreviewAsync() { if (LivePreview is not null) await LivePreview.CancelAsync(); await OnCancelPreview.InvokeAsync(); }
+    /// <summary>
+    /// Focus leaving the row cancels the preview, as the pointer leaving does; focus moving to
+    /// another item of the row keeps it, since that item's focus previews it.
+    /// </summary>
+    private async Task HandleInlineFocusOutAsync()
+    {
+        _resizeModule ??= await JS.InvokeAsync<IJSObjectReference>("import", "./_content/SolleVo.UiKit.Blazor/js/neo-ribbon-gallery.js");
+        if (!await _resizeModule.InvokeAsync<bool>("containsFocus", _row)) await CancelPreviewAsync();
+    }
     private Task ToggleExpandedAsync() { _isExpanded = !_isExpanded; return Task.CompletedTask; }
     private Task DismissAsync() { _isExpanded = false; return Task.CompletedTask; }
     /// <summary>

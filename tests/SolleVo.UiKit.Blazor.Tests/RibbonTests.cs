@@ -561,4 +561,22 @@ public class RibbonTests : TestBase
         Assert.Equal("b", style);
         Assert.Empty(inline.FindAll("[role=gridcell]"));
     }
+
+    // Issue 18 item 5
+    [Fact]
+    public void In_ribbon_gallery_cancels_the_preview_only_when_focus_leaves_the_row()
+    {
+        var focusInRow = JSInterop.SetupModule("./_content/SolleVo.UiKit.Blazor/js/neo-ribbon-gallery.js").Setup<bool>("containsFocus", _ => true);
+        var cancelled = 0;
+        var inline = Render<NeoRibbonInRibbonGallery<string>>(p => p.Add(x => x.Items, [new("a", "A"), new("b", "B")])
+            .Add(x => x.AvailableWidth, 400d).Add(x => x.OnCancelPreview, () => cancelled++));
+        inline.FindAll("[role=option]")[0].Focus();
+        inline.Find("[role=listbox]").KeyDown(new KeyboardEventArgs { Key = "ArrowRight" });
+        focusInRow.SetResult(true);
+        inline.Find("[role=listbox]").FocusOut();
+        Assert.Equal(0, cancelled);
+        focusInRow.SetResult(false);
+        inline.Find("[role=listbox]").FocusOut();
+        Assert.Equal(1, cancelled);
+    }
 }

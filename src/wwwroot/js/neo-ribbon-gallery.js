@@ -1,4 +1,4 @@
-// Width and keyboard observers for NeoRibbon and NeoRibbonInRibbonGallery.
+// Width and keyboard observers for NeoRibbon and NeoRibbonInRibbonGallery, and a focus check.
 
 const widthObservers = new Map();
 const keyboardListeners = new Map();
@@ -19,6 +19,11 @@ export function observeWidth(element, dotNetRef) {
 export function unobserveWidth(element) {
     widthObservers.get(element)?.disconnect();
     widthObservers.delete(element);
+}
+
+// True when the focus is inside the element, e.g. after a focusout that moved to one of its items.
+export function containsFocus(element) {
+    return !!element && element.contains(document.activeElement);
 }
 
 // Sends key presses made outside the element (whose own keydown handler sees the rest) to
