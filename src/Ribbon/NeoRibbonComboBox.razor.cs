@@ -94,6 +94,8 @@ public partial class NeoRibbonComboBox<TValue>
 
     private int _activeIndex = -1;
     private TValue? _valueBeforePreview;
+    private TValue? _lastValue;
+    private bool _valueSeen;
     private bool _previewActive;
     private bool _keyActivated;
     private string _editText = string.Empty;
@@ -170,6 +172,15 @@ public partial class NeoRibbonComboBox<TValue>
             return;
         }
 
+        // The text follows Value only when Value itself changed, so a re-render of the ribbon (each
+        // key press bubbles to it) keeps what the user is typing.
+        if (_valueSeen && EqualityComparer<TValue?>.Default.Equals(Value, _lastValue))
+        {
+            return;
+        }
+
+        _valueSeen = true;
+        _lastValue = Value;
         // With no matching item, the raw value's text is shown, or an empty string when Value is
         // null.
         _editText = SelectedItem?.Label ?? Value?.ToString() ?? string.Empty;
@@ -282,6 +293,8 @@ public partial class NeoRibbonComboBox<TValue>
         // again.
         _previewActive = false;
         _isOpen = false;
+        // The next Enter on the trigger opens the list rather than committing the same item again.
+        _activeIndex = -1;
         LivePreview?.Confirm();
         await ValueChanged.InvokeAsync(Value);
         var menu = _menuButton?.Menu;
@@ -314,10 +327,29 @@ public partial class NeoRibbonComboBox<TValue>
         await OnCancelPreview.InvokeAsync();
     }
 
-    private Task ToggleOpenStateAsync()
+    /// <summary>
+    /// FluentMenuButton 4.x has no Disabled parameter: its inner button is disabled here, so a
+    /// disabled combo box cannot be opened.
+    /// </summary>
+    protected override void OnAfterRender(bool firstRender)
     {
+        if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
+    }
+
+    /// <summary>
+    /// The click the browser makes on the focused trigger (Detail 0) from the Enter that already
+    /// committed an item has reopened the list, so it is closed again.
+    /// </summary>
+    private async Task ToggleOpenStateAsync(MouseEventArgs args)
+    {
+        if (_keyActivated && args.Detail == 0)
+        {
+            _keyActivated = false;
+            if (_menuButton?.Menu is { } menu) await menu.CloseAsync();
+            return;
+        }
+
         _isOpen = !_isOpen;
-        return Task.CompletedTask;
     }
 
     private Microsoft.FluentUI.AspNetCore.Components.FluentMenuButton? _menuButton;

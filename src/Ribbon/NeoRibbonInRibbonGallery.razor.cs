@@ -47,6 +47,8 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
     private string ExpandLabel => _isExpanded ? $"Cerrar {EffectiveLabel}" : $"Expandir {EffectiveLabel}";
     private double _measuredWidth;
     private ElementReference _root;
+    private ElementReference _row;
+    private FluentMenuButton? _menuButton;
     private IJSObjectReference? _resizeModule;
     private DotNetObjectReference<NeoRibbonInRibbonGallery<TValue>>? _resizeReference;
     protected override void OnParametersSet()
@@ -123,13 +125,32 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
     /// <summary>
     /// The grid hands back the base type; items not of this TValue are ignored.
     /// </summary>
-    private Task SelectFromGridAsync(NeoRibbonGalleryItem item) => item is NeoRibbonGalleryValueItem<TValue> value ? SelectAsync(value) : Task.CompletedTask;
+    private async Task SelectFromGridAsync(NeoRibbonGalleryItem item)
+    {
+        if (item is NeoRibbonGalleryValueItem<TValue> value) await SelectAsync(value);
+        // A pick closes the expanded grid, as the combo box closes its list.
+        if (_menuButton?.Menu is { } menu) await menu.CloseAsync();
+    }
     private Task PreviewFromGridAsync(NeoRibbonGalleryItem item) => item is NeoRibbonGalleryValueItem<TValue> value ? PreviewAsync(value) : Task.CompletedTask;
     private async Task CancelPreviewAsync() { if (LivePreview is not null) await LivePreview.CancelAsync(); await OnCancelPreview.InvokeAsync(); }
+    /// <summary>
+    /// Focus leaving the row cancels the preview, as the pointer leaving does; focus moving to
+    /// another item of the row keeps it, since that item's focus previews it.
+    /// </summary>
+    private async Task HandleInlineFocusOutAsync()
+    {
+        _resizeModule ??= await JS.InvokeAsync<IJSObjectReference>("import", "./_content/SolleVo.UiKit.Blazor/js/neo-ribbon-gallery.js");
+        if (!await _resizeModule.InvokeAsync<bool>("containsFocus", _row)) await CancelPreviewAsync();
+    }
     private Task ToggleExpandedAsync() { _isExpanded = !_isExpanded; return Task.CompletedTask; }
     private Task DismissAsync() { _isExpanded = false; return Task.CompletedTask; }
+    /// <summary>
+    /// FluentMenuButton 4.x has no Disabled parameter: its inner button is disabled after every
+    /// render, so a disabled gallery cannot be expanded.
+    /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
+        if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
         // Measurement runs only when neither the parameter nor the ribbon provides a width.
         if (!firstRender || AvailableWidth > 0 || RibbonContext?.AvailableWidth > 0) return;
         try

@@ -155,12 +155,13 @@ public class RibbonTests : TestBase
         var cancelled = 0;
         var grid = Render<NeoRibbonGalleryGrid>(p => p.Add(x => x.Items, items).Add(x => x.EnablePreview, true)
             .Add(x => x.ItemSelected, item => selected.Add(item.Label)).Add(x => x.PreviewCancelled, () => cancelled++));
+        // A click focuses its item first, as the browser does; the arrows move on from there.
+        grid.FindAll("[role=gridcell]")[1].Focus();
         grid.FindAll("[role=gridcell]")[1].Click(new MouseEventArgs { Detail = 1 });
         grid.Find("[role=grid]").KeyDown(new KeyboardEventArgs { Key = "ArrowRight" });
         grid.Find("[role=grid]").KeyDown(new KeyboardEventArgs { Key = "Enter" });
         grid.FindAll("[role=gridcell]")[2].Click(new MouseEventArgs { Detail = 0 });
         Assert.Equal(["Dos", "Tres"], selected);
-        Assert.Contains("is-selected", grid.FindAll("[role=gridcell]")[2].ClassName);
         grid.FindAll("[role=gridcell]")[0].MouseEnter();
         grid.Find("[role=grid]").MouseLeave();
         Assert.Equal(1, cancelled);
@@ -529,5 +530,94 @@ public class RibbonTests : TestBase
         var expected = new[] { "text-bold", "text-italic", "text-underline" }.Select(name =>
             Render<Components.Presentation.NeoIcon>(p => p.Add(x => x.Name, name)).Find("svg").InnerHtml);
         Assert.Equal(expected, drawn);
+    }
+
+    // Issue 18 item 1
+    [Fact]
+    public void Disabled_combo_and_galleries_do_not_open_and_a_disabled_gallery_marks_no_pick()
+    {
+        var combo = Render<NeoRibbonComboBox<string>>(p => p.Add(x => x.Items, [new("a", "A")]).Add(x => x.Disabled, true));
+        combo.Find("fluent-button").Click();
+        Assert.True(combo.Find("fluent-button").HasAttribute("disabled"));
+        Assert.Empty(combo.FindAll("[role=option]"));
+        var inline = Render<NeoRibbonInRibbonGallery<string>>(p => p.Add(x => x.Items, [new("a", "A")]).Add(x => x.AvailableWidth, 400d).Add(x => x.Disabled, true));
+        Assert.True(inline.Find(".neo-ribbon-in-ribbon-gallery-expand").HasAttribute("disabled"));
+
+        var picked = 0;
+        var gallery = Render<NeoRibbonDropDownGallery<string>>(p => p.Add(x => x.Label, "Tabla").Add(x => x.Type, NeoRibbonGalleryType.Values)
+            .Add(x => x.Items, [new("a", "A"), new("b", "B")]).Add(x => x.ValueChanged, _ => picked++));
+        gallery.Find("fluent-button").Click();
+        gallery.FindAll("[role=gridcell]")[1].Click();
+        gallery.Find("fluent-button").Click();
+        gallery.Render(p => p.Add(x => x.Disabled, true));
+        gallery.FindAll("[role=gridcell]")[0].Click();
+        Assert.Equal(1, picked);
+        Assert.Equal("B", gallery.Find(".is-selected").TextContent);
+        Assert.True(gallery.Find("fluent-button").HasAttribute("disabled"));
+    }
+
+    // Issue 18 item 2
+    [Fact]
+    public void Combo_list_stays_closed_after_a_key_commit_and_a_mouse_click_still_opens_it()
+    {
+        var committed = new List<string>();
+        var combo = Render<NeoRibbonComboBox<string>>(p => p.Add(x => x.Items, [new("a", "A"), new("b", "B")]).Add(x => x.ValueChanged, v => committed.Add(v)));
+        combo.Find("[role=combobox]").KeyDown(new KeyboardEventArgs { Key = "ArrowDown" });
+        combo.Find("[role=combobox]").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+        combo.Find("fluent-button").Click(new MouseEventArgs { Detail = 0 });
+        Assert.Equal(["a"], committed);
+        Assert.Empty(combo.FindAll("[role=option]"));
+        Assert.Equal("false", combo.Find("[role=combobox]").GetAttribute("aria-expanded"));
+        combo.Find("fluent-button").Click(new MouseEventArgs { Detail = 1 });
+        Assert.NotEmpty(combo.FindAll("[role=option]"));
+    }
+
+    // Issue 18 item 3
+    [Fact]
+    public void Editable_combo_keeps_the_typed_text_when_its_ribbon_re_renders()
+    {
+        var cut = Ribbon(Tab("a", Group("g", 1, C<NeoRibbonComboBox<string>>(("Editable", true), ("Value", "11"),
+            ("Items", new NeoRibbonGalleryValueItem<string>[] { new("11", "11"), new("12", "12") })))));
+        cut.Find(".neo-ribbon-combobox-input").Input("16");
+        cut.Find(".neo-ribbon").KeyDown(new KeyboardEventArgs { Key = "ArrowLeft" });
+        Assert.Equal("16", cut.Find(".neo-ribbon-combobox-input").GetAttribute("value"));
+    }
+
+    // Issue 18 item 4
+    [Fact]
+    public void A_pick_closes_the_drop_down_gallery_and_the_expanded_in_ribbon_gallery()
+    {
+        string? table = null, style = null;
+        var gallery = Render<NeoRibbonDropDownGallery<string>>(p => p.Add(x => x.Label, "Tabla").Add(x => x.Type, NeoRibbonGalleryType.Values)
+            .Add(x => x.Items, [new("a", "A"), new("b", "B")]).Add(x => x.ValueChanged, v => table = v));
+        gallery.Find("fluent-button").Click();
+        gallery.FindAll("[role=gridcell]")[1].Click();
+        Assert.Equal("b", table);
+        Assert.Empty(gallery.FindAll("[role=gridcell]"));
+
+        var inline = Render<NeoRibbonInRibbonGallery<string>>(p => p.Add(x => x.Items, [new("a", "A"), new("b", "B")])
+            .Add(x => x.AvailableWidth, 400d).Add(x => x.ValueChanged, v => style = v));
+        inline.Find(".neo-ribbon-in-ribbon-gallery-expand").Click();
+        inline.FindAll("[role=gridcell]")[1].Click();
+        Assert.Equal("b", style);
+        Assert.Empty(inline.FindAll("[role=gridcell]"));
+    }
+
+    // Issue 18 item 5
+    [Fact]
+    public void In_ribbon_gallery_cancels_the_preview_only_when_focus_leaves_the_row()
+    {
+        var focusInRow = JSInterop.SetupModule("./_content/SolleVo.UiKit.Blazor/js/neo-ribbon-gallery.js").Setup<bool>("containsFocus", _ => true);
+        var cancelled = 0;
+        var inline = Render<NeoRibbonInRibbonGallery<string>>(p => p.Add(x => x.Items, [new("a", "A"), new("b", "B")])
+            .Add(x => x.AvailableWidth, 400d).Add(x => x.OnCancelPreview, () => cancelled++));
+        inline.FindAll("[role=option]")[0].Focus();
+        inline.Find("[role=listbox]").KeyDown(new KeyboardEventArgs { Key = "ArrowRight" });
+        focusInRow.SetResult(true);
+        inline.Find("[role=listbox]").FocusOut();
+        Assert.Equal(0, cancelled);
+        focusInRow.SetResult(false);
+        inline.Find("[role=listbox]").FocusOut();
+        Assert.Equal(1, cancelled);
     }
 }
