@@ -48,6 +48,7 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
     private double _measuredWidth;
     private ElementReference _root;
     private ElementReference _row;
+    private readonly Dictionary<NeoRibbonGalleryValueItem<TValue>, ElementReference> _inlineButtons = [];
     private FluentMenuButton? _menuButton;
     private IJSObjectReference? _resizeModule;
     private DotNetObjectReference<NeoRibbonInRibbonGallery<TValue>>? _resizeReference;
@@ -121,6 +122,8 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
         if (nextIndex < 0) return;
         _activeInlineIndex = nextIndex;
         await PreviewAsync(items[nextIndex]);
+        // DOM focus moves with the tab stop, so Tab leaves the row from the previewed item.
+        if (_inlineButtons.TryGetValue(items[nextIndex], out var button)) await button.FocusAsync();
     }
     /// <summary>
     /// The grid hands back the base type; items not of this TValue are ignored.

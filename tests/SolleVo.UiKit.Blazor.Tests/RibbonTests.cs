@@ -613,6 +613,7 @@ public class RibbonTests : TestBase
             .Add(x => x.AvailableWidth, 400d).Add(x => x.OnCancelPreview, () => cancelled++));
         inline.FindAll("[role=option]")[0].Focus();
         inline.Find("[role=listbox]").KeyDown(new KeyboardEventArgs { Key = "ArrowRight" });
+        JSInterop.VerifyFocusAsyncInvoke();
         focusInRow.SetResult(true);
         inline.Find("[role=listbox]").FocusOut();
         Assert.Equal(0, cancelled);
