@@ -125,14 +125,7 @@ public class NeoMenu : ComponentBase
         builder.CloseElement();
     }
 
-    /// <summary>
-    /// FluentMenuButton 4.x has no Disabled parameter: its inner button is disabled here, so a
-    /// disabled menu cannot be opened.
-    /// </summary>
-    protected override void OnAfterRender(bool firstRender)
-    {
-        if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
-    }
+    protected override void OnAfterRender(bool firstRender) => _menuButton.ApplyDisabled(Disabled);
 
     /// <summary>
     /// Each enum value becomes a lowercase class, for example Column plus SpaceBetween give

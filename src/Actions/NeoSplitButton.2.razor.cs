@@ -95,14 +95,7 @@ public class NeoSplitButton : ComponentBase
         builder.CloseElement();
     }
 
-    /// <summary>
-    /// FluentMenuButton 4.x has no Disabled parameter: its inner button is disabled here, so the
-    /// menu half of a disabled split button cannot be opened.
-    /// </summary>
-    protected override void OnAfterRender(bool firstRender)
-    {
-        if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
-    }
+    protected override void OnAfterRender(bool firstRender) => _menuButton.ApplyDisabled(Disabled);
 
     private string BuildClass()
         =>

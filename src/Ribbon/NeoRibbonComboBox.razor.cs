@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
+using SolleVo.UiKit.Blazor.Components.Actions;
 
 namespace SolleVo.UiKit.Blazor.Components.Ribbon;
 
@@ -327,14 +328,7 @@ public partial class NeoRibbonComboBox<TValue>
         await OnCancelPreview.InvokeAsync();
     }
 
-    /// <summary>
-    /// FluentMenuButton 4.x has no Disabled parameter: its inner button is disabled here, so a
-    /// disabled combo box cannot be opened.
-    /// </summary>
-    protected override void OnAfterRender(bool firstRender)
-    {
-        if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
-    }
+    protected override void OnAfterRender(bool firstRender) => _menuButton.ApplyDisabled(Disabled);
 
     /// <summary>
     /// The click the browser makes on the focused trigger (Detail 0) from the Enter that already

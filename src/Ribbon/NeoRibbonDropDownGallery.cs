@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
+using SolleVo.UiKit.Blazor.Components.Actions;
 
 namespace SolleVo.UiKit.Blazor.Components.Ribbon;
 
@@ -78,14 +79,7 @@ public class NeoRibbonDropDownGallery<TValue> : ComponentBase
         builder.CloseElement();
     }
 
-    /// <summary>
-    /// FluentMenuButton 4.x has no Disabled parameter: its inner button is disabled here, so a
-    /// disabled gallery cannot be opened.
-    /// </summary>
-    protected override void OnAfterRender(bool firstRender)
-    {
-        if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
-    }
+    protected override void OnAfterRender(bool firstRender) => _menuButton.ApplyDisabled(Disabled);
     [Parameter] public string Label { get; set; } = default!;
     [Parameter] public string? IconName { get; set; }
     [Parameter] public bool Disabled { get; set; }

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
 using Microsoft.JSInterop;
+using SolleVo.UiKit.Blazor.Components.Actions;
 
 namespace SolleVo.UiKit.Blazor.Components.Ribbon;
 
@@ -147,13 +148,9 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
     }
     private Task ToggleExpandedAsync() { _isExpanded = !_isExpanded; return Task.CompletedTask; }
     private Task DismissAsync() { _isExpanded = false; return Task.CompletedTask; }
-    /// <summary>
-    /// FluentMenuButton 4.x has no Disabled parameter: its inner button is disabled after every
-    /// render, so a disabled gallery cannot be expanded.
-    /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
-        if (_menuButton?.Button is { } button && button.Disabled != Disabled) button.SetDisabled(Disabled);
+        _menuButton.ApplyDisabled(Disabled);
         // Measurement runs only when neither the parameter nor the ribbon provides a width.
         if (!firstRender || AvailableWidth > 0 || RibbonContext?.AvailableWidth > 0) return;
         try
