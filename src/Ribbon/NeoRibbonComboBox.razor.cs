@@ -237,6 +237,7 @@ public partial class NeoRibbonComboBox<TValue>
         {
             await CancelPreviewAsync();
             _isOpen = false;
+            if (_menuButton?.Menu is { } menu) await menu.CloseAsync();
         }
     }
 

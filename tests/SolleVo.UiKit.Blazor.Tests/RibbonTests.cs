@@ -570,6 +570,15 @@ public class RibbonTests : TestBase
         Assert.Equal("false", combo.Find("[role=combobox]").GetAttribute("aria-expanded"));
         combo.Find("fluent-button").Click(new MouseEventArgs { Detail = 1 });
         Assert.NotEmpty(combo.FindAll("[role=option]"));
+        // Issue 22 items 1 and 2: aria-expanded follows the list after a mouse pick, and Escape closes it.
+        combo.FindAll("[role=option]")[1].Click(new MouseEventArgs { Detail = 1 });
+        Assert.Equal(["a", "b"], committed);
+        Assert.Equal("false", combo.Find("[role=combobox]").GetAttribute("aria-expanded"));
+        combo.Find("fluent-button").Click(new MouseEventArgs { Detail = 1 });
+        Assert.Equal("true", combo.Find("[role=combobox]").GetAttribute("aria-expanded"));
+        combo.Find("fluent-button").KeyDown(new KeyboardEventArgs { Key = "Escape" });
+        Assert.Empty(combo.FindAll("[role=option]"));
+        Assert.Equal("false", combo.Find("[role=combobox]").GetAttribute("aria-expanded"));
     }
 
     // Issue 18 item 3
