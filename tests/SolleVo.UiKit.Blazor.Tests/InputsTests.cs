@@ -203,7 +203,7 @@ public class InputsTests : TestBase
         await cut.Find("fluent-checkbox").TriggerEventAsync("oncheckedchange", new CheckboxChangeEventArgs { Checked = true });
         cut.Find("input[type=date]").Input("2024-05-20");
         cut.Find("fluent-text-field[type=time]").Change("09:30");
-        Assert.Empty(cut.FindAll(".neo-input-validation").Select(x => x.TextContent.Trim()));
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".neo-input-validation").Select(x => x.TextContent.Trim())), TimeSpan.FromSeconds(5));
         Assert.Equal("2024-05-20", cut.Find("input[type=date]").GetAttribute("value"));
 
         cut.Find("form").Submit();

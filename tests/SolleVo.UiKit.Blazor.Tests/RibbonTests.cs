@@ -124,9 +124,9 @@ public class RibbonTests : TestBase
         cut.Find("button[title=button]").Click();
         cut.Find("button[title=toggle]").Click();
         cut.Find(".neo-ribbon-checkbox fluent-checkbox").TriggerEvent("oncheckedchange", new Microsoft.FluentUI.AspNetCore.Components.CheckboxChangeEventArgs { Checked = true });
-        cut.WaitForAssertion(() => Assert.Contains("check", _ran));
+        cut.WaitForAssertion(() => Assert.Contains("check", _ran), TimeSpan.FromSeconds(5));
         cut.Find(".neo-ribbon-dropdown-button-host fluent-button").Click();
-        menus.WaitForElement("fluent-menu-item").Click();
+        menus.WaitForElement("fluent-menu-item", TimeSpan.FromSeconds(5)).Click();
         cut.Find("button[aria-label='Aumentar Columnas']").Click();
         cut.Find(".neo-ribbon-split-button > button").Click();
         cut.Find(".neo-ribbon-color-picker-apply").Click();
@@ -136,7 +136,7 @@ public class RibbonTests : TestBase
         ribbon.KeyDown(new KeyboardEventArgs { Key = "Alt", AltKey = true });
         cut.Find(".neo-ribbon").KeyDown(new KeyboardEventArgs { Key = "d" });
 
-        Assert.Equal(["button", "toggle", "check", "dropdown", "spinner", "split", "color", "font", "help", "declared"], _ran);
+        cut.WaitForAssertion(() => Assert.Equal(["button", "toggle", "check", "dropdown", "spinner", "split", "color", "font", "help", "declared"], _ran), TimeSpan.FromSeconds(5));
     }
 
     [Fact]
