@@ -12,4 +12,9 @@ internal static class FluentMenuButtonExtensions
     {
         if (menuButton?.Button is { } button && button.Disabled != disabled) button.SetDisabled(disabled);
     }
+
+    /// <summary>
+    /// Closes the menu of a FluentMenuButton, when it has rendered one.
+    /// </summary>
+    internal static Task CloseMenuAsync(this FluentMenuButton? menuButton) => menuButton?.Menu?.CloseAsync() ?? Task.CompletedTask;
 }

@@ -237,7 +237,7 @@ public partial class NeoRibbonComboBox<TValue>
         {
             await CancelPreviewAsync();
             _isOpen = false;
-            if (_menuButton?.Menu is { } menu) await menu.CloseAsync();
+            await _menuButton.CloseMenuAsync();
         }
     }
 
@@ -299,11 +299,7 @@ public partial class NeoRibbonComboBox<TValue>
         _activeIndex = -1;
         LivePreview?.Confirm();
         await ValueChanged.InvokeAsync(Value);
-        var menu = _menuButton?.Menu;
-        if (menu is not null)
-        {
-            await menu.CloseAsync();
-        }
+        await _menuButton.CloseMenuAsync();
     }
 
     private async Task CancelPreviewAsync()
@@ -340,7 +336,7 @@ public partial class NeoRibbonComboBox<TValue>
         if (_keyActivated && args.Detail == 0)
         {
             _keyActivated = false;
-            if (_menuButton?.Menu is { } menu) await menu.CloseAsync();
+            await _menuButton.CloseMenuAsync();
             return;
         }
 

@@ -116,7 +116,7 @@ public class NeoRibbonDropDownGallery<TValue> : ComponentBase
         // disabled gallery shows no choice it did not take.
         foreach (var candidate in EffectiveItems) candidate.IsSelected = ReferenceEquals(candidate, item);
         // A pick closes the menu, as the combo box closes its list.
-        if (_menuButton?.Menu is { } menu) await menu.CloseAsync();
+        await _menuButton.CloseMenuAsync();
         // A command that is hidden, disabled or of the wrong type is not executed and falls
         // through to the value check below. A command item is not a value item, so nothing happens
         // for it.

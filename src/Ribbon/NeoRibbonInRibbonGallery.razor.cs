@@ -133,7 +133,7 @@ public partial class NeoRibbonInRibbonGallery<TValue> : ComponentBase, IAsyncDis
     {
         if (item is NeoRibbonGalleryValueItem<TValue> value) await SelectAsync(value);
         // A pick closes the expanded grid, as the combo box closes its list.
-        if (_menuButton?.Menu is { } menu) await menu.CloseAsync();
+        await _menuButton.CloseMenuAsync();
     }
     private Task PreviewFromGridAsync(NeoRibbonGalleryItem item) => item is NeoRibbonGalleryValueItem<TValue> value ? PreviewAsync(value) : Task.CompletedTask;
     private async Task CancelPreviewAsync() { if (LivePreview is not null) await LivePreview.CancelAsync(); await OnCancelPreview.InvokeAsync(); }
