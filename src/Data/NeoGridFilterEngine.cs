@@ -582,16 +582,16 @@ public static class NeoGridFilterEngine
         => Convert.ToString(raw, CultureInfo.InvariantCulture) ?? string.Empty;
 
     /// <summary>
-    /// double and float are cast directly; NaN, infinity or out-of-range values make this cast
-    /// throw.
+    /// double and float go through TryConvertDecimal, so NaN, infinity or out-of-range values
+    /// read as not a number.
     /// </summary>
     private static decimal? ToDecimal(object? raw)
         => raw switch
         {
             null => null,
             decimal d => d,
-            double d => (decimal)d,
-            float f => (decimal)f,
+            double d => TryConvertDecimal(d),
+            float f => TryConvertDecimal(f),
             int i => i,
             long l => l,
             short s => s,
