@@ -63,7 +63,7 @@ public class EstadoWorkflowPanel<TEntity> : ComponentBase
             builder.CloseComponent();
             builder.CloseElement();
         }
-        else if (!string.IsNullOrWhiteSpace(ErrorMessage) || !string.IsNullOrWhiteSpace(_executionError))
+        else if (!string.IsNullOrWhiteSpace(ErrorMessage))
         {
             builder.OpenComponent<NeoAlert>(5);
             builder.AddComponentParameter(6, "Intent", NeoAlertIntent.Error);
@@ -107,6 +107,16 @@ public class EstadoWorkflowPanel<TEntity> : ComponentBase
             }));
             builder.CloseComponent();
             builder.CloseElement();
+
+            if (!string.IsNullOrWhiteSpace(_executionError))
+            {
+                builder.OpenComponent<NeoAlert>(46);
+                builder.AddComponentParameter(47, "Intent", NeoAlertIntent.Error);
+                builder.AddComponentParameter(48, "Title", "No se pudo completar la operación");
+                builder.AddComponentParameter(49, "Message", _executionError);
+                builder.AddComponentParameter(50, "Closable", false);
+                builder.CloseComponent();
+            }
 
             if (Transitions.Count > 0)
             {
@@ -162,7 +172,7 @@ public class EstadoWorkflowPanel<TEntity> : ComponentBase
         if (_isExecuting)
             return;
 
-        // Clears a previous failure so the panel leaves the error branch when the user tries
+        // Clears a previous failure so its alert disappears when the user tries
         // again.
         _executionError = null;
         if (transition.RequiresConfirmation)
