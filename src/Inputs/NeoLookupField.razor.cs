@@ -558,5 +558,8 @@ public class NeoLookupField<TItem> : ComponentBase, IDisposable
         _subscribedEditContext.OnValidationRequested -= OnValidationRequested;
         _subscribedEditContext.OnFieldChanged -= OnFieldChanged;
         _subscribedEditContext.OnValidationStateChanged -= OnValidationStateChanged;
+
+        _requiredMessageStore?.Clear();
+        _subscribedEditContext.NotifyValidationStateChanged();
     }
 }
