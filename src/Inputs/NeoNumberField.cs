@@ -113,7 +113,7 @@ public class NeoNumberField<TValue> : ComponentBase
         builder.OpenElement(11, "input");
         builder.AddAttribute(12, "id", Id);
         builder.AddAttribute(13, "type", "number");
-        builder.AddAttribute(14, "value", BindConverter.FormatValue(Value));
+        builder.AddAttribute(14, "value", BindConverter.FormatValue(Value, System.Globalization.CultureInfo.InvariantCulture));
         builder.AddAttribute(15, "placeholder", Placeholder);
         // A cascaded "NeoLocked" container disables the field even when Disabled is false.
         // Disabled cannot override the lock.
@@ -161,9 +161,9 @@ public class NeoNumberField<TValue> : ComponentBase
     /// </summary>
     private async Task OnInputAsync(ChangeEventArgs args)
     {
-        // The text is converted to TValue with the current culture. The same converter formats
+        // The text is converted to TValue with the invariant culture. The same converter formats
         // Value for display, so both directions use one set of rules.
-        if (BindConverter.TryConvertTo<TValue>(args.Value, System.Globalization.CultureInfo.CurrentCulture, out var result))
+        if (BindConverter.TryConvertTo<TValue>(args.Value, System.Globalization.CultureInfo.InvariantCulture, out var result))
         {
             _hasParsingError = false;
             // Value is set locally before the callbacks, so this component re-renders with the
