@@ -105,10 +105,10 @@ public class NeoSlider : ComponentBase
         builder.AddAttribute(16, "type", "range");
         // The raw Value and Max are passed to the browser unclamped, while the fill style uses the
         // clamped value, so out-of-range parameters can show a mismatch until the user drags.
-        builder.AddAttribute(17, "value", Value);
-        builder.AddAttribute(18, "min", Min);
-        builder.AddAttribute(19, "max", Max);
-        builder.AddAttribute(20, "step", Step);
+        builder.AddAttribute(17, "value", Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        builder.AddAttribute(18, "min", Min.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        builder.AddAttribute(19, "max", Max.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        builder.AddAttribute(20, "step", Step.ToString(System.Globalization.CultureInfo.InvariantCulture));
         builder.AddAttribute(21, "disabled", IsEffectivelyDisabled);
         builder.AddAttribute(22, "aria-label", EffectiveAriaLabel);
         builder.AddAttribute(23, "aria-valuetext", AriaValueText);
