@@ -118,7 +118,7 @@ public class NeoCard : ComponentBase {
         // Classes come in a fixed order: base, then variant, then state flags, with the caller's
         // Class last. For example, Variant "Outlined" on a clickable card gives "neo-card
         // variant-outlined is-clickable".
-        var classes = new List<string> { "neo-card", $"variant-{Variant!.ToLowerInvariant()}" };
+        var classes = new List<string> { "neo-card", $"variant-{(Variant ?? "Elevated").ToLowerInvariant()}" };
 
         if (!string.IsNullOrWhiteSpace(Title))
             classes.Add("has-title");
