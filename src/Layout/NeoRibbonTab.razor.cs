@@ -84,6 +84,11 @@ public class NeoRibbonTab : ComponentBase, IDisposable
     {
         // The ribbon tracks tabs by the Id they registered with, so a changed Id would leave a
         // stale entry. The Id is locked after the first registration.
+        if (_registeredId is not null && string.IsNullOrEmpty(Id))
+        {
+            Id = _registeredId;
+        }
+
         if (_registeredId is not null && !string.Equals(Id, _registeredId, StringComparison.Ordinal))
         {
             throw new InvalidOperationException("NeoRibbonTab.Id cannot change after the tab has been registered. Remove and recreate the tab instead.");
