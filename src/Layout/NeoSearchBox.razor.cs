@@ -278,14 +278,15 @@ public class NeoSearchBox : ComponentBase
     }
 
     /// <summary>
-    /// Both the Text and SearchText pairs are updated and notified, so either binding style stays
-    /// in sync. The local assignments keep CurrentText correct when the parent does not bind back.
+    /// Both the Text and SearchText pairs are notified, so either binding style stays in sync.
+    /// The local assignment to the bound property keeps CurrentText correct when the parent does
+    /// not bind back.
     /// </summary>
     private async Task OnInputAsync(ChangeEventArgs args)
     {
         var value = args.Value?.ToString();
-        Text = value;
-        SearchText = value;
+        if (SearchTextChanged.HasDelegate && !TextChanged.HasDelegate) SearchText = value;
+        else Text = value;
 
         await TextChanged.InvokeAsync(value);
         await SearchTextChanged.InvokeAsync(value);
