@@ -362,7 +362,8 @@ public class NeoFormNav : ComponentBase, IAsyncDisposable
             return null;
         }
 
-        if (Uri.TryCreate(value, UriKind.Absolute, out var absolute))
+        if (!value.StartsWith("/", StringComparison.Ordinal)
+            && Uri.TryCreate(value, UriKind.Absolute, out var absolute))
         {
             // Absolute URLs with any other scheme yield null, so no img is rendered.
             return absolute.Scheme is "http" or "https" ? value : null;
