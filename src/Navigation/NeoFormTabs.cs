@@ -203,7 +203,8 @@ public class NeoFormTabs : ComponentBase, IAsyncDisposable
         {
             builder.OpenElement(34, "div");
             builder.AddAttribute(35, "class", "neo-form-tabs-single");
-            builder.AddContent(36, EffectiveItems[0].Content ?? ChildContent);
+            builder.AddContent(36, EffectiveItems[0].Content
+                ?? (ContentTemplate != null ? ContentTemplate(EffectiveItems[0]) : ChildContent));
             builder.CloseElement();
             return;
         }
