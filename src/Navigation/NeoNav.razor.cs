@@ -20,6 +20,9 @@ public class NeoNav : ComponentBase, IAsyncDisposable
     /// <summary>Referencia al elemento nav para foco.</summary>
     private ElementReference _navElement;
 
+    /// <summary>Último valor de SelectedId recibido del padre.</summary>
+    private string? _lastSelectedId;
+
     /// <summary>Módulo JS (mismo que para overlays) para focus.</summary>
     private IJSObjectReference? _overlayModule;
 
@@ -239,8 +242,12 @@ public class NeoNav : ComponentBase, IAsyncDisposable
     protected override void OnParametersSet()
     {
         // SelectedId is only a fallback; a non-null SelectedKey always wins.
-        if (SelectedKey == null && SelectedId != null)
-            SelectedKey = SelectedId;
+        if (SelectedId != _lastSelectedId)
+        {
+            if (SelectedId != null && (SelectedKey == null || SelectedKey == _lastSelectedId))
+                SelectedKey = SelectedId;
+            _lastSelectedId = SelectedId;
+        }
         // When IsCollapsed is set, it overrides any IsExpanded value passed in.
         if (IsCollapsed.HasValue)
             IsExpanded = !IsCollapsed.Value;
@@ -320,6 +327,7 @@ public class NeoNav : ComponentBase, IAsyncDisposable
         // key resolves to an item in Items.
         SelectedKey = key;
         _activeKey = key;
+        StateHasChanged();
         await SelectedKeyChanged.InvokeAsync(key);
         await SelectedIdChanged.InvokeAsync(key);
         var item = FindItemByKey(key);
