@@ -180,7 +180,11 @@ public class NeoNavItem : ComponentBase
         {
             case "Enter":
             case " ":
-                await HandleClick();
+                // The browser already raises a click for these keys, except Space on a link.
+                if (args.Key == " " && !string.IsNullOrWhiteSpace(Item.Route))
+                {
+                    await HandleClick();
+                }
                 break;
 
             case "ArrowDown":
