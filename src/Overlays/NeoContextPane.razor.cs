@@ -576,7 +576,7 @@ namespace SolleVo.UiKit.Blazor.Components.Overlays
             // Width is set only while open, and only when it is positive. When closed, the root
             // has no width and sizes to the compact button.
             if (IsOpen && _currentWidth > 0)
-                styles.Add($"width:{_currentWidth}px");
+                styles.Add(FormattableString.Invariant($"width:{_currentWidth}px"));
 
             // The caller's Style comes after the computed width, so a width the caller declares
             // there wins in CSS.
