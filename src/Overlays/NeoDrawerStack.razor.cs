@@ -306,7 +306,7 @@ public class NeoDrawerStack : ComponentBase, IAsyncDisposable
 
             __builder.OpenElement(17, "section");
             __builder.AddAttribute(18, "class", GetItemClasses(item, isActive, depthFromActive));
-            __builder.AddAttribute(19, "style", $"--neo-ds-depth:{depthFromActive};--neo-ds-width:{renderedItemWidth}px;--neo-ds-minwidth:{renderedItemMinWidth}px;--neo-ds-maxwidth:{renderedItemMaxWidth}px;z-index:{zIndex};opacity:{inactiveOpacity};");
+            __builder.AddAttribute(19, "style", FormattableString.Invariant($"--neo-ds-depth:{depthFromActive};--neo-ds-width:{renderedItemWidth}px;--neo-ds-minwidth:{renderedItemMinWidth}px;--neo-ds-maxwidth:{renderedItemMaxWidth}px;z-index:{zIndex};opacity:{inactiveOpacity};"));
             __builder.AddAttribute(20, "aria-hidden", !isActive ? "true" : null);
             __builder.AddAttribute(21, "inert", !isActive);
             __builder.AddAttribute(22, "aria-label", string.IsNullOrWhiteSpace(item.Title) ? "Panel lateral" : item.Title);
@@ -692,7 +692,7 @@ public class NeoDrawerStack : ComponentBase, IAsyncDisposable
         string easingCss = NormalizeEasing(AnimationEasing);
         // LayerOffset is clamped to 24..40 px; for example 10 becomes 24. A user Style is appended
         // last, so it can override these variables.
-        string rootStyle = $"--neo-drawer-stack-width:{GetDrawerWidth()}px;--neo-drawer-stack-configured-offset:{Math.Clamp(LayerOffset, 24, 40)}px;--neo-ds-anim-duration:{durationMs}ms;--neo-ds-anim-easing:{easingCss}";
+        string rootStyle = FormattableString.Invariant($"--neo-drawer-stack-width:{GetDrawerWidth()}px;--neo-drawer-stack-configured-offset:{Math.Clamp(LayerOffset, 24, 40)}px;--neo-ds-anim-duration:{durationMs}ms;--neo-ds-anim-easing:{easingCss}");
         if (!string.IsNullOrWhiteSpace(Style))
             return rootStyle + ";" + Style;
 
