@@ -483,5 +483,8 @@ public class NeoLookupDialog<TItem> : ComponentBase, IAsyncDisposable
         catch (JSException)
         {
         }
+        catch (JSDisconnectedException)
+        {
+        }
     }
 }
