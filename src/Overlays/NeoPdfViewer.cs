@@ -514,11 +514,13 @@ public class NeoPdfViewer : ComponentBase, IAsyncDisposable
         // The step is clamped to the range, so from 4.95 with a 0.1 step the zoom stops at MaxZoom
         // 5.0 instead of 5.05.
         Zoom = Math.Min(MaxZoom, Zoom + ZoomStep);
+        ZoomMode = NeoPdfZoomMode.Custom;
     }
 
     private void ZoomOut()
     {
         Zoom = Math.Max(MinZoom, Zoom - ZoomStep);
+        ZoomMode = NeoPdfZoomMode.Custom;
     }
 
     private void OnZoomModeChanged(NeoPdfZoomMode mode)
