@@ -191,6 +191,10 @@ public class NeoPopover : ComponentBase
         {
             // The popup can close/remove itself before the focus queue runs.
         }
+        catch (JSException)
+        {
+            // The element may no longer be in the DOM when the focus call reaches the browser.
+        }
     }
 
     private string GetClasses()
