@@ -190,10 +190,11 @@ public class NeoAudioPlayer : ComponentBase, IAsyncDisposable
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
-        // Without the audio element there is nothing to set up. Any configured state stays as it
-        // is until a render with a source happens.
+        // Without the audio element there is nothing to set up. The configured state is cleared so
+        // that the next render with a source sets up the new audio element.
         if (Disabled || Source is null)
         {
+            _configuredSource = null;
             return;
         }
 
