@@ -44,6 +44,7 @@ namespace SolleVo.UiKit.Blazor.Components.Presentation
             // keyboard; null values omit the attribute.
             builder.AddAttribute(5, "role", IsClickable ? "button" : null);
             builder.AddAttribute(6, "tabindex", IsClickable ? "0" : null);
+            builder.AddAttribute(26, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleKeyDown));
 
             builder.OpenElement(7, "div");
             builder.AddAttribute(8, "class", "neo-stat-card-header");
@@ -101,6 +102,12 @@ namespace SolleVo.UiKit.Blazor.Components.Presentation
         {
             if (IsClickable)
                 await Click.InvokeAsync();
+        }
+
+        private async Task HandleKeyDown(KeyboardEventArgs e)
+        {
+            if (e.Key == "Enter" || e.Key == " ")
+                await HandleClick();
         }
 
         private string GetClasses()
