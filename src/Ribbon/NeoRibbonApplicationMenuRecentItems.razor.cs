@@ -48,8 +48,8 @@ public class NeoRibbonApplicationMenuRecentItems : ComponentBase
         builder.OpenElement(0, "aside");
         builder.AddAttribute(1, "class", "neo-ribbon-application-recent");
         builder.AddAttribute(2, "aria-label", "Elementos recientes");
-        // Blazor writes a true boolean as a present attribute and omits the attribute for false.
-        builder.AddAttribute(3, "aria-hidden", Hidden);
+        // The attribute is written as "true" when hidden and omitted otherwise.
+        builder.AddAttribute(3, "aria-hidden", Hidden ? "true" : null);
 
         builder.OpenElement(4, "h3");
         builder.AddContent(5, Title);
