@@ -224,7 +224,7 @@ public partial class NeoRibbonComboBox<TValue>
             // from 0 gives (0-1+3)%3 = 2.
             _activeIndex = args.Key == "ArrowDown"
                 ? (_activeIndex + 1 + visible.Length) % visible.Length
-                : (_activeIndex - 1 + visible.Length) % visible.Length;
+                : _activeIndex < 0 ? visible.Length - 1 : (_activeIndex - 1 + visible.Length) % visible.Length;
 
             await PreviewAsync(visible[_activeIndex]);
         }
