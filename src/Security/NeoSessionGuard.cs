@@ -78,9 +78,9 @@ public class NeoSessionGuard : ComponentBase
 		if (!ValidateOnParametersSet && _isValidSession is not null)
 			return;
 
-		// Skips revalidation when the same delegate instance is passed again; a new lambda on each
-		// parent render forces a new check.
-		if (ReferenceEquals(_lastValidator, OnValidateSession) && _isValidSession is not null)
+		// Skips revalidation when an equal delegate (same target and method) is passed again; a
+		// lambda with a new closure on each parent render forces a new check.
+		if (Equals(_lastValidator, OnValidateSession) && _isValidSession is not null)
 			return;
 
 		_lastValidator = OnValidateSession;
@@ -89,7 +89,10 @@ public class NeoSessionGuard : ComponentBase
 
 	public async Task RefreshAsync()
 	{
-		await ValidateAsync();
+		var validation = ValidateAsync();
+		await InvokeAsync(StateHasChanged);
+		await validation;
+		await InvokeAsync(StateHasChanged);
 	}
 
 	private async Task ValidateAsync()
