@@ -565,6 +565,9 @@ public partial class NeoLocationPicker : NeoInputBase<NeoLocationValue>, IAsyncD
             _subscribedEditContext.OnValidationRequested -= OnValidationRequested;
             _subscribedEditContext.OnFieldChanged -= OnFieldChanged;
             _subscribedEditContext.OnValidationStateChanged -= OnValidationStateChanged;
+
+            _requiredMessageStore?.Clear();
+            _subscribedEditContext.NotifyValidationStateChanged();
         }
 
         if (_module is not null)
