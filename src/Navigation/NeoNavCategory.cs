@@ -374,13 +374,9 @@ public class NeoNavCategory : ComponentBase
         // Rebuilt on every keystroke so childIdx refers to the current visible order.
         var visibleChildren = GetVisibleChildren().ToList();
 
+        // Enter and Space reach HandleChildClick through the child button's own click.
         switch (args.Key)
         {
-            case "Enter":
-            case " ":
-                await HandleChildClick(childKey);
-                break;
-
             case "ArrowDown":
                 if (childIdx < visibleChildren.Count - 1)
                 {
