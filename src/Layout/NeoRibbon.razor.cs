@@ -890,7 +890,7 @@ public partial class NeoRibbon : ComponentBase, IAsyncDisposable
             builder.OpenComponent<NeoIcon>(11);
             builder.AddAttribute(12, "Name", tab.IconName!);
             builder.AddAttribute(13, "Class", "neo-ribbon-tab-icon");
-            builder.AddAttribute(14, "aria-hidden", true);
+            builder.AddAttribute(14, "aria-hidden", "true");
             builder.CloseComponent();
         }
         builder.OpenElement(15, "span");
