@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
 using SolleVo.UiKit.Blazor.Components.Data;
@@ -139,6 +140,32 @@ public class DataTests : TestBase
         Assert.Empty(field.FindAll(".neo-grid"));
     }
 
+    [Fact]
+    public void Required_lookup_field_taken_out_of_its_form_leaves_no_message_behind()
+    {
+        Person? chosen = null;
+        var shown = true;
+        var submitted = false;
+        RenderFragment<EditContext> content = _ => b =>
+        {
+            if (!shown) return;
+            b.OpenComponent<NeoLookupField<Person>>(0);
+            b.AddAttribute(1, "Label", "Cliente");
+            b.AddAttribute(2, "Required", true);
+            b.AddAttribute(3, "Items", People);
+            b.AddAttribute(4, "ValueExpression", (Expression<Func<Person?>>)(() => chosen));
+            b.CloseComponent();
+        };
+        var form = Render<EditForm>(p => p.Add(x => x.Model, new object()).Add(x => x.OnValidSubmit, () => submitted = true).Add(x => x.ChildContent, content));
+        form.Find("form").Submit();
+        Assert.False(submitted);
+
+        shown = false;
+        form.Render(p => p.Add(x => x.ChildContent, content));
+        form.Find("form").Submit();
+        Assert.True(submitted);
+    }
+
     private IRenderedComponent<NeoGridFilterEditor<Person>> RenderEditor(NeoGridFilterType type, Action<NeoGridFilterDescriptor> changed, bool multiple = true)
         => Render<NeoGridFilterEditor<Person>>(p => p
             .Add(x => x.Definition, new NeoGridFilterDefinition<Person>
@@ -216,6 +243,10 @@ public class DataTests : TestBase
     [InlineData(NeoGridFilterOperator.Between, null, "45", true)]
     public void Number_operators_and_between_with_one_bound(NeoGridFilterOperator op, string? from, string? to, bool expected)
         => Assert.Equal(expected, Passes(NeoGridFilterType.Number, p => p.Age, new() { Operator = op, Value = from, SecondValue = to }, People[1]));
+
+    [Fact]
+    public void Number_filter_leaves_out_a_row_whose_double_is_no_decimal()
+        => Assert.False(Passes(NeoGridFilterType.Number, p => double.NaN, new() { Operator = NeoGridFilterOperator.GreaterThan, Value = "1" }, People[1]));
 
     [Theory]
     [InlineData(NeoGridFilterOperator.Equals, "2024-03-05", null, true)]

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
+using System.Globalization;
 using SolleVo.UiKit.Blazor.Components.Inputs;
 using SolleVo.UiKit.Blazor.Tests.Hosts;
 
@@ -45,8 +46,11 @@ public class InputsTests : TestBase
     }
 
     [Fact]
-    public void Number_fields_parse_input_and_show_a_parsing_error()
+    public async Task Number_fields_parse_input_and_show_a_parsing_error()
     {
+        // Set inside an async test, so the culture does not leak to other tests. The browser's
+        // number input speaks invariant text whatever the culture.
+        CultureInfo.CurrentCulture = new CultureInfo("es-ES");
         int? value = null;
         var cut = Render<NeoNumberField<int>>(p => p.Add(x => x.Label, "Cantidad").Add(x => x.ParsingErrorMessage, "Número inválido")
             .Add(x => x.ValueChanged, v => value = v));
@@ -59,7 +63,8 @@ public class InputsTests : TestBase
         decimal amount = 0;
         var currency = Render<NeoCurrencyField>(p => p.Add(x => x.Value, 12.5m).Add(x => x.ValueChanged, v => amount = v));
         Assert.Equal("S/", currency.Find(".neo-number-field-icon").TextContent.Trim());
-        currency.Find("input").Input("99.90");
+        Assert.Equal("12.5", currency.Find("input").GetAttribute("value"));
+        await currency.Find("input").InputAsync(new ChangeEventArgs { Value = "99.90" });
         Assert.Equal(99.90m, amount);
         var percent = Render<NeoPercentageField>(p => p.Add(x => x.Value, 15m));
         Assert.Equal("%", percent.FindAll(".neo-number-field-icon")[^1].TextContent);

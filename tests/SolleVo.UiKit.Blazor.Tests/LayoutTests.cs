@@ -391,6 +391,9 @@ public class LayoutTests : TestBase
 
         cut.FindAll(".neo-workflow-panel-actions fluent-button")[1].Click();
         Assert.Contains("La transición no pudo completarse", cut.Markup);
+        // The failure leaves the transitions in place, and trying again clears it.
+        cut.FindAll(".neo-workflow-panel-actions fluent-button")[0].Click();
+        Assert.DoesNotContain("La transición no pudo completarse", cut.Markup);
     }
 
     // Issue 19 item 7

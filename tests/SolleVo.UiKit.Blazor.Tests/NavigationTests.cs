@@ -27,13 +27,11 @@ public class NavigationTests : TestBase
         cut.Find(".neo-nav-item-btn").Click();
         Assert.Equal("home", key);
         Assert.Equal("Inicio", invoked?.Text);
-        cut.Render();
         Assert.Equal("page", cut.Find(".neo-nav-item-btn").GetAttribute("aria-current"));
 
         cut.Find(".neo-nav-category-btn").Click();
         cut.FindAll(".neo-nav-subitem-btn")[1].Click();
         Assert.Equal("bills", key);
-        cut.Render();
         Assert.Contains("is-selected-parent", cut.Find(".neo-nav-category").ClassName);
 
         cut.FindAll(".neo-nav-item-btn")[^1].Click();

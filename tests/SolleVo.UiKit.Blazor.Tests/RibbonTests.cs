@@ -81,6 +81,12 @@ public class RibbonTests : TestBase
         controlled.FindAll("[role=tab]")[0].Click();
         Assert.Equal("a", raised);
         Assert.Equal("b", Active(controlled));
+
+        // A tab given an empty Id keeps the Id it took from its Key when the parent renders again.
+        var keyed = C<NeoRibbonTab>(("Id", ""), ("Key", "k"), ("Label", "Clave"), ("ChildContent", Group("g", 1)));
+        var fallback = Ribbon(keyed);
+        fallback.Render(p => p.Add(x => x.ChildContent, keyed));
+        Assert.Equal("Clave", Active(fallback));
     }
 
     [Fact]

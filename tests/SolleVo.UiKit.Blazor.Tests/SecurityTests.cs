@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using SolleVo.UiKit.Blazor.Components.Security;
+using SolleVo.UiKit.Blazor.Tests.Hosts;
 
 namespace SolleVo.UiKit.Blazor.Tests;
 
@@ -73,6 +74,19 @@ public class SecurityTests : TestBase
         await cut.InvokeAsync(() => check.SetResult(true));
         cut.WaitForAssertion(() => Assert.Equal("Panel", cut.Find(".neo-session-guard-content").TextContent));
         Assert.Equal([true], validated);
+
+        // RefreshAsync called from outside shows the new check and then its result.
+        check = new TaskCompletionSource<bool>();
+        var refresh = cut.InvokeAsync(() => cut.Instance.RefreshAsync());
+        cut.WaitForAssertion(() => Assert.Contains("is-validating", cut.Find(".neo-session-guard").ClassName));
+        await cut.InvokeAsync(() => check.SetResult(false));
+        await refresh;
+        Assert.Contains("is-invalid", cut.Find(".neo-session-guard").ClassName);
+
+        // A parent that renders again after each result, passing its method again, is not checked again.
+        var host = Render<SessionGuardHost>();
+        host.WaitForAssertion(() => Assert.Equal([true], host.Instance.Results));
+        Assert.Equal(1, host.Instance.Checks);
     }
 
     [Theory]
