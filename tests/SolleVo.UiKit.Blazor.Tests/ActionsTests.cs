@@ -187,7 +187,6 @@ public class ActionsTests : TestBase
         Assert.Equal(["Contenido a"], Expanded(cut));
     }
 
-    // Issue 19 item 6
     [Fact]
     public void Accordion_single_mode_item_it_closes_reports_false_so_a_later_bound_true_opens_it()
     {

@@ -396,7 +396,6 @@ public class LayoutTests : TestBase
         Assert.DoesNotContain("La transición no pudo completarse", cut.Markup);
     }
 
-    // Issue 19 item 7
     [Fact]
     public void Field_LabelWidth_sets_the_label_width()
     {
@@ -404,7 +403,6 @@ public class LayoutTests : TestBase
         Assert.Contains("width:120.5px", field.Find(".neo-field-label").GetAttribute("style"));
     }
 
-    // Issue 19 item 3
     [Fact]
     public void Tree_blocks_the_browser_default_of_the_keys_it_handles()
     {

@@ -261,7 +261,6 @@ public class MediaTests : TestBase
         Assert.Empty(cut.Markup.Trim());
     }
 
-    // Issue 19 item 1
     [Fact]
     public async Task Phone_host_with_a_session_past_the_timer_limit_starts_and_dials()
     {

@@ -210,7 +210,6 @@ public class NavigationTests : TestBase
         await Render<NeoFormTabs>(p => p.Add(x => x.Items, [new NeoFormTabItem("a", "Datos"), new NeoFormTabItem("b", "Notas")])).Instance.DisposeAsync();
     }
 
-    // Issue 19 item 4
     [Fact]
     public void Navigation_headers_render_aria_expanded_as_true_or_false()
     {
@@ -223,7 +222,6 @@ public class NavigationTests : TestBase
         Assert.Equal("false", switcher.Find(".neo-navigation-module-switcher-header").GetAttribute("aria-expanded"));
     }
 
-    // Issue 19 item 5
     [Fact]
     public void Favorites_and_recent_items_show_their_empty_text_for_an_empty_list()
     {

@@ -420,7 +420,6 @@ public class PresentationTests : TestBase
             skeleton.FindAll(".neo-skeleton-item").Select(x => x.GetAttribute("style")));
     }
 
-    // Issue 19 item 9
     [Fact]
     public void ValidationSummary_closed_errors_show_again_after_Errors_was_emptied()
     {

@@ -497,7 +497,6 @@ public class RibbonTests : TestBase
         Assert.Equal(1, newClicks);
     }
 
-    // Issue 18 item 7
     [Fact]
     public void Context_menu_takes_focus_on_opening_and_arrows_move_it_so_enter_runs_the_focused_command()
     {
@@ -514,7 +513,6 @@ public class RibbonTests : TestBase
         Assert.Equal(["pegar"], _ran);
     }
 
-    // Issue 18 item 8
     [Fact]
     public void Ribbon_page_launcher_button_opens_and_closes_its_list()
     {
@@ -528,7 +526,6 @@ public class RibbonTests : TestBase
         }
     }
 
-    // Issue 18 item 10
     [Fact]
     public void Font_control_draws_the_bold_italic_and_underline_icons()
     {
@@ -538,7 +535,6 @@ public class RibbonTests : TestBase
         Assert.Equal(expected, drawn);
     }
 
-    // Issue 18 item 1
     [Fact]
     public void Disabled_combo_and_galleries_do_not_open_and_a_disabled_gallery_marks_no_pick()
     {
@@ -562,7 +558,6 @@ public class RibbonTests : TestBase
         Assert.True(gallery.Find("fluent-button").HasAttribute("disabled"));
     }
 
-    // Issue 18 item 2
     [Fact]
     public void Combo_list_stays_closed_after_a_key_commit_and_a_mouse_click_still_opens_it()
     {
@@ -576,7 +571,7 @@ public class RibbonTests : TestBase
         Assert.Equal("false", combo.Find("[role=combobox]").GetAttribute("aria-expanded"));
         combo.Find("fluent-button").Click(new MouseEventArgs { Detail = 1 });
         Assert.NotEmpty(combo.FindAll("[role=option]"));
-        // Issue 22 items 1 and 2: aria-expanded follows the list after a mouse pick, and Escape closes it.
+        // aria-expanded follows the list after a mouse pick, and Escape closes it.
         combo.FindAll("[role=option]")[1].Click(new MouseEventArgs { Detail = 1 });
         Assert.Equal(["a", "b"], committed);
         Assert.Equal("false", combo.Find("[role=combobox]").GetAttribute("aria-expanded"));
@@ -587,7 +582,6 @@ public class RibbonTests : TestBase
         Assert.Equal("false", combo.Find("[role=combobox]").GetAttribute("aria-expanded"));
     }
 
-    // Issue 18 item 3
     [Fact]
     public void Editable_combo_keeps_the_typed_text_when_its_ribbon_re_renders()
     {
@@ -598,7 +592,6 @@ public class RibbonTests : TestBase
         Assert.Equal("16", cut.Find(".neo-ribbon-combobox-input").GetAttribute("value"));
     }
 
-    // Issue 18 item 4
     [Fact]
     public void A_pick_closes_the_drop_down_gallery_and_the_expanded_in_ribbon_gallery()
     {
@@ -618,7 +611,6 @@ public class RibbonTests : TestBase
         Assert.Empty(inline.FindAll("[role=gridcell]"));
     }
 
-    // Issue 18 item 5
     [Fact]
     public void In_ribbon_gallery_cancels_the_preview_only_when_focus_leaves_the_row()
     {

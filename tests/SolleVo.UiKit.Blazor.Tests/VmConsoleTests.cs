@@ -327,7 +327,6 @@ public class VmConsoleTests : TestBase
         }
     }
 
-    // Issue 19 item 2
     [Fact]
     public async Task Host_frame_and_locked_state_dispose_quietly_once_the_circuit_is_gone()
     {
