@@ -102,7 +102,7 @@ public class NeoAccordionItem : ComponentBase
 
         builder.OpenElement(3, "button");
         builder.AddAttribute(4, "class", "neo-accordion-header");
-        builder.AddAttribute(5, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(OnHeaderClick)));
+        builder.AddAttribute(5, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnHeaderClick));
         builder.AddAttribute(6, "aria-expanded", expanded ? "true" : "false");
         builder.AddAttribute(7, "aria-controls", _panelId);
         // A null value leaves the attribute out entirely; false would still disable the button in

@@ -173,10 +173,8 @@ namespace SolleVo.UiKit.Blazor.Components.Actions
             // rebuild of that subtree.
             builder.OpenComponent<FluentButton>(2);
             builder.AddComponentParameter(3, "Id", Id);
-            // The casts to nullable match the parameter types declared by FluentButton. Passing
-            // the plain enum would not match those types when parameters are assigned.
-            builder.AddComponentParameter(4, "Type", (ButtonType?)Type);
-            builder.AddComponentParameter(5, "Appearance", (Appearance?)GetAppearance());
+            builder.AddComponentParameter(4, "Type", Type);
+            builder.AddComponentParameter(5, "Appearance", GetAppearance());
             builder.AddComponentParameter(6, "Disabled", Disabled);
             builder.AddComponentParameter(7, "Loading", Loading);
             // Re-wrapping the callback with this component as receiver means a click re-renders

@@ -108,9 +108,8 @@ namespace SolleVo.UiKit.Blazor.Components.Actions
         {
             builder.OpenComponent<FluentButton>(0);
             builder.AddComponentParameter(1, "Id", Id);
-            // The nullable casts match the parameter types declared on FluentButton.
-            builder.AddComponentParameter(2, "Type", (ButtonType?)Type);
-            builder.AddComponentParameter(3, "Appearance", (Appearance?)Appearance);
+            builder.AddComponentParameter(2, "Type", Type);
+            builder.AddComponentParameter(3, "Appearance", Appearance);
             builder.AddComponentParameter(4, "Disabled", Disabled);
             builder.AddComponentParameter(5, "Loading", Loading);
             // Wrapping with this as receiver re-renders this component after the click handler

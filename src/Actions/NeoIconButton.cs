@@ -104,8 +104,8 @@ namespace SolleVo.UiKit.Blazor.Components.Actions
         {
             builder.OpenComponent<FluentButton>(0);
             builder.AddComponentParameter(1, "Id", Id);
-            builder.AddComponentParameter(2, "Type", (ButtonType?)Type);
-            builder.AddComponentParameter(3, "Appearance", (Appearance?)Appearance);
+            builder.AddComponentParameter(2, "Type", Type);
+            builder.AddComponentParameter(3, "Appearance", Appearance);
             builder.AddComponentParameter(4, "Disabled", Disabled);
             builder.AddComponentParameter(5, "Loading", Loading);
             builder.AddComponentParameter(6, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClick));
@@ -118,9 +118,8 @@ namespace SolleVo.UiKit.Blazor.Components.Actions
             builder.AddComponentParameter(11, "Style", Style);
             builder.AddComponentParameter(12, "Class", BuildClass());
             // Attributes the component does not declare, such as aria-label, are captured here and
-            // forwarded unchanged. When none are given the dictionary is null and the cast passes
-            // null.
-            builder.AddComponentParameter(13, "AdditionalAttributes", (IReadOnlyDictionary<string, object>)AdditionalAttributes);
+            // forwarded unchanged. When none are given the dictionary is null and null is passed.
+            builder.AddComponentParameter(13, "AdditionalAttributes", AdditionalAttributes);
             builder.CloseComponent();
         }
 

@@ -109,7 +109,7 @@ namespace SolleVo.UiKit.Blazor.Components.Actions
             // This Type is a string hint for the link target's media type, passed to the anchor,
             // not a button type.
             builder.AddComponentParameter(6, "Type", Type);
-            builder.AddComponentParameter(7, "Appearance", (Appearance?)Appearance);
+            builder.AddComponentParameter(7, "Appearance", Appearance);
             builder.AddComponentParameter(8, "IconStart", IconStart);
             builder.AddComponentParameter(9, "IconEnd", IconEnd);
             builder.AddComponentParameter(10, "Class", BuildClass());

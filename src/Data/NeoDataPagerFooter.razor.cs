@@ -283,7 +283,7 @@ namespace SolleVo.UiKit.Blazor.Components.Data;
             builder.AddAttribute(23, "class", "neo-data-pager-footer-page-size");
             builder.AddMarkupContent(24, "<span class=\"neo-data-pager-footer-page-size-label\">Resultados por página</span>\n        ");
             builder.OpenComponent<NeoSelect<int>>(25);
-            builder.AddComponentParameter(26, "Items", (IEnumerable<int>)EffectivePageSizeOptions);
+            builder.AddComponentParameter(26, "Items", EffectivePageSizeOptions);
             builder.AddComponentParameter(27, "Value", EffectivePageSize);
             builder.AddComponentParameter(28, "ValueChanged", EventCallback.Factory.Create<int>(this, OnPageSizeChangedAsync));
             builder.AddComponentParameter(29, "AriaLabel", "Resultados por página");

@@ -240,7 +240,7 @@ public class NeoLookupField<TItem> : ComponentBase, IDisposable
         __builder.AddComponentParameter(69, "IsOpenChanged", EventCallback.Factory.Create<bool>(this, OnDialogOpenChanged));
         __builder.AddComponentParameter(70, "Title", DialogTitle);
         __builder.AddComponentParameter(71, "Description", DialogDescription);
-        __builder.AddComponentParameter(72, "Items", (IEnumerable<TItem>)_results);
+        __builder.AddComponentParameter(72, "Items", _results);
         __builder.AddComponentParameter(73, "SelectedItem", Value);
         __builder.AddComponentParameter(74, "ItemSelected", EventCallback.Factory.Create<TItem>(this, SelectAsync));
         __builder.AddComponentParameter(75, "ItemTextSelector", new Func<TItem, string>(GetDisplayText));

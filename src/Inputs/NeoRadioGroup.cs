@@ -57,8 +57,7 @@ public class NeoRadioGroup<TValue> : ComponentBase
         builder.OpenComponent<FluentRadioGroup<TValue>>(3);
         builder.AddComponentParameter(4, "Value", Value);
         builder.AddComponentParameter(5, "ValueChanged", EventCallback.Factory.Create(this, ValueChanged));
-        // The cast matches the nullable Orientation type of the Fluent parameter.
-        builder.AddComponentParameter(6, "Orientation", (Orientation?)Orientation);
+        builder.AddComponentParameter(6, "Orientation", Orientation);
         // The group-level disabled state combines Disabled with the cascaded lock. Each option can
         // still be disabled on its own through option.Disabled.
         builder.AddComponentParameter(7, "Disabled", IsEffectivelyDisabled);

@@ -52,16 +52,16 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
         __builder.CloseElement();
         __builder.AddMarkupContent(19, "\n    ");
         __builder.OpenComponent<NeoMainShell>(20);
-        __builder.AddComponentParameter(21, "ShowHeader", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(this.ShowHeader));
-        __builder.AddComponentParameter(22, "AppTitle", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String?>(this.AppTitle));
-        __builder.AddComponentParameter(23, "UserText", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String?>(this.UserText));
-        __builder.AddComponentParameter(24, "BrandContent", (object)this.BrandContent);
-        __builder.AddComponentParameter(25, "HeaderStartContent", (object)this.GlobalBarContent);
-        __builder.AddComponentParameter(26, "HeaderEndContent", (object)this.ProfileContent);
-        __builder.AddComponentParameter(27, "RibbonContent", (object)this.RibbonContent);
+        __builder.AddComponentParameter(21, "ShowHeader", this.ShowHeader);
+        __builder.AddComponentParameter(22, "AppTitle", this.AppTitle);
+        __builder.AddComponentParameter(23, "UserText", this.UserText);
+        __builder.AddComponentParameter(24, "BrandContent", this.BrandContent);
+        __builder.AddComponentParameter(25, "HeaderStartContent", this.GlobalBarContent);
+        __builder.AddComponentParameter(26, "HeaderEndContent", this.ProfileContent);
+        __builder.AddComponentParameter(27, "RibbonContent", this.RibbonContent);
         // The sidebar width follows the internal state, not the parameter, so that mobile and
         // restored states take effect.
-        __builder.AddComponentParameter(28, "SidebarWidth", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(this._isNavigationCollapsed ? this.CollapsedNavigationWidth : this.ExpandedNavigationWidth));
+        __builder.AddComponentParameter(28, "SidebarWidth", this._isNavigationCollapsed ? this.CollapsedNavigationWidth : this.ExpandedNavigationWidth);
         __builder.AddAttribute(29, "SideContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) => {
             __builder2.OpenElement(30, "div");
             // This id must match aria-controls on the toggle button.
@@ -77,20 +77,20 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
             __builder2.CloseElement();
             __builder2.AddMarkupContent(40, "\n                ");
             __builder2.OpenComponent<SolleVo.UiKit.Blazor.Components.Navigation.NeoNav>(41);
-            __builder2.AddComponentParameter(42, "Items", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.List<SolleVo.UiKit.Blazor.Components.Navigation.NeoNavItemData>?>(this.NavigationItems));
-            __builder2.AddComponentParameter(43, "Title", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String?>(this.NavigationTitle));
-            __builder2.AddComponentParameter(44, "AriaLabel", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String?>(this.NavigationAriaLabel));
-            __builder2.AddComponentParameter(45, "IsExpanded", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!this._isNavigationCollapsed));
-            __builder2.AddComponentParameter(46, "IsExpandedChanged", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<System.Boolean>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Boolean>(this, SetExpandedAsync)));
-            __builder2.AddComponentParameter(47, "SelectedKey", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String?>(this.EffectiveSelectedId));
-            __builder2.AddComponentParameter(48, "SelectedKeyChanged", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.String?>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String?>(this, SelectAsync)));
-            __builder2.AddComponentParameter(49, "ExpandedWidth", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(this.ExpandedNavigationWidth));
-            __builder2.AddComponentParameter(50, "CollapsedWidth", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(this.CollapsedNavigationWidth));
-            __builder2.AddComponentParameter(51, "FooterTemplate", (object)this.FooterTemplate);
+            __builder2.AddComponentParameter(42, "Items", this.NavigationItems);
+            __builder2.AddComponentParameter(43, "Title", this.NavigationTitle);
+            __builder2.AddComponentParameter(44, "AriaLabel", this.NavigationAriaLabel);
+            __builder2.AddComponentParameter(45, "IsExpanded", !this._isNavigationCollapsed);
+            __builder2.AddComponentParameter(46, "IsExpandedChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Boolean>(this, SetExpandedAsync));
+            __builder2.AddComponentParameter(47, "SelectedKey", this.EffectiveSelectedId);
+            __builder2.AddComponentParameter(48, "SelectedKeyChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String?>(this, SelectAsync));
+            __builder2.AddComponentParameter(49, "ExpandedWidth", this.ExpandedNavigationWidth);
+            __builder2.AddComponentParameter(50, "CollapsedWidth", this.CollapsedNavigationWidth);
+            __builder2.AddComponentParameter(51, "FooterTemplate", this.FooterTemplate);
             // The footer shows whenever actions exist or at least one secondary entry exists,
             // matching when FooterTemplate is non-null.
-            __builder2.AddComponentParameter(52, "ShowFooter", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(this.FooterActions != null || this.SecondaryNavigation?.Any() == true));
-            __builder2.AddComponentParameter(53, "ItemInvoked", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<SolleVo.UiKit.Blazor.Components.Navigation.NeoNavItemData?>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<SolleVo.UiKit.Blazor.Components.Navigation.NeoNavItemData?>(this, InvokeEntryAsync)));
+            __builder2.AddComponentParameter(52, "ShowFooter", this.FooterActions != null || this.SecondaryNavigation?.Any() == true);
+            __builder2.AddComponentParameter(53, "ItemInvoked", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<SolleVo.UiKit.Blazor.Components.Navigation.NeoNavItemData?>(this, InvokeEntryAsync));
             __builder2.AddComponentParameter(56, "GroupExpandedChanged", EventCallback.Factory.Create<NeoNavItemData>(this, RememberGroupExpansion));
             __builder2.CloseComponent();
             __builder2.CloseElement();

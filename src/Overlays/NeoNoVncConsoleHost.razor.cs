@@ -157,7 +157,7 @@ public partial class NeoNoVncConsoleHost : IAsyncDisposable, INeoVmConsoleTransp
         builder.AddAttribute(2, "class", "neo-vmhost-connecting-icon");
         builder.OpenComponent<NeoIcon>(3);
         builder.AddComponentParameter(4, nameof(NeoIcon.Name), "desktop");
-        builder.AddComponentParameter(5, nameof(NeoIcon.Size), (int?)32);
+        builder.AddComponentParameter(5, nameof(NeoIcon.Size), 32);
         builder.CloseComponent();
         builder.CloseElement();
         builder.AddMarkupContent(6,
@@ -177,7 +177,7 @@ public partial class NeoNoVncConsoleHost : IAsyncDisposable, INeoVmConsoleTransp
         builder.AddAttribute(13, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ReconnectAsync));
         builder.OpenComponent<NeoIcon>(14);
         builder.AddComponentParameter(15, nameof(NeoIcon.Name), "arrow-sync");
-        builder.AddComponentParameter(16, nameof(NeoIcon.Size), (int?)16);
+        builder.AddComponentParameter(16, nameof(NeoIcon.Size), 16);
         builder.CloseComponent();
         builder.AddMarkupContent(17, " Reconectar");
         builder.CloseElement();
@@ -193,7 +193,7 @@ public partial class NeoNoVncConsoleHost : IAsyncDisposable, INeoVmConsoleTransp
         builder.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ReconnectAsync));
         builder.OpenComponent<NeoIcon>(23);
         builder.AddComponentParameter(24, nameof(NeoIcon.Name), "arrow-sync");
-        builder.AddComponentParameter(25, nameof(NeoIcon.Size), (int?)16);
+        builder.AddComponentParameter(25, nameof(NeoIcon.Size), 16);
         builder.CloseComponent();
         builder.AddMarkupContent(26, " Reconectar");
         builder.CloseElement();

@@ -254,7 +254,7 @@ public class NeoPdfViewer : ComponentBase, IAsyncDisposable
         builder.AddMarkupContent(34, " ");
 
         builder.OpenComponent<NeoSelect<NeoPdfZoomMode>>(35);
-        builder.AddComponentParameter(36, "Items", (IEnumerable<NeoPdfZoomMode>)ZoomModes);
+        builder.AddComponentParameter(36, "Items", ZoomModes);
         builder.AddComponentParameter(37, "Value", ZoomMode);
         builder.AddComponentParameter(38, "ValueChanged", EventCallback.Factory.Create<NeoPdfZoomMode>(this, OnZoomModeChanged));
         builder.AddComponentParameter(39, "OptionText", (Func<NeoPdfZoomMode, string>)GetZoomModeText);
@@ -271,7 +271,7 @@ public class NeoPdfViewer : ComponentBase, IAsyncDisposable
         builder.AddAttribute(45, "class", "neo-pdf-toolbar-right");
 
         builder.OpenComponent<NeoSelect<NeoPdfScrollMode>>(46);
-        builder.AddComponentParameter(47, "Items", (IEnumerable<NeoPdfScrollMode>)ScrollModes);
+        builder.AddComponentParameter(47, "Items", ScrollModes);
         builder.AddComponentParameter(48, "Value", ScrollMode);
         builder.AddComponentParameter(49, "ValueChanged", EventCallback.Factory.Create<NeoPdfScrollMode>(this, OnScrollModeChanged));
         builder.AddComponentParameter(50, "OptionText", (Func<NeoPdfScrollMode, string>)GetScrollModeText);

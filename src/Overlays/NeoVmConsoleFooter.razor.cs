@@ -20,7 +20,7 @@ public class NeoVmConsoleFooter : ComponentBase
         __builder.AddAttribute(1, "class", "neo-vmconsole-footer " + (Class));
         // Unmatched caller attributes are splatted after "class", so a caller-supplied "class"
         // replaces the composed one.
-        __builder.AddMultipleAttributes(2, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Collections.Generic.IEnumerable<global::System.Collections.Generic.KeyValuePair<string, object>>>((global::System.Collections.Generic.IEnumerable<global::System.Collections.Generic.KeyValuePair<string, object>>)(AdditionalAttributes)));
+        __builder.AddMultipleAttributes(2, AdditionalAttributes);
         // Each side wrapper is emitted only when its fragment is set. With neither set, the footer
         // is an empty div.
         if (StartContent != null)

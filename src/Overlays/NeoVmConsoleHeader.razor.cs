@@ -16,7 +16,7 @@ public class NeoVmConsoleHeader : ComponentBase
     {
         __builder.OpenElement(0, "div");
         __builder.AddAttribute(1, "class", "neo-vmconsole-header " + (Class));
-        __builder.AddMultipleAttributes(2, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Collections.Generic.IEnumerable<global::System.Collections.Generic.KeyValuePair<string, object>>>((global::System.Collections.Generic.IEnumerable<global::System.Collections.Generic.KeyValuePair<string, object>>)(AdditionalAttributes)));
+        __builder.AddMultipleAttributes(2, AdditionalAttributes);
         __builder.OpenElement(3, "div");
         __builder.AddAttribute(4, "class", "neo-vmconsole-header-start");
         __builder.OpenElement(5, "span");

@@ -77,7 +77,7 @@ public class NeoConnectivityBanner : ComponentBase
                 builder.AddAttribute(32, "type", "button");
                 builder.AddAttribute(33, "class", "neo-connectivity-banner-dismiss");
                 builder.AddAttribute(34, "aria-label", "Cerrar aviso de conectividad");
-                builder.AddAttribute(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(DismissAsync)));
+                builder.AddAttribute(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DismissAsync));
                 builder.OpenComponent<NeoIcon>(36);
                 builder.AddComponentParameter(37, "Name", "dismiss");
                 builder.CloseComponent();

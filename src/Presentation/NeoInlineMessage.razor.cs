@@ -16,7 +16,7 @@ public class NeoInlineMessage : ComponentBase
         {
             __builder.OpenComponent<FluentMessageBar>(0);
             // The cast converts Intent to the nullable type the message bar parameter expects.
-            __builder.AddComponentParameter(1, "Intent", (Microsoft.FluentUI.AspNetCore.Components.MessageIntent?)Intent);
+            __builder.AddComponentParameter(1, "Intent", Intent);
             __builder.AddComponentParameter(2, "Type", Type);
             __builder.AddComponentParameter(3, "Title", Title);
             __builder.AddComponentParameter(4, "AllowDismiss", AllowDismiss);

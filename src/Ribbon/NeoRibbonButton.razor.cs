@@ -149,7 +149,7 @@ public class NeoRibbonButton : ComponentBase, IRibbonSizeable
             {
                 builder.OpenComponent<NeoIcon>(11);
                 builder.AddAttribute(12, "Name", EffectiveIconName);
-                builder.AddAttribute(13, "Size", (int?)IconPixelSize);
+                builder.AddAttribute(13, "Size", IconPixelSize);
                 builder.AddAttribute(14, "Class", "neo-ribbon-command-icon");
                 builder.AddAttribute(15, "aria-hidden", "true");
                 builder.CloseComponent();

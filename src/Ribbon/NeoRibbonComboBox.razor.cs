@@ -132,7 +132,6 @@ public partial class NeoRibbonComboBox<TValue>
             var visible = VisibleItems.ToArray();
             var categories = EffectiveCategories
                 .Where(category => visible.Any(item => item.CategoryId == category.Id))
-                .Cast<NeoRibbonGalleryCategory>()
                 .ToList();
 
             // Items naming a category that is not declared still get a header, using the id as its

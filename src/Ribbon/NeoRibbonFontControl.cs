@@ -42,10 +42,9 @@ public class NeoRibbonFontControl : ComponentBase
             builder.AddComponentParameter(14, "Label", "Tamaño");
             builder.AddComponentParameter(15, "Value", FontSize);
             builder.AddComponentParameter(16, "ValueChanged", EventCallback.Factory.Create<double>(this, SetFontSizeAsync));
-            // Sizes are limited to 6–144 in steps of 1. The limits are passed as double? to match
-            // the spinner's nullable Min and Max.
-            builder.AddComponentParameter(17, "Min", (double?)6d);
-            builder.AddComponentParameter(18, "Max", (double?)144d);
+            // Sizes are limited to 6–144 in steps of 1.
+            builder.AddComponentParameter(17, "Min", 6d);
+            builder.AddComponentParameter(18, "Max", 144d);
             builder.AddComponentParameter(19, "Step", 1d);
             builder.AddComponentParameter(20, "Size", EffectiveSize);
             builder.AddComponentParameter(21, "Disabled", _isDisabled);

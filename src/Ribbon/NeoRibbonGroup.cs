@@ -125,7 +125,7 @@ public class NeoRibbonGroup : ComponentBase, IDisposable
             builder.AddAttribute(11, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => _isPopupOpen = !_isPopupOpen));
             builder.OpenComponent<NeoIcon>(12);
             builder.AddComponentParameter(13, "Name", NeoRibbonCommand.ResolveIconName(IconName));
-            builder.AddComponentParameter(14, "Size", (int?)NeoRibbonCommand.GetIconPixelSize(NeoRibbonControlSize.Large));
+            builder.AddComponentParameter(14, "Size", NeoRibbonCommand.GetIconPixelSize(NeoRibbonControlSize.Large));
             builder.AddComponentParameter(15, "Class", "neo-ribbon-command-icon");
             builder.CloseComponent();
             builder.OpenElement(16, "span");
@@ -192,7 +192,7 @@ public class NeoRibbonGroup : ComponentBase, IDisposable
             builder.AddAttribute(43, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleCollapsed));
             builder.OpenComponent<NeoIcon>(44);
             builder.AddComponentParameter(45, "Name", IsCollapsed ? "chevron-down" : "chevron-up");
-            builder.AddComponentParameter(46, "Size", (int?)12);
+            builder.AddComponentParameter(46, "Size", 12);
             builder.CloseComponent();
             builder.CloseElement();
             builder.CloseElement();

@@ -117,7 +117,7 @@ public class NeoRibbonQuickAccessToolbar : ComponentBase, IDisposable
         __builder.AddAttribute(17, "aria-label", "Personalizar barra de acceso rápido");
         __builder.AddAttribute(18, "aria-expanded", _customizeOpen ? "true" : "false");
         __builder.AddAttribute(19, "aria-controls", _customizePanelId);
-        __builder.AddAttribute(20, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(this.ToggleCustomize)));
+        __builder.AddAttribute(20, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, this.ToggleCustomize));
         __builder.OpenComponent<NeoIcon>(21);
         __builder.AddComponentParameter(22, "Name", "chevron-down");
         __builder.AddComponentParameter(23, "aria-hidden", "true");
@@ -136,8 +136,8 @@ public class NeoRibbonQuickAccessToolbar : ComponentBase, IDisposable
                 __builder.AddAttribute(30, "class", "neo-ribbon-qat-menu-item");
                 __builder.OpenElement(31, "input");
                 __builder.AddAttribute(32, "type", "checkbox");
-                __builder.AddAttribute(33, "checked", (object?)this.IsVisible(item.Command.Id));
-                __builder.AddAttribute(34, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, (System.Func<Task>)(() => this.ToggleItem(item.Command.Id))));
+                __builder.AddAttribute(33, "checked", this.IsVisible(item.Command.Id));
+                __builder.AddAttribute(34, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, () => this.ToggleItem(item.Command.Id)));
                 __builder.CloseElement();
                 __builder.AddMarkupContent(35, "\n                    ");
                 __builder.OpenElement(36, "span");
@@ -148,7 +148,7 @@ public class NeoRibbonQuickAccessToolbar : ComponentBase, IDisposable
             __builder.OpenElement(38, "button");
             __builder.AddAttribute(39, "type", "button");
             __builder.AddAttribute(40, "class", "neo-ribbon-qat-more");
-            __builder.AddAttribute(41, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(this.OpenCustomizeDialogAsync)));
+            __builder.AddAttribute(41, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, this.OpenCustomizeDialogAsync));
             __builder.AddContent(42, "More Commands...");
             __builder.CloseElement();
             __builder.CloseElement();

@@ -89,7 +89,7 @@ public class NeoRibbonToggleButton : ComponentBase, IRibbonSizeable
         {
             builder.OpenComponent<NeoIcon>(10);
             builder.AddComponentParameter(11, "Name", EffectiveIconName);
-            builder.AddComponentParameter(12, "Size", (int?)IconPixelSize);
+            builder.AddComponentParameter(12, "Size", IconPixelSize);
             builder.AddComponentParameter(13, "Class", "neo-ribbon-command-icon");
             builder.AddComponentParameter(14, "aria-hidden", "true");
             builder.CloseComponent();
