@@ -31,8 +31,8 @@ public partial class NeoRibbonContextPopup : ComponentBase
     private Task OpenAsync(MouseEventArgs args)
     {
         // Client coordinates are used as the popup's left and top offsets.
-        _xpx = $"{args.ClientX}px";
-        _ypx = $"{args.ClientY}px";
+        _xpx = FormattableString.Invariant($"{args.ClientX}px");
+        _ypx = FormattableString.Invariant($"{args.ClientY}px");
         // Without a cascading Ribbon the popup never opens.
         _isOpen = Ribbon is not null;
         _focusOnRender = _isOpen;
