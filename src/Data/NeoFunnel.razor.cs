@@ -199,7 +199,7 @@ public class NeoFunnel : ComponentBase
         builder.CloseElement();
     }
 
-    private (double CrossStart, double CrossEnd, double MainStart, double MainEnd) GetSegmentMetrics(int index)
+    private (double Width, double NextWidth, double MainStart, double MainEnd) GetSegmentMetrics(int index)
     {
         var value = Stages[index].Value;
         // The last stage reuses its own value for the bottom edge, so it draws as a rectangle
@@ -207,8 +207,8 @@ public class NeoFunnel : ComponentBase
         var nextValue = index < Stages.Count - 1 ? Stages[index + 1].Value : Stages[index].Value;
 
         // Cross-axis extents: current and next stage widths (in cross axis).
-        var crossHalfWidth = CrossPxFor(value);
-        var nextCrossHalfWidth = CrossPxFor(nextValue);
+        var crossWidth = CrossPxFor(value);
+        var nextCrossWidth = CrossPxFor(nextValue);
 
         // Main-axis slot boundaries: slot = [start, end), minus the gap.
         var mainStart = index * SegMain;
@@ -216,7 +216,7 @@ public class NeoFunnel : ComponentBase
         // mainStart and the band draws inverted.
         var mainEnd = mainStart + SegMain - Gap; // Gap between bands along main axis.
 
-        return (crossHalfWidth, nextCrossHalfWidth, mainStart, mainEnd);
+        return (crossWidth, nextCrossWidth, mainStart, mainEnd);
     }
 
     private string GetSegmentPoints(int index)

@@ -315,11 +315,11 @@ public class NeoColorPicker : ComponentBase
     /// </summary>
     private bool IsSameColor(string paletteColor)
     {
-        var a = Value.TrimStart('#');
-        var b = paletteColor.TrimStart('#');
-        var ar = a.Length >= 6 ? a.Substring(0, 6) : a;
-        var br = b.Length >= 6 ? b.Substring(0, 6) : b;
-        return string.Equals(ar, br, StringComparison.OrdinalIgnoreCase);
+        var valueHex = Value.TrimStart('#');
+        var paletteHex = paletteColor.TrimStart('#');
+        var valueRgb = valueHex.Length >= 6 ? valueHex.Substring(0, 6) : valueHex;
+        var paletteRgb = paletteHex.Length >= 6 ? paletteHex.Substring(0, 6) : paletteHex;
+        return string.Equals(valueRgb, paletteRgb, StringComparison.OrdinalIgnoreCase);
     }
 
     private string GetPaletteSwatchClasses(string color)

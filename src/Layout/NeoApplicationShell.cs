@@ -62,41 +62,41 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
         // The sidebar width follows the internal state, not the parameter, so that mobile and
         // restored states take effect.
         __builder.AddComponentParameter(28, "SidebarWidth", this._isNavigationCollapsed ? this.CollapsedNavigationWidth : this.ExpandedNavigationWidth);
-        __builder.AddAttribute(29, "SideContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) => {
-            __builder2.OpenElement(30, "div");
+        __builder.AddAttribute(29, "SideContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder content) => {
+            content.OpenElement(30, "div");
             // This id must match aria-controls on the toggle button.
-            __builder2.AddAttribute(31, "id", MobileNavigationId);
-            __builder2.AddAttribute(32, "class", "neo-application-shell-navigation-panel");
-            __builder2.AddAttribute(33, "onkeydown", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.KeyboardEventArgs>(this, HandleNavigationPanelKeyDown));
-            __builder2.OpenElement(34, "button");
-            __builder2.AddAttribute(35, "class", "neo-application-shell-mobile-nav-close");
-            __builder2.AddAttribute(36, "type", "button");
-            __builder2.AddAttribute(37, "aria-label", "Cerrar navegación");
-            __builder2.AddAttribute(38, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, CloseMobileNavigationAsync));
-            __builder2.AddMarkupContent(39, "<svg width=\"20\" height=\"20\" viewBox=\"0 0 20 20\" fill=\"none\" aria-hidden=\"true\"><path d=\"m5.35 4.65 10 10m0-10-10 10\" stroke=\"currentColor\" stroke-width=\"1.5\" stroke-linecap=\"round\"></path></svg>");
-            __builder2.CloseElement();
-            __builder2.AddMarkupContent(40, "\n                ");
-            __builder2.OpenComponent<SolleVo.UiKit.Blazor.Components.Navigation.NeoNav>(41);
-            __builder2.AddComponentParameter(42, "Items", this.NavigationItems);
-            __builder2.AddComponentParameter(43, "Title", this.NavigationTitle);
-            __builder2.AddComponentParameter(44, "AriaLabel", this.NavigationAriaLabel);
-            __builder2.AddComponentParameter(45, "IsExpanded", !this._isNavigationCollapsed);
-            __builder2.AddComponentParameter(46, "IsExpandedChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Boolean>(this, SetExpandedAsync));
-            __builder2.AddComponentParameter(47, "SelectedKey", this.EffectiveSelectedId);
-            __builder2.AddComponentParameter(48, "SelectedKeyChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String?>(this, SelectAsync));
-            __builder2.AddComponentParameter(49, "ExpandedWidth", this.ExpandedNavigationWidth);
-            __builder2.AddComponentParameter(50, "CollapsedWidth", this.CollapsedNavigationWidth);
-            __builder2.AddComponentParameter(51, "FooterTemplate", this.FooterTemplate);
+            content.AddAttribute(31, "id", MobileNavigationId);
+            content.AddAttribute(32, "class", "neo-application-shell-navigation-panel");
+            content.AddAttribute(33, "onkeydown", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.KeyboardEventArgs>(this, HandleNavigationPanelKeyDown));
+            content.OpenElement(34, "button");
+            content.AddAttribute(35, "class", "neo-application-shell-mobile-nav-close");
+            content.AddAttribute(36, "type", "button");
+            content.AddAttribute(37, "aria-label", "Cerrar navegación");
+            content.AddAttribute(38, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, CloseMobileNavigationAsync));
+            content.AddMarkupContent(39, "<svg width=\"20\" height=\"20\" viewBox=\"0 0 20 20\" fill=\"none\" aria-hidden=\"true\"><path d=\"m5.35 4.65 10 10m0-10-10 10\" stroke=\"currentColor\" stroke-width=\"1.5\" stroke-linecap=\"round\"></path></svg>");
+            content.CloseElement();
+            content.AddMarkupContent(40, "\n                ");
+            content.OpenComponent<SolleVo.UiKit.Blazor.Components.Navigation.NeoNav>(41);
+            content.AddComponentParameter(42, "Items", this.NavigationItems);
+            content.AddComponentParameter(43, "Title", this.NavigationTitle);
+            content.AddComponentParameter(44, "AriaLabel", this.NavigationAriaLabel);
+            content.AddComponentParameter(45, "IsExpanded", !this._isNavigationCollapsed);
+            content.AddComponentParameter(46, "IsExpandedChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Boolean>(this, SetExpandedAsync));
+            content.AddComponentParameter(47, "SelectedKey", this.EffectiveSelectedId);
+            content.AddComponentParameter(48, "SelectedKeyChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String?>(this, SelectAsync));
+            content.AddComponentParameter(49, "ExpandedWidth", this.ExpandedNavigationWidth);
+            content.AddComponentParameter(50, "CollapsedWidth", this.CollapsedNavigationWidth);
+            content.AddComponentParameter(51, "FooterTemplate", this.FooterTemplate);
             // The footer shows whenever actions exist or at least one secondary entry exists,
             // matching when FooterTemplate is non-null.
-            __builder2.AddComponentParameter(52, "ShowFooter", this.FooterActions != null || this.SecondaryNavigation?.Any() == true);
-            __builder2.AddComponentParameter(53, "ItemInvoked", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<SolleVo.UiKit.Blazor.Components.Navigation.NeoNavItemData?>(this, InvokeEntryAsync));
-            __builder2.AddComponentParameter(56, "GroupExpandedChanged", EventCallback.Factory.Create<NeoNavItemData>(this, RememberGroupExpansion));
-            __builder2.CloseComponent();
-            __builder2.CloseElement();
+            content.AddComponentParameter(52, "ShowFooter", this.FooterActions != null || this.SecondaryNavigation?.Any() == true);
+            content.AddComponentParameter(53, "ItemInvoked", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<SolleVo.UiKit.Blazor.Components.Navigation.NeoNavItemData?>(this, InvokeEntryAsync));
+            content.AddComponentParameter(56, "GroupExpandedChanged", EventCallback.Factory.Create<NeoNavItemData>(this, RememberGroupExpansion));
+            content.CloseComponent();
+            content.CloseElement();
         }));
-        __builder.AddAttribute(54, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder2) => {
-            __builder2.AddContent(55, this.Content);
+        __builder.AddAttribute(54, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder content) => {
+            content.AddContent(55, this.Content);
         }));
         __builder.CloseComponent();
         __builder.CloseElement();

@@ -317,7 +317,7 @@ public class NeoDrawerStack : ComponentBase, IAsyncDisposable
             __builder.SetKey(item.DrawerId);
             // The capture runs for every section in order, so the last rendered section wins. That
             // is the active one, which is what the focus-trap calls rely on.
-            __builder.AddElementReferenceCapture(25, __value => { _activeSectionRef = __value; });
+            __builder.AddElementReferenceCapture(25, element => { _activeSectionRef = element; });
 
             /*
              * El contenido de cada capa lo provee su Content/FooterContent. NeoDrawerSurface se
@@ -343,24 +343,24 @@ public class NeoDrawerStack : ComponentBase, IAsyncDisposable
             __builder.AddComponentParameter(42, "FooterClass", "neo-drawer-stack-footer");
             __builder.AddComponentParameter(43, "ChildContent", item.Content);
             __builder.AddComponentParameter(44, "FooterContent", item.FooterContent);
-            __builder.AddAttribute(45, "HeaderNavigationContent", (RenderFragment)((__builder2) => {
+            __builder.AddAttribute(45, "HeaderNavigationContent", (RenderFragment)((navigation) => {
                     {
                         if (isActive && CanPop())
                         {
-                            __builder2.OpenElement(46, "div");
-                            __builder2.AddAttribute(47, "class", "neo-drawer-stack-header-navigation");
-                            __builder2.OpenElement(48, "button");
-                            __builder2.AddAttribute(49, "class", "neo-drawer-stack-back");
-                            __builder2.AddAttribute(50, "type", "button");
+                            navigation.OpenElement(46, "div");
+                            navigation.AddAttribute(47, "class", "neo-drawer-stack-header-navigation");
+                            navigation.OpenElement(48, "button");
+                            navigation.AddAttribute(49, "class", "neo-drawer-stack-back");
+                            navigation.AddAttribute(50, "type", "button");
                             // Items[^2] is safe here only because CanPop guarantees at least two
                             // items.
-                            __builder2.AddAttribute(51, "aria-label", "Volver a " + Items[^2].Title);
-                            __builder2.AddAttribute(52, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => PopAsync()));
-                            __builder2.OpenComponent<SolleVo.UiKit.Blazor.Components.Presentation.NeoIcon>(53);
-                            __builder2.AddComponentParameter(54, "Name", "arrow-left");
-                            __builder2.CloseComponent();
-                            __builder2.CloseElement(); // .neo-drawer-stack-back
-                            __builder2.CloseElement(); // .neo-drawer-stack-header-navigation
+                            navigation.AddAttribute(51, "aria-label", "Volver a " + Items[^2].Title);
+                            navigation.AddAttribute(52, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => PopAsync()));
+                            navigation.OpenComponent<SolleVo.UiKit.Blazor.Components.Presentation.NeoIcon>(53);
+                            navigation.AddComponentParameter(54, "Name", "arrow-left");
+                            navigation.CloseComponent();
+                            navigation.CloseElement(); // .neo-drawer-stack-back
+                            navigation.CloseElement(); // .neo-drawer-stack-header-navigation
                         }
 
                     }

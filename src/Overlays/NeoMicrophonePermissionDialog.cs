@@ -74,101 +74,101 @@ public class NeoMicrophonePermissionDialog : ComponentBase
         builder.AddComponentParameter(4, "ShowDismiss", CanDismiss);
         builder.AddComponentParameter(5, "CloseOnClickOutside", CanDismiss);
         builder.AddComponentParameter(6, "CloseOnEscape", CanDismiss);
-        builder.AddAttribute(7, "ChildContent", (RenderFragment)(__builder2 => {
-            __builder2.OpenElement(8, "div");
-            __builder2.AddAttribute(9, "class", "neo-microphone-permission-content");
-            __builder2.OpenElement(10, "p");
+        builder.AddAttribute(7, "ChildContent", (RenderFragment)(content => {
+            content.OpenElement(8, "div");
+            content.AddAttribute(9, "class", "neo-microphone-permission-content");
+            content.OpenElement(10, "p");
             // A null Reason falls back to the default sentence, but an empty string is shown as an
             // empty paragraph.
-            __builder2.AddContent(11, Reason ?? "Se necesita el micrófono para realizar llamadas desde el navegador.");
-            __builder2.CloseElement();
+            content.AddContent(11, Reason ?? "Se necesita el micrófono para realizar llamadas desde el navegador.");
+            content.CloseElement();
             switch (State)
             {
             case MediaPermissionState.Granted:
-                __builder2.OpenComponent<NeoInlineMessage>(12);
-                __builder2.AddComponentParameter(13, "Intent", MessageIntent.Success);
-                __builder2.AddComponentParameter(14, "Message", "El micrófono está disponible para las llamadas.");
-                __builder2.CloseComponent();
+                content.OpenComponent<NeoInlineMessage>(12);
+                content.AddComponentParameter(13, "Intent", MessageIntent.Success);
+                content.AddComponentParameter(14, "Message", "El micrófono está disponible para las llamadas.");
+                content.CloseComponent();
                 break;
             case MediaPermissionState.Denied:
-                __builder2.OpenComponent<NeoInlineMessage>(15);
-                __builder2.AddComponentParameter(16, "Intent", MessageIntent.Error);
-                __builder2.AddComponentParameter(17, "Message", DeniedMessage);
-                __builder2.CloseComponent();
+                content.OpenComponent<NeoInlineMessage>(15);
+                content.AddComponentParameter(16, "Intent", MessageIntent.Error);
+                content.AddComponentParameter(17, "Message", DeniedMessage);
+                content.CloseComponent();
                 break;
             default:
-                __builder2.OpenComponent<NeoInlineMessage>(18);
-                __builder2.AddComponentParameter(19, "Intent", MessageIntent.Info);
-                __builder2.AddComponentParameter(20, "Message", "El navegador solicitará acceso al micrófono.");
-                __builder2.CloseComponent();
+                content.OpenComponent<NeoInlineMessage>(18);
+                content.AddComponentParameter(19, "Intent", MessageIntent.Info);
+                content.AddComponentParameter(20, "Message", "El navegador solicitará acceso al micrófono.");
+                content.CloseComponent();
                 break;
             }
-            __builder2.CloseElement();
+            content.CloseElement();
         }));
-        builder.AddAttribute(21, "FooterContent", (RenderFragment)(__builder2 => {
+        builder.AddAttribute(21, "FooterContent", (RenderFragment)(content => {
             // The primary action depends on the state. Unknown asks for permission, Denied points
             // to browser settings, and any other state, including Granted, gets "Continuar", which
             // closes the dialog.
             if (State == MediaPermissionState.Unknown)
             {
-                __builder2.OpenComponent<NeoButton>(22);
-                __builder2.AddComponentParameter(23, "Variant", "Accent");
-                __builder2.AddComponentParameter(24, "Loading", Requesting);
-                __builder2.AddComponentParameter(25, "Disabled", Requesting);
-                __builder2.AddComponentParameter(26, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, (Microsoft.AspNetCore.Components.Web.MouseEventArgs _) => OnRequest.InvokeAsync()));
-                __builder2.AddAttribute(27, "ChildContent", (RenderFragment)(__builder3 => {
-                    __builder3.AddMarkupContent(28, "Permitir micrófono");
+                content.OpenComponent<NeoButton>(22);
+                content.AddComponentParameter(23, "Variant", "Accent");
+                content.AddComponentParameter(24, "Loading", Requesting);
+                content.AddComponentParameter(25, "Disabled", Requesting);
+                content.AddComponentParameter(26, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, (Microsoft.AspNetCore.Components.Web.MouseEventArgs _) => OnRequest.InvokeAsync()));
+                content.AddAttribute(27, "ChildContent", (RenderFragment)(label => {
+                    label.AddMarkupContent(28, "Permitir micrófono");
                 }));
-                __builder2.CloseComponent();
+                content.CloseComponent();
             }
             else if (State == MediaPermissionState.Denied)
             {
-                __builder2.OpenComponent<NeoButton>(29);
-                __builder2.AddComponentParameter(30, "Variant", "Accent");
-                __builder2.AddComponentParameter(31, "Disabled", Requesting);
-                __builder2.AddComponentParameter(32, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, (Microsoft.AspNetCore.Components.Web.MouseEventArgs _) => OnOpenBrowserSettings.InvokeAsync()));
-                __builder2.AddAttribute(33, "ChildContent", (RenderFragment)(__builder3 => {
-                    __builder3.AddMarkupContent(34, "Abrir configuración");
+                content.OpenComponent<NeoButton>(29);
+                content.AddComponentParameter(30, "Variant", "Accent");
+                content.AddComponentParameter(31, "Disabled", Requesting);
+                content.AddComponentParameter(32, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, (Microsoft.AspNetCore.Components.Web.MouseEventArgs _) => OnOpenBrowserSettings.InvokeAsync()));
+                content.AddAttribute(33, "ChildContent", (RenderFragment)(label => {
+                    label.AddMarkupContent(34, "Abrir configuración");
                 }));
-                __builder2.CloseComponent();
+                content.CloseComponent();
             }
             else
             {
-                __builder2.OpenComponent<NeoButton>(35);
-                __builder2.AddComponentParameter(36, "Variant", "Accent");
+                content.OpenComponent<NeoButton>(35);
+                content.AddComponentParameter(36, "Variant", "Accent");
                 // "Continuar" calls CloseAsync directly, bypassing CanDismiss. It also raises
                 // OnDismiss, so granted users leave through the same path as dismissals.
-                __builder2.AddComponentParameter(37, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, (Microsoft.AspNetCore.Components.Web.MouseEventArgs _) => CloseAsync()));
-                __builder2.AddAttribute(38, "ChildContent", (RenderFragment)(__builder3 => {
-                    __builder3.AddContent(39, "Continuar");
+                content.AddComponentParameter(37, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, (Microsoft.AspNetCore.Components.Web.MouseEventArgs _) => CloseAsync()));
+                content.AddAttribute(38, "ChildContent", (RenderFragment)(label => {
+                    label.AddContent(39, "Continuar");
                 }));
-                __builder2.CloseComponent();
+                content.CloseComponent();
             }
             // The fallback is hidden once the microphone is granted, because a callback is no
             // longer needed.
             if (CanUseFallback && State != MediaPermissionState.Granted)
             {
-                __builder2.OpenComponent<NeoButton>(40);
-                __builder2.AddComponentParameter(41, "Variant", "Secondary");
-                __builder2.AddComponentParameter(42, "Disabled", Requesting);
-                __builder2.AddComponentParameter(43, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, (Microsoft.AspNetCore.Components.Web.MouseEventArgs _) => OnUseFallback.InvokeAsync()));
-                __builder2.AddAttribute(44, "ChildContent", (RenderFragment)(__builder3 => {
-                    __builder3.AddContent(45, "Usar llamada de retorno");
+                content.OpenComponent<NeoButton>(40);
+                content.AddComponentParameter(41, "Variant", "Secondary");
+                content.AddComponentParameter(42, "Disabled", Requesting);
+                content.AddComponentParameter(43, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, (Microsoft.AspNetCore.Components.Web.MouseEventArgs _) => OnUseFallback.InvokeAsync()));
+                content.AddAttribute(44, "ChildContent", (RenderFragment)(label => {
+                    label.AddContent(45, "Usar llamada de retorno");
                 }));
-                __builder2.CloseComponent();
+                content.CloseComponent();
             }
             // "Cerrar" is only offered when dismissal is allowed and the state is not Granted,
             // since the granted state already has "Continuar" as its close button.
             if (CanDismiss && State != MediaPermissionState.Granted)
             {
-                __builder2.OpenComponent<NeoButton>(46);
-                __builder2.AddComponentParameter(47, "Variant", "Text");
-                __builder2.AddComponentParameter(48, "Disabled", Requesting);
-                __builder2.AddComponentParameter(49, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, (Microsoft.AspNetCore.Components.Web.MouseEventArgs _) => CloseAsync()));
-                __builder2.AddAttribute(50, "ChildContent", (RenderFragment)(__builder3 => {
-                    __builder3.AddContent(51, "Cerrar");
+                content.OpenComponent<NeoButton>(46);
+                content.AddComponentParameter(47, "Variant", "Text");
+                content.AddComponentParameter(48, "Disabled", Requesting);
+                content.AddComponentParameter(49, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, (Microsoft.AspNetCore.Components.Web.MouseEventArgs _) => CloseAsync()));
+                content.AddAttribute(50, "ChildContent", (RenderFragment)(label => {
+                    label.AddContent(51, "Cerrar");
                 }));
-                __builder2.CloseComponent();
+                content.CloseComponent();
             }
         }));
         builder.CloseComponent();

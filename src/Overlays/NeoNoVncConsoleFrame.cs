@@ -128,7 +128,7 @@ public class NeoNoVncConsoleFrame : ComponentBase, IAsyncDisposable
         // Attributes added later override earlier ones, so these extra attributes can replace
         // class, src or allow.
         builder.AddMultipleAttributes(6, AdditionalAttributes);
-        builder.AddElementReferenceCapture(7, __value => { _frame = __value; });
+        builder.AddElementReferenceCapture(7, element => { _frame = element; });
         builder.CloseElement();
         }
         else

@@ -35,57 +35,57 @@ public class NeoOverlayHost : ComponentBase, IDisposable
         foreach (var dialog in Dialogs.Dialogs.ToArray())
         {
             builder.OpenComponent<NeoDialog>(3);
-            builder.SetKey(dialog.Item1.Id);
-            builder.AddComponentParameter(4, "Title", dialog.Item2.Title);
-            builder.AddComponentParameter(5, "Description", dialog.Item2.Description);
+            builder.SetKey(dialog.Handle.Id);
+            builder.AddComponentParameter(4, "Title", dialog.Options.Title);
+            builder.AddComponentParameter(5, "Description", dialog.Options.Description);
             // Always open while the entry exists. Closing removes the entry through
             // OnOverlayChanged instead of toggling this flag.
             builder.AddComponentParameter(6, "IsOpen", true);
-            builder.AddComponentParameter(7, "CloseOnEscape", dialog.Item2.CloseOnEscape);
-            builder.AddComponentParameter(8, "CloseOnClickOutside", dialog.Item2.CloseOnClickOutside);
+            builder.AddComponentParameter(7, "CloseOnEscape", dialog.Options.CloseOnEscape);
+            builder.AddComponentParameter(8, "CloseOnClickOutside", dialog.Options.CloseOnClickOutside);
             builder.AddComponentParameter(9, "IsOpenChanged",
-                EventCallback.Factory.Create<bool>(this, open => OnOverlayChanged(dialog.Item1.Id, open)));
-            builder.AddAttribute(10, "ChildContent", (RenderFragment)(content => content.AddContent(11, dialog.Item2.Content)));
+                EventCallback.Factory.Create<bool>(this, open => OnOverlayChanged(dialog.Handle.Id, open)));
+            builder.AddAttribute(10, "ChildContent", (RenderFragment)(content => content.AddContent(11, dialog.Options.Content)));
             builder.CloseComponent();
         }
 
         foreach (var drawer in Dialogs.Drawers.ToArray())
         {
             builder.OpenComponent<NeoDrawer>(12);
-            builder.SetKey(drawer.Item1.Id);
-            builder.AddComponentParameter(13, "Title", drawer.Item2.Title);
-            builder.AddComponentParameter(14, "Width", drawer.Item2.Width);
+            builder.SetKey(drawer.Handle.Id);
+            builder.AddComponentParameter(13, "Title", drawer.Options.Title);
+            builder.AddComponentParameter(14, "Width", drawer.Options.Width);
             // NeoDrawer applies Width only to a fixed size.
             builder.AddComponentParameter(35, "Size", "Fixed");
-            builder.AddComponentParameter(15, "Placement", drawer.Item2.Placement);
+            builder.AddComponentParameter(15, "Placement", drawer.Options.Placement);
             builder.AddComponentParameter(16, "IsOpen", true);
-            builder.AddComponentParameter(17, "CloseOnEscape", drawer.Item2.CloseOnEscape);
-            builder.AddComponentParameter(18, "CloseOnClickOutside", drawer.Item2.CloseOnClickOutside);
+            builder.AddComponentParameter(17, "CloseOnEscape", drawer.Options.CloseOnEscape);
+            builder.AddComponentParameter(18, "CloseOnClickOutside", drawer.Options.CloseOnClickOutside);
             builder.AddComponentParameter(19, "IsOpenChanged",
-                EventCallback.Factory.Create<bool>(this, open => OnOverlayChanged(drawer.Item1.Id, open)));
-            builder.AddAttribute(20, "ChildContent", (RenderFragment)(content => content.AddContent(21, drawer.Item2.Content)));
+                EventCallback.Factory.Create<bool>(this, open => OnOverlayChanged(drawer.Handle.Id, open)));
+            builder.AddAttribute(20, "ChildContent", (RenderFragment)(content => content.AddContent(21, drawer.Options.Content)));
             builder.CloseComponent();
         }
 
         if (Dialogs.Confirmation is { } confirmation)
         {
             builder.OpenComponent<NeoConfirmDialog>(22);
-            builder.AddComponentParameter(23, "Title", confirmation.Item2.Title);
-            builder.AddComponentParameter(24, "Message", confirmation.Item2.Message);
-            builder.AddComponentParameter(25, "Intent", confirmation.Item2.Intent);
-            builder.AddComponentParameter(26, "ConfirmText", confirmation.Item2.ConfirmText);
-            builder.AddComponentParameter(27, "CancelText", confirmation.Item2.CancelText);
+            builder.AddComponentParameter(23, "Title", confirmation.Options.Title);
+            builder.AddComponentParameter(24, "Message", confirmation.Options.Message);
+            builder.AddComponentParameter(25, "Intent", confirmation.Options.Intent);
+            builder.AddComponentParameter(26, "ConfirmText", confirmation.Options.ConfirmText);
+            builder.AddComponentParameter(27, "CancelText", confirmation.Options.CancelText);
             builder.AddComponentParameter(28, "IsOpen", true);
             // Shows the busy state while ConfirmAction runs.
             builder.AddComponentParameter(29, "IsBusy", _confirmBusy);
-            builder.AddComponentParameter(30, "CloseOnEscape", confirmation.Item2.CloseOnEscape);
-            builder.AddComponentParameter(31, "CloseOnClickOutside", confirmation.Item2.CloseOnClickOutside);
+            builder.AddComponentParameter(30, "CloseOnEscape", confirmation.Options.CloseOnEscape);
+            builder.AddComponentParameter(31, "CloseOnClickOutside", confirmation.Options.CloseOnClickOutside);
             builder.AddComponentParameter(32, "Confirm",
-                EventCallback.Factory.Create(this, () => CompleteConfirmationAsync(confirmation.Item1.Id, true)));
+                EventCallback.Factory.Create(this, () => CompleteConfirmationAsync(confirmation.Handle.Id, true)));
             builder.AddComponentParameter(33, "Cancel",
-                EventCallback.Factory.Create(this, () => CompleteConfirmationAsync(confirmation.Item1.Id, false)));
+                EventCallback.Factory.Create(this, () => CompleteConfirmationAsync(confirmation.Handle.Id, false)));
             builder.AddComponentParameter(34, "IsOpenChanged",
-                EventCallback.Factory.Create<bool>(this, open => OnOverlayChanged(confirmation.Item1.Id, open)));
+                EventCallback.Factory.Create<bool>(this, open => OnOverlayChanged(confirmation.Handle.Id, open)));
             builder.CloseComponent();
         }
     }

@@ -70,10 +70,10 @@ public class NeoToastContainer : ComponentBase, IDisposable
         {
             // A message whose non-blank DeduplicationKey matches one already shown replaces it in
             // place, e.g. a progress toast by its success or error.
-            var shown = string.IsNullOrWhiteSpace(message.DeduplicationKey) ? -1 :
+            var existingIndex = string.IsNullOrWhiteSpace(message.DeduplicationKey) ? -1 :
                 _toasts.FindIndex(existing => existing.DeduplicationKey == message.DeduplicationKey);
-            if (shown >= 0)
-                _toasts[shown] = message;
+            if (existingIndex >= 0)
+                _toasts[existingIndex] = message;
             else
                 _toasts.Add(message);
 

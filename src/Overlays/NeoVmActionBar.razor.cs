@@ -275,11 +275,11 @@ public class NeoVmActionBar : ComponentBase
 
         // The limit is applied after the permission and read-only filters; the actions past it go
         // into a "Más" menu. A limit of 0 or less, or UseOverflow set to false, shows every action.
-        var primary = UseOverflow && PrimaryActionsLimit > 0 ? PrimaryActionsLimit : int.MaxValue;
+        var primaryLimit = UseOverflow && PrimaryActionsLimit > 0 ? PrimaryActionsLimit : int.MaxValue;
         var count = 0;
         foreach (var action in VisibleActions)
         {
-            if (count++ == primary)
+            if (count++ == primaryLimit)
             {
                 builder.OpenElement(19, "details");
                 builder.AddAttribute(20, "class", "neo-vmconsole-more");
@@ -330,7 +330,7 @@ public class NeoVmActionBar : ComponentBase
             builder.CloseElement();
         }
 
-        if (count > primary)
+        if (count > primaryLimit)
         {
             builder.CloseElement();
             builder.CloseElement();

@@ -350,12 +350,12 @@ public class NeoCarousel : ComponentBase, IDisposable
         if (_items.Count == 0)
             return Task.CompletedTask;
 
-        var nextIndex = ActiveIndex - 1;
+        var previousIndex = ActiveIndex - 1;
         // Without Circular, it stays on the first item instead of wrapping.
-        if (nextIndex < 0)
-            nextIndex = Circular ? _items.Count - 1 : 0;
+        if (previousIndex < 0)
+            previousIndex = Circular ? _items.Count - 1 : 0;
 
-        return GoToAsync(_items[nextIndex].ResolvedValue);
+        return GoToAsync(_items[previousIndex].ResolvedValue);
     }
 
     /// <summary>

@@ -55,13 +55,13 @@ public class NeoCarouselItem : ComponentBase, IDisposable
         {
             // Only a non-negative index yields a number; a missing parent or an index below zero
             // gives the bare label. Index 0 reads as "Diapositiva 1".
-            var itemNumber = Parent?.GetItemIndex(this) is { } index and >= 0
+            var slideLabel = Parent?.GetItemIndex(this) is { } index and >= 0
                 ? $"Diapositiva {index + 1}"
                 : "Diapositiva";
 
             return string.IsNullOrWhiteSpace(Title)
-                ? itemNumber
-                : $"{itemNumber}: {Title}";
+                ? slideLabel
+                : $"{slideLabel}: {Title}";
         }
     }
 

@@ -32,8 +32,8 @@ public class NeoInfoLabel : ComponentBase
         // Medium.
         __builder.AddComponentParameter(8, "Size", Size == InfoLabelSize.Small ? LabelSize.Small : Size == InfoLabelSize.Large ? LabelSize.Large : LabelSize.Medium);
         __builder.AddComponentParameter(9, "Weight", Weight);
-        __builder.AddAttribute(10, "ChildContent", (RenderFragment)(__builder2 => {
-            __builder2.AddContent(11, ChildContent);
+        __builder.AddAttribute(10, "ChildContent", (RenderFragment)(content => {
+            content.AddContent(11, ChildContent);
         }
         ));
         __builder.CloseComponent();

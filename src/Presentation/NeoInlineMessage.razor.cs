@@ -23,18 +23,18 @@ public class NeoInlineMessage : ComponentBase
             __builder.AddComponentParameter(5, "FadeIn", FadeIn);
             __builder.AddComponentParameter(6, "Class", InlineMessageClass);
             __builder.AddComponentParameter(7, "Style", Style);
-            __builder.AddAttribute(8, "ChildContent", (RenderFragment)(__builder2 => {
+            __builder.AddAttribute(8, "ChildContent", (RenderFragment)(content => {
                 // ChildContent wins over Message. If neither is set, the bar renders with an empty
                 // body, and a whitespace-only Message is dropped.
                 if (ChildContent != null)
                 {
-                    __builder2.AddContent(9, ChildContent);
+                    content.AddContent(9, ChildContent);
                 }
                 else
                 {
                     if (!string.IsNullOrWhiteSpace(Message))
                     {
-                        __builder2.AddContent(10, Message);
+                        content.AddContent(10, Message);
                     }
                 }
             }
@@ -85,12 +85,12 @@ public class NeoInlineMessage : ComponentBase
         {
             // The intent class is derived from the enum name, for example an intent named Warning
             // yields "intent-warning".
-            string value = "intent-" + Intent.ToString().ToLowerInvariant();
+            string intentClass = "intent-" + Intent.ToString().ToLowerInvariant();
             if (!string.IsNullOrWhiteSpace(Class))
             {
-                return "neo-inline-message " + value + " " + Class;
+                return "neo-inline-message " + intentClass + " " + Class;
             }
-            return "neo-inline-message " + value;
+            return "neo-inline-message " + intentClass;
         }
     }
 }

@@ -254,19 +254,19 @@ public class NeoKpiCard : ComponentBase
 
     private string GetVariationClasses()
     {
-        List<string> list = new List<string> { "neo-kpi-card-variation" };
+        List<string> classes = new List<string> { "neo-kpi-card-variation" };
         bool? improvement = IsVariationImprovement();
-        string item;
+        string trendClass;
         if (improvement.HasValue)
         {
-            item = improvement.GetValueOrDefault() ? "trend-good" : "trend-bad";
+            trendClass = improvement.GetValueOrDefault() ? "trend-good" : "trend-bad";
         }
         else
         {
-            item = "trend-stable";
+            trendClass = "trend-stable";
         }
-        list.Add(item);
-        return string.Join(" ", list);
+        classes.Add(trendClass);
+        return string.Join(" ", classes);
     }
 
     private string GetSparklineColor()
@@ -345,26 +345,26 @@ public class NeoKpiCard : ComponentBase
 
     private string GetClasses()
     {
-        List<string> list = new List<string>
+        List<string> classes = new List<string>
         {
             "neo-kpi-card",
             "size-" + Size.ToString().ToLowerInvariant()
         };
         if (HasClick)
         {
-            list.Add("is-clickable");
+            classes.Add("is-clickable");
         }
         if (!string.IsNullOrWhiteSpace(IconKey))
         {
             // Any IconPosition other than Before is classed as after, although the icon itself
             // renders only for Before or After.
-            list.Add((IconPosition == IconPosition.Before) ? "has-icon-before" : "has-icon-after");
+            classes.Add((IconPosition == IconPosition.Before) ? "has-icon-before" : "has-icon-after");
         }
         if (!string.IsNullOrWhiteSpace(Class))
         {
-            list.Add(Class);
+            classes.Add(Class);
         }
-        return string.Join(" ", list);
+        return string.Join(" ", classes);
     }
 
     private string GetIconChipStyle()

@@ -53,12 +53,12 @@ public class NeoSkeleton : ComponentBase
         get
         {
             // The leading spaces in both parts let them be joined directly after the base class.
-            var baseClass = Animated ? " neo-skeleton-animated" : string.Empty;
+            var animatedClass = Animated ? " neo-skeleton-animated" : string.Empty;
             var variantClass = $" variant-{Variant.ToString().ToLowerInvariant()}";
 
             return string.IsNullOrWhiteSpace(Class)
-                ? $"neo-skeleton{baseClass}{variantClass}"
-                : $"neo-skeleton{baseClass}{variantClass} {Class}";
+                ? $"neo-skeleton{animatedClass}{variantClass}"
+                : $"neo-skeleton{animatedClass}{variantClass} {Class}";
         }
     }
 

@@ -45,8 +45,8 @@ public sealed class LocalStorageNeoRibbonStateStore : INeoRibbonStateStore
     {
         // Every save is stamped with schema version 1, whatever version the caller's state
         // carried.
-        var normalized = state with { SchemaVersion = 1 };
-        var json = JsonSerializer.Serialize(normalized, JsonOptions);
+        var versioned = state with { SchemaVersion = 1 };
+        var json = JsonSerializer.Serialize(versioned, JsonOptions);
         return _js.InvokeVoidAsync("localStorage.setItem", cancellationToken, _key, json);
     }
 }

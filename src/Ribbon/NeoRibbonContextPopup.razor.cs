@@ -25,14 +25,14 @@ public partial class NeoRibbonContextPopup : ComponentBase
     private bool _focusOnRender;
     private ElementReference _popup;
     private ElementReference _origin;
-    private string _xpx = "0px";
-    private string _ypx = "0px";
+    private string _left = "0px";
+    private string _top = "0px";
 
     private Task OpenAsync(MouseEventArgs args)
     {
         // Client coordinates are used as the popup's left and top offsets.
-        _xpx = FormattableString.Invariant($"{args.ClientX}px");
-        _ypx = FormattableString.Invariant($"{args.ClientY}px");
+        _left = FormattableString.Invariant($"{args.ClientX}px");
+        _top = FormattableString.Invariant($"{args.ClientY}px");
         // Without a cascading Ribbon the popup never opens.
         _isOpen = Ribbon is not null;
         _focusOnRender = _isOpen;

@@ -105,7 +105,7 @@ public class NeoRibbonGroup : ComponentBase, IDisposable
     {
         var info = SizeDefinition is { } sizeDefinition ? NeoRibbonSizeDefinitionCatalog.Get(sizeDefinition) : null;
         var classes = "neo-ribbon-group size-" + _calculatedSize.ToString().ToLowerInvariant()
-            + (SizeDefinition is { } key ? " size-definition-" + NeoRibbonSizeDefinitionCatalog.CssKey(key) : string.Empty)
+            + (SizeDefinition is { } definition ? " size-definition-" + NeoRibbonSizeDefinitionCatalog.CssKey(definition) : string.Empty)
             + (IsCollapsed && !IsPopup ? " is-collapsed" : string.Empty);
 
         builder.OpenElement(0, "div");

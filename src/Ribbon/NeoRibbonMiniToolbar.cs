@@ -22,16 +22,16 @@ public class NeoRibbonMiniToolbar : ComponentBase
         __builder.OpenComponent<CascadingValue<NeoRibbonContextPopupContext>>(4);
         __builder.AddComponentParameter(5, "Value", _popupContext);
         __builder.AddComponentParameter(6, "IsFixed", true);
-        __builder.AddComponentParameter(7, "ChildContent", (RenderFragment)((__builder2) =>
+        __builder.AddComponentParameter(7, "ChildContent", (RenderFragment)((presentation) =>
         {
-            __builder2.OpenComponent<CascadingValue<NeoRibbonControlPresentationContext>>(8);
-            __builder2.AddComponentParameter(9, "Value", _presentationContext);
-            __builder2.AddComponentParameter(10, "IsFixed", true);
-            __builder2.AddComponentParameter(11, "ChildContent", (RenderFragment)((__builder3) =>
+            presentation.OpenComponent<CascadingValue<NeoRibbonControlPresentationContext>>(8);
+            presentation.AddComponentParameter(9, "Value", _presentationContext);
+            presentation.AddComponentParameter(10, "IsFixed", true);
+            presentation.AddComponentParameter(11, "ChildContent", (RenderFragment)((content) =>
             {
-                __builder3.AddContent(12, ChildContent);
+                content.AddContent(12, ChildContent);
             }));
-            __builder2.CloseComponent();
+            presentation.CloseComponent();
         }));
         __builder.CloseComponent();
         __builder.CloseElement();

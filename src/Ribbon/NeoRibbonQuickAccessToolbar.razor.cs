@@ -100,13 +100,13 @@ public class NeoRibbonQuickAccessToolbar : ComponentBase, IDisposable
             __builder.OpenComponent<CascadingValue<NeoRibbonQuickAccessItemContext>>(6);
             __builder.AddComponentParameter(7, "Value", _itemContext);
             __builder.AddComponentParameter(8, "IsFixed", true);
-            __builder.AddComponentParameter(9, "ChildContent", (RenderFragment)((__builder2) =>
+            __builder.AddComponentParameter(9, "ChildContent", (RenderFragment)((content) =>
             {
-                __builder2.OpenComponent<NeoRibbonCommandRegistration>(10);
-                __builder2.AddComponentParameter(11, "Command", item.Command);
-                __builder2.CloseComponent();
-                __builder2.AddMarkupContent(12, "\n            ");
-                __builder2.AddContent(13, RenderCommand(item.Command));
+                content.OpenComponent<NeoRibbonCommandRegistration>(10);
+                content.AddComponentParameter(11, "Command", item.Command);
+                content.CloseComponent();
+                content.AddMarkupContent(12, "\n            ");
+                content.AddContent(13, RenderCommand(item.Command));
             }
             ));
             __builder.CloseComponent();
