@@ -118,9 +118,8 @@ public class NeoFunnel : ComponentBase
             builder.AddAttribute(15, "role", "img");
             builder.AddAttribute(16, "aria-label", GetAriaLabel());
 
-            for (var i = 0; i < Stages.Count; i++)
+            for (var index = 0; index < Stages.Count; index++)
             {
-                var index = i;
                 var stage = Stages[index];
                 var labelPoint = GetLabelPoint(index);
 
@@ -173,9 +172,8 @@ public class NeoFunnel : ComponentBase
             builder.AddMarkupContent(45, "<caption>Etapas del embudo</caption>\n            ");
             builder.AddMarkupContent(46, "<thead><tr><th>Etapa</th>\n                    <th>Valor</th>\n                    <th>Conversión desde etapa anterior</th></tr></thead>\n            ");
             builder.OpenElement(47, "tbody");
-            for (var i = 0; i < Stages.Count; i++)
+            for (var index = 0; index < Stages.Count; index++)
             {
-                var index = i;
                 builder.OpenElement(48, "tr");
                 builder.OpenElement(49, "td");
                 builder.AddContent(50, Stages[index].Label);

@@ -212,8 +212,7 @@ public class NeoGauge : ComponentBase
     private (double X, double Y) GetNeedleTip()
     {
         // The needle reaches 82% of the radius, so its tip stays inside the coloured band.
-        var tip = PointAt(ValueToTheta(Value), GetRadius() * 0.82);
-        return (tip.X, tip.Y);
+        return PointAt(ValueToTheta(Value), GetRadius() * 0.82);
     }
 
     private (double X, double Y) GetMinLabelPoint()

@@ -87,7 +87,7 @@ public static class NeoGridFilterEngine
     /// operators.
     /// </summary>
     public static IReadOnlyList<NeoGridFilterOperator> GetOperators<TGridItem>(NeoGridFilterDefinition<TGridItem> definition)
-        => definition.Operators is { Count: > 0 } defined
+        => definition.Operators is { Count: > 0 }
             ? definition.Operators
             : GetDefaultOperators(definition.Type);
 

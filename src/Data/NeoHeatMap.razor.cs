@@ -217,10 +217,7 @@ public class NeoHeatMap : ComponentBase
     private static string FormatValue(double value) => value.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture);
 
     private string GetTileStyle(double value)
-    {
-        var color = GetColorForValue(value);
-        return $"--neo-heatmap-tile-color:{color}";
-    }
+        => $"--neo-heatmap-tile-color:{GetColorForValue(value)}";
 
     private string GetLegendGradientStyle()
     {

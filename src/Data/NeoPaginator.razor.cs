@@ -324,9 +324,8 @@ public class NeoPaginator : ComponentBase, IDisposable
         await CurrentPageIndexChanged.InvokeAsync(pageIndex);
     }
 
-    private async Task HandleItemsPerPageChangedAsync(int newValue)
+    private async Task HandleItemsPerPageChangedAsync(int value)
     {
-        var value = newValue;
         // Non-positive sizes and the current size are ignored, so no reset or callback happens.
         if (value <= 0 || value == State.ItemsPerPage)
         {

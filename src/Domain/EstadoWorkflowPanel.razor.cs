@@ -68,7 +68,7 @@ public class EstadoWorkflowPanel<TEntity> : ComponentBase
             builder.OpenComponent<NeoAlert>(5);
             builder.AddComponentParameter(6, "Intent", NeoAlertIntent.Error);
             builder.AddComponentParameter(7, "Title", "No se pudo completar la operación");
-            builder.AddComponentParameter(8, "Message", ErrorMessage ?? _executionError);
+            builder.AddComponentParameter(8, "Message", ErrorMessage);
             builder.AddComponentParameter(9, "Closable", false);
             builder.CloseComponent();
         }

@@ -260,8 +260,7 @@ public class NeoColorPicker : ComponentBase
     {
         if (IsEffectivelyDisabled) return;
         if (!int.TryParse(args.Value?.ToString(), out var percent)) return;
-        var nuevo = ApplyAlpha(Value, percent);
-        await SetValue(nuevo);
+        await SetValue(ApplyAlpha(Value, percent));
     }
 
     /// <summary>

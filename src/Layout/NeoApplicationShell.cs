@@ -234,8 +234,7 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
             ? null
             : _ => builder =>
             {
-                var index = 0;
-                if (FooterActions is not null) builder.AddContent(index++, FooterActions);
+                if (FooterActions is not null) builder.AddContent(0, FooterActions);
             };
 
     /// <summary>

@@ -557,8 +557,7 @@ public partial class NeoRibbon : ComponentBase, IAsyncDisposable
         _stateSaveCancellation?.Cancel();
         _stateSaveCancellation?.Dispose();
         _stateSaveCancellation = new CancellationTokenSource();
-        var cancellation = _stateSaveCancellation.Token;
-        _stateSaveTask = PersistStateAsync(cancellation);
+        _stateSaveTask = PersistStateAsync(_stateSaveCancellation.Token);
     }
 
     private async Task PersistStateAsync(CancellationToken cancellation)

@@ -198,7 +198,7 @@ public class NeoRibbonPage : ComponentBase
                 // Disabled items are left out of the list entirely rather than shown inactive. If
                 // every item is disabled, the button and an empty list still render, because the
                 // check above counts all items.
-                foreach (var launcherItem in AppLauncherItems!.Where(entry => !entry.Disabled))
+                foreach (var launcherItem in launcherItems.Where(entry => !entry.Disabled))
                 {
                     // An item with a URL becomes a link; without one it becomes a plain span, so
                     // it shows but cannot be followed.

@@ -174,11 +174,10 @@ public class NeoNavCategory : ComponentBase
                 __builder.OpenElement(35, "button");
                 __builder.AddAttribute(36, "class", "neo-nav-subitem-btn");
 
-                // Copied per iteration so each handler keeps its own child's key and position.
-                var capturedChildKey = childKey;
+                // Copied per iteration so each handler keeps its own child's position.
                 var capturedChildIdx = childVisibleIdx;
-                __builder.AddAttribute(37, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleChildClick(capturedChildKey!)));
-                __builder.AddAttribute(38, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, (KeyboardEventArgs e) => HandleChildKeyDown(e, capturedChildKey!, capturedChildIdx)));
+                __builder.AddAttribute(37, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleChildClick(childKey)));
+                __builder.AddAttribute(38, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, (KeyboardEventArgs e) => HandleChildKeyDown(e, childKey, capturedChildIdx)));
                 __builder.AddAttribute(40, "type", "button");
                 __builder.AddAttribute(41, "aria-current", childSelected ? "page" : null);
                 __builder.AddAttribute(42, "aria-disabled", child.IsDisabled ? "true" : null);

@@ -119,8 +119,7 @@ public sealed class NeoDialogService
 
         if (Confirmation is not null)
         {
-            var current = Confirmation.Value;
-            current.Handle.Complete(null);
+            Confirmation.Value.Handle.Complete(null);
         }
 
         Confirmation = null;

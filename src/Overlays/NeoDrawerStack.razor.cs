@@ -239,8 +239,7 @@ public class NeoDrawerStack : ComponentBase, IAsyncDisposable
     {
         if (IsOpen)
         {
-        IReadOnlyList<NeoDrawerStackItem> itemsToRender = Items;
-        if (itemsToRender is not { Count: > 0 })
+        if (Items is not { Count: > 0 })
             return;
 
         __builder.OpenElement(0, "div");

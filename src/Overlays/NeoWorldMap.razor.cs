@@ -380,11 +380,9 @@ public class NeoWorldMap :
 
     private async Task<IJSObjectReference> ImportModuleAsync()
     {
-        var module = await JS.InvokeAsync<IJSObjectReference>(
+        return await JS.InvokeAsync<IJSObjectReference>(
             "import",
             "./_content/SolleVo.UiKit.Blazor/js/neo-worldmap.js");
-
-        return module;
     }
 
     private async Task SyncAllToJs()

@@ -126,11 +126,8 @@ public class NeoApprovalChain : ComponentBase
             __builder.OpenElement(10, "div");
             __builder.AddAttribute(11, "class", "neo-approval-chain-list");
             __builder.AddAttribute(12, "role", "list");
-            for (int i = 0; i < Steps.Count; i++)
+            for (int index = 0; index < Steps.Count; index++)
             {
-                // Copies the loop variable so that per-step values are fixed while this iteration
-                // builds its markup.
-                var index = i;
                 var step = Steps[index];
                 __builder.OpenElement(13, "div");
                 __builder.AddAttribute(14, "class", GetStepClasses(step, index));

@@ -288,9 +288,7 @@ public class NeoKpiCard : ComponentBase
     {
         if (TargetValue.HasValue)
         {
-            double? targetValue = TargetValue;
-            bool isZero = targetValue.GetValueOrDefault() == 0.0;
-            if (!isZero)
+            if (TargetValue.Value != 0.0)
             {
                 return Value / TargetValue.Value;
             }
