@@ -44,22 +44,22 @@ function loadGoogle(apiKey) {
     return googleLoad;
 }
 
-async function createLeaflet(mapEl, o, notify) {
-    const L = await loadLeaflet(o);
+async function createLeaflet(mapEl, options, notify) {
+    const L = await loadLeaflet(options);
     const map = L.map(mapEl, {
-        zoomControl: o.interactive, dragging: o.interactive, scrollWheelZoom: o.interactive,
-        doubleClickZoom: o.interactive, boxZoom: o.interactive, keyboard: o.interactive, touchZoom: o.interactive
-    }).setView([o.latitude, o.longitude], o.zoom);
-    L.tileLayer(o.tileUrlTemplate, { attribution: o.attribution, maxZoom: 19 }).addTo(map);
+        zoomControl: options.interactive, dragging: options.interactive, scrollWheelZoom: options.interactive,
+        doubleClickZoom: options.interactive, boxZoom: options.interactive, keyboard: options.interactive, touchZoom: options.interactive
+    }).setView([options.latitude, options.longitude], options.zoom);
+    L.tileLayer(options.tileUrlTemplate, { attribution: options.attribution, maxZoom: 19 }).addTo(map);
 
     let marker = null;
     const place = (lat, lon) => {
         if (marker) return marker.setLatLng([lat, lon]);
-        marker = L.marker([lat, lon], { draggable: o.draggable, keyboard: o.interactive }).addTo(map);
+        marker = L.marker([lat, lon], { draggable: options.draggable, keyboard: options.interactive }).addTo(map);
         marker.on('dragend', () => { const p = marker.getLatLng().wrap(); notify(p.lat, p.lng); });
     };
-    if (o.marker) place(o.latitude, o.longitude);
-    if (o.interactive) map.on('click', e => { const p = e.latlng.wrap(); notify(p.lat, p.lng); });
+    if (options.marker) place(options.latitude, options.longitude);
+    if (options.interactive) map.on('click', e => { const p = e.latlng.wrap(); notify(p.lat, p.lng); });
 
     return {
         setLocation(lat, lon, zoom) { place(lat, lon); map.setView([lat, lon], zoom); },
@@ -68,22 +68,22 @@ async function createLeaflet(mapEl, o, notify) {
     };
 }
 
-async function createGoogle(mapEl, o, notify) {
-    const g = await loadGoogle(o.apiKey);
+async function createGoogle(mapEl, options, notify) {
+    const g = await loadGoogle(options.apiKey);
     const map = new g.Map(mapEl, {
-        center: { lat: o.latitude, lng: o.longitude }, zoom: o.zoom, mapId: o.googleMapId || undefined,
-        disableDefaultUI: !o.interactive, gestureHandling: o.interactive ? 'auto' : 'none',
-        keyboardShortcuts: o.interactive, clickableIcons: false
+        center: { lat: options.latitude, lng: options.longitude }, zoom: options.zoom, mapId: options.googleMapId || undefined,
+        disableDefaultUI: !options.interactive, gestureHandling: options.interactive ? 'auto' : 'none',
+        keyboardShortcuts: options.interactive, clickableIcons: false
     });
 
     let marker = null;
     const place = (lat, lon) => {
         if (marker) return marker.setPosition({ lat, lng: lon });
-        marker = new g.Marker({ map, position: { lat, lng: lon }, draggable: o.draggable });
+        marker = new g.Marker({ map, position: { lat, lng: lon }, draggable: options.draggable });
         marker.addListener('dragend', e => notify(e.latLng.lat(), e.latLng.lng()));
     };
-    if (o.marker) place(o.latitude, o.longitude);
-    if (o.interactive) map.addListener('click', e => notify(e.latLng.lat(), e.latLng.lng()));
+    if (options.marker) place(options.latitude, options.longitude);
+    if (options.interactive) map.addListener('click', e => notify(e.latLng.lat(), e.latLng.lng()));
 
     return {
         google: g,

@@ -9,7 +9,7 @@ const NS = 'http://www.w3.org/2000/svg';
 const WIDTH = 1000;
 const WORLD = { minX: 0, maxX: WIDTH, minY: y(84), maxY: y(-58) };
 
-const s = {
+const settings = {
     defaultFill: '#ddd', hoverFill: '#bbb', selectedFill: '#0f6cbd', selectedBorder: '#0c3b5e',
     borderBrush: '#fff', borderThickness: 0.75, showBorders: true,
     fills: {}, values: {}, colorScale: null, useColorScale: false, tooltips: true, selected: null,
@@ -73,7 +73,7 @@ async function fetchRegions(file) {
 // Value -> colour between the scale's stops (data units, clamped to MinValue..MaxValue); stops that all
 // share one value are spread evenly over MinValue..MaxValue. color-mix keeps CSS variables usable.
 function scaleColor(value) {
-    const scale = s.colorScale;
+    const scale = settings.colorScale;
     let stops = (scale?.stops ?? []).filter(stop => stop?.color);
     if (!stops.length) return null;
     const min = scale.minValue, max = scale.maxValue, ranged = max > min;
@@ -91,17 +91,17 @@ function scaleColor(value) {
 }
 
 function regionFill(code) {
-    if (code === s.selected) return s.selectedFill;
-    if (code === map.hovered) return s.hoverFill;
-    if (s.useColorScale && typeof s.values[code] === 'number') {
-        const color = scaleColor(s.values[code]);
+    if (code === settings.selected) return settings.selectedFill;
+    if (code === map.hovered) return settings.hoverFill;
+    if (settings.useColorScale && typeof settings.values[code] === 'number') {
+        const color = scaleColor(settings.values[code]);
         if (color) return color;
     }
-    return s.fills[code] ?? s.defaultFill;
+    return settings.fills[code] ?? settings.defaultFill;
 }
 
-const regions = () => (s.mode === 'CountryRegions' && map.country ? map.country.regions : map.world) ?? [];
-const homeBounds = () => s.mode === 'CountryRegions' && map.country ? map.country.bounds : WORLD;
+const regions = () => (settings.mode === 'CountryRegions' && map.country ? map.country.regions : map.world) ?? [];
+const homeBounds = () => settings.mode === 'CountryRegions' && map.country ? map.country.bounds : WORLD;
 
 function unionBounds(list) {
     return list.reduce((b, r) => ({
@@ -113,8 +113,8 @@ function unionBounds(list) {
 // ---- view: zoom 1 shows the mode's home bounds; the viewBox follows the container's aspect ----
 
 function baseSize() {
-    const h = homeBounds(), w = map.svg.clientWidth || 1, ht = map.svg.clientHeight || 1, aspect = w / ht;
-    const bw = (h.maxX - h.minX) * 1.04, bh = (h.maxY - h.minY) * 1.04;
+    const home = homeBounds(), width = map.svg.clientWidth || 1, height = map.svg.clientHeight || 1, aspect = width / height;
+    const bw = (home.maxX - home.minX) * 1.04, bh = (home.maxY - home.minY) * 1.04;
     return bw / bh > aspect ? [bw, bw / aspect] : [bh * aspect, bh];
 }
 
@@ -171,22 +171,22 @@ function styleRegions() {
     if (!map) return;
     for (const [code, { path }] of map.paths) {
         path.style.fill = regionFill(code);
-        const selected = code === s.selected;
-        path.style.stroke = selected ? s.selectedBorder : s.showBorders ? s.borderBrush : 'none';
-        path.style.strokeWidth = `${selected ? Math.max(s.borderThickness, 1.5) : s.borderThickness}`;
+        const selected = code === settings.selected;
+        path.style.stroke = selected ? settings.selectedBorder : settings.showBorders ? settings.borderBrush : 'none';
+        path.style.strokeWidth = `${selected ? Math.max(settings.borderThickness, 1.5) : settings.borderThickness}`;
     }
-    const selected = map.paths.get(s.selected);
+    const selected = map.paths.get(settings.selected);
     if (selected) map.regionLayer.appendChild(selected.path);
     drawHalo();
 }
 
 // Hover and selection redraw only the halo; markers keep their elements under the pointer.
 function drawHalo() {
-    const halo = map.overlays[0], active = map.paths.get(s.selected ?? map.hovered);
+    const halo = map.overlays[0], active = map.paths.get(settings.selected ?? map.hovered);
     halo.replaceChildren();
-    if (s.showHalo && active) {
+    if (settings.showHalo && active) {
         const ring = el('path', { d: active.region.d, fill: 'none', 'vector-effect': 'non-scaling-stroke' }, halo);
-        Object.assign(ring.style, { stroke: s.haloBrush, strokeWidth: `${s.haloThickness}`, strokeOpacity: '0.45' });
+        Object.assign(ring.style, { stroke: settings.haloBrush, strokeWidth: `${settings.haloThickness}`, strokeOpacity: '0.45' });
     }
 }
 
@@ -197,10 +197,10 @@ function drawOverlays() {
     for (const layer of map.overlays.slice(1)) layer.replaceChildren();
     drawHalo();
 
-    if (s.showHeatmap && s.heatPoints.length) {
+    if (settings.showHeatmap && settings.heatPoints.length) {
         // Points are summed per screen cell; each cell is one soft spot, its opacity from its weight.
-        const cells = new Map(), cell = Math.max(1, s.heatCellSize) * k;
-        for (const p of s.heatPoints.slice(0, s.heatMaxPoints)) {
+        const cells = new Map(), cell = Math.max(1, settings.heatCellSize) * k;
+        for (const p of settings.heatPoints.slice(0, settings.heatMaxPoints)) {
             const px = x(p.longitude), py = y(p.latitude), key = `${Math.floor(px / cell)}:${Math.floor(py / cell)}`;
             const c = cells.get(key) ?? { x: 0, y: 0, w: 0 };
             const w = p.weight ?? 1;
@@ -210,35 +210,35 @@ function drawOverlays() {
         const top = Math.max(...[...cells.values()].map(c => c.w)) || 1;
         for (const c of cells.values()) {
             if (c.w <= 0) continue;
-            const spot = el('circle', { cx: c.x / c.w, cy: c.y / c.w, r: s.heatRadius * k, fill: `url(#${map.gradientId})` }, heat);
-            spot.style.opacity = `${Math.min(1, s.heatOpacity * s.heatIntensity * (0.35 + 0.65 * c.w / top))}`;
+            const spot = el('circle', { cx: c.x / c.w, cy: c.y / c.w, r: settings.heatRadius * k, fill: `url(#${map.gradientId})` }, heat);
+            spot.style.opacity = `${Math.min(1, settings.heatOpacity * settings.heatIntensity * (0.35 + 0.65 * c.w / top))}`;
         }
     }
 
-    if (s.showConnections) {
-        for (const line of s.connections) {
+    if (settings.showConnections) {
+        for (const line of settings.connections) {
             const x0 = x(line.fromLongitude), y0 = y(line.fromLatitude), x1 = x(line.toLongitude), y1 = y(line.toLatitude);
             const mx = (x0 + x1) / 2 - (y1 - y0) * 0.2, my = (y0 + y1) / 2 + (x1 - x0) * 0.2;
             const path = el('path', { d: `M${x0},${y0}Q${mx},${my} ${x1},${y1}`, fill: 'none', 'vector-effect': 'non-scaling-stroke' }, connections);
-            Object.assign(path.style, { stroke: line.stroke || s.connStroke, strokeWidth: `${line.strokeThickness ?? s.connThickness}` });
+            Object.assign(path.style, { stroke: line.stroke || settings.connStroke, strokeWidth: `${line.strokeThickness ?? settings.connThickness}` });
         }
     }
 
-    if (s.showMarkers) {
-        for (const marker of s.markers) {
+    if (settings.showMarkers) {
+        for (const marker of settings.markers) {
             const dot = el('circle', {
-                cx: x(marker.longitude), cy: y(marker.latitude), r: (marker.size ?? s.markerSize) / 2 * k,
+                cx: x(marker.longitude), cy: y(marker.latitude), r: (marker.size ?? settings.markerSize) / 2 * k,
                 'data-marker': marker.id, 'vector-effect': 'non-scaling-stroke'
             }, markers);
-            Object.assign(dot.style, { fill: marker.fill || s.markerFill, stroke: marker.stroke || s.markerStroke, strokeWidth: '1.5', cursor: 'pointer' });
+            Object.assign(dot.style, { fill: marker.fill || settings.markerFill, stroke: marker.stroke || settings.markerStroke, strokeWidth: '1.5', cursor: 'pointer' });
         }
     }
 
-    if (s.showLabels && map.zoom >= s.labelMinZoom) {
-        const list = [...map.paths.values()].map(p => p.region).sort((a, b) => b.area - a.area).slice(0, s.maxLabels);
+    if (settings.showLabels && map.zoom >= settings.labelMinZoom) {
+        const list = [...map.paths.values()].map(p => p.region).sort((a, b) => b.area - a.area).slice(0, settings.maxLabels);
         for (const region of list) {
             const text = el('text', { x: region.label[0], y: region.label[1], 'text-anchor': 'middle', 'dominant-baseline': 'middle' }, labels);
-            Object.assign(text.style, { fill: s.labelColor, fontSize: `${s.labelFontSize * k}px`, pointerEvents: 'none' });
+            Object.assign(text.style, { fill: settings.labelColor, fontSize: `${settings.labelFontSize * k}px`, pointerEvents: 'none' });
             text.textContent = region.name;
         }
     }
@@ -257,7 +257,7 @@ function showTooltip(event, text) {
 }
 
 function regionTooltip(region) {
-    const value = s.values[region.code];
+    const value = settings.values[region.code];
     return typeof value === 'number' ? `${region.name}: ${value.toLocaleString()}` : region.name;
 }
 
@@ -275,13 +275,13 @@ function onPointerMove(event) {
     }
     const markerId = event.target.getAttribute?.('data-marker');
     if (markerId != null) {
-        const marker = s.markers.find(m => `${m.id}` === markerId);
-        showTooltip(event, s.markerTooltips && marker ? [marker.title, marker.subtitle].filter(Boolean).join(' · ') : null);
+        const marker = settings.markers.find(m => `${m.id}` === markerId);
+        showTooltip(event, settings.markerTooltips && marker ? [marker.title, marker.subtitle].filter(Boolean).join(' · ') : null);
         return;
     }
     const code = event.target.getAttribute?.('data-code');
     const hit = code ? map.paths.get(code) : null;
-    showTooltip(event, s.tooltips && hit ? regionTooltip(hit.region) : null);
+    showTooltip(event, settings.tooltips && hit ? regionTooltip(hit.region) : null);
     if ((code ?? null) === map.hovered) return;
     map.hovered = code ?? null;
     styleRegions();
@@ -294,7 +294,7 @@ function onClick(event) {
     if (markerId != null) { call('OnMarkerClicked', markerId); return; }
     const hit = map.paths.get(event.target.getAttribute?.('data-code'));
     if (!hit) return;
-    s.selected = hit.region.code;
+    settings.selected = hit.region.code;
     styleRegions();
     if (map.options.enableFitToRegionOnClick) fit(hit.region.bounds);
     call('OnRegionClicked', hit.region.code, hit.region.name);
@@ -306,7 +306,7 @@ function listen(target, type, handler, options) {
 }
 
 function showMode() {
-    const key = `${s.mode}|${map.country?.code ?? ''}|${map.world ? 1 : 0}`;
+    const key = `${settings.mode}|${map.country?.code ?? ''}|${map.world ? 1 : 0}`;
     if (key === map.shown) return;
     map.shown = key;
     drawRegions();
@@ -316,7 +316,7 @@ function showMode() {
 
 // ---- the module's API, as NeoWorldMap.razor.cs calls it ----
 
-const setter = (key, restyle = styleRegions) => value => { s[key] = value; if (map) restyle(); };
+const setter = (key, restyle = styleRegions) => value => { settings[key] = value; if (map) restyle(); };
 const overlay = key => setter(key, drawOverlays);
 
 export const NeoWorldMap = {
@@ -353,7 +353,7 @@ export const NeoWorldMap = {
             listen(svg, 'wheel', e => { e.preventDefault(); setZoom(map.zoom * (e.deltaY < 0 ? 1.2 : 1 / 1.2), ...svgPoint(e)); }, { passive: false });
         }
         if (options.enableDoubleClickZoom) {
-            listen(svg, 'dblclick', e => { e.preventDefault(); setZoom(map.zoom * s.zoomStep, ...svgPoint(e)); });
+            listen(svg, 'dblclick', e => { e.preventDefault(); setZoom(map.zoom * settings.zoomStep, ...svgPoint(e)); });
         }
         const resize = new ResizeObserver(() => applyView());
         resize.observe(svg);
@@ -433,16 +433,16 @@ export const NeoWorldMap = {
     setHeatIntensity: overlay('heatIntensity'),
     setHeatPoints: value => overlay('heatPoints')([...(value ?? [])]),
     setZoomStep: setter('zoomStep', () => { }),
-    setViewportMode: value => { s.mode = value; if (map) showMode(); },
+    setViewportMode: value => { settings.mode = value; if (map) showMode(); },
 
     fitToWorld() {
-        if (map) fit(s.mode === 'World' ? WORLD : homeBounds());
+        if (map) fit(settings.mode === 'World' ? WORLD : homeBounds());
     },
 
     async fitToCountry(code) {
         if (!map || !code) return;
         code = upper(code);
-        if (s.mode === 'CountryRegions') {
+        if (settings.mode === 'CountryRegions') {
             await NeoWorldMap.loadCountryData(code);
             fit(map.country?.code === code ? map.country.bounds : null);
         } else {
@@ -454,8 +454,8 @@ export const NeoWorldMap = {
         if (map) fit(map.paths.get(upper(code))?.region.bounds);
     },
 
-    zoomIn() { if (map) setZoom(map.zoom * s.zoomStep); },
-    zoomOut() { if (map) setZoom(map.zoom / s.zoomStep); },
+    zoomIn() { if (map) setZoom(map.zoom * settings.zoomStep); },
+    zoomOut() { if (map) setZoom(map.zoom / settings.zoomStep); },
 
     dispose() {
         if (!map) return;
