@@ -133,11 +133,14 @@ public abstract class NeoInputBase<TValue> : InputBase<TValue>
     /// </summary>
     private readonly string _generatedId = $"neo-input-{Guid.NewGuid():N}";
 
+    /// <summary>
+    /// The current culture, so decimal separators and dates follow the user's locale.
+    /// </summary>
+    protected virtual System.Globalization.CultureInfo ParsingCulture => System.Globalization.CultureInfo.CurrentCulture;
+
     protected override bool TryParseValueFromString(string? value, out TValue? result, out string validationErrorMessage)
     {
-        // Parses with the current culture, so decimal separators and dates follow the user's
-        // locale.
-        if (BindConverter.TryConvertTo<TValue>(value, System.Globalization.CultureInfo.CurrentCulture, out var parsedValue))
+        if (BindConverter.TryConvertTo<TValue>(value, ParsingCulture, out var parsedValue))
         {
             result = parsedValue;
             validationErrorMessage = string.Empty;

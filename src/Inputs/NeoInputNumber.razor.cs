@@ -19,16 +19,9 @@ public partial class NeoInputNumber<TValue> : NeoInputBase<TValue> {
     }.Where(x => !string.IsNullOrWhiteSpace(x)));
 
     // The browser's number input reads and sends invariant text whatever the culture.
-    protected override string? FormatValueAsString(TValue? value) => BindConverter.FormatValue(value, System.Globalization.CultureInfo.InvariantCulture)?.ToString();
+    protected override System.Globalization.CultureInfo ParsingCulture => System.Globalization.CultureInfo.InvariantCulture;
 
-    protected override bool TryParseValueFromString(string? value, out TValue? result, out string validationErrorMessage) {
-        if (BindConverter.TryConvertTo(value, System.Globalization.CultureInfo.InvariantCulture, out result)) {
-            validationErrorMessage = string.Empty;
-            return true;
-        }
-
-        return base.TryParseValueFromString(value, out result, out validationErrorMessage);
-    }
+    protected override string? FormatValueAsString(TValue? value) => BindConverter.FormatValue(value, ParsingCulture)?.ToString();
 
     private void OnInput(ChangeEventArgs args) {
         // Sets the raw text so the base class parses it; a null event value becomes null text.
