@@ -259,6 +259,9 @@ public class NeoMenu : ComponentBase
             // Sets the local value before notifying, so the component reflects the change even
             // when no binding is attached.
             IsMenuOpen = true;
+            // The anchored menu ignores these coordinates; opening it updates the button's own
+            // open state through OpenChanged, as a click does.
+            await (_menuButton?.Menu?.OpenAsync(0, 0, 0, 0) ?? Task.CompletedTask);
             await IsMenuOpenChanged.InvokeAsync(true);
             await MenuOpened.InvokeAsync();
         }

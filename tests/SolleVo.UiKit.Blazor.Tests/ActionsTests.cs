@@ -92,8 +92,9 @@ public class ActionsTests : TestBase
         cut.Render(p => p.Add(x => x.Disabled, false));
         cut.Find(".neo-menu").KeyDown(new KeyboardEventArgs { Key = "ArrowDown", AltKey = true });
         Assert.True(opened);
-        cut.Find("fluent-button").Click();
         Assert.NotEmpty(cut.FindAll(".fluent-overlay"));
+        cut.Find("fluent-button").Click();
+        Assert.Empty(cut.FindAll(".fluent-overlay"));
     }
 
     [Theory]
