@@ -268,7 +268,7 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
 
     protected override void OnParametersSet()
     {
-        // Copies the parameter only before a stored value has been loaded, or when the parent
+        // Copies the parameter only until the first render, or when the parent
         // actually changes it. Otherwise every parent re-render would overwrite a state restored
         // from local storage or toggled locally with a stale bound value.
         if (!_stateLoaded || IsNavigationCollapsed != _lastParameterCollapsed)
@@ -284,7 +284,13 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
     {
         // Local storage is read only after the first render, because JS interop is not available
         // during prerendering. Without a key, the state comes from the parameter alone.
-        if (!firstRender || string.IsNullOrWhiteSpace(PersistStateKey))
+        if (!firstRender)
+            return;
+
+        // From now on only a real parameter change overrides a state toggled locally or forced by
+        // the mobile panel.
+        _stateLoaded = true;
+        if (string.IsNullOrWhiteSpace(PersistStateKey))
             return;
 
         try

@@ -112,6 +112,7 @@ public class LayoutTests : TestBase
         var shell = () => cut.Find(".neo-application-shell");
 
         cut.Find(".neo-application-shell-mobile-nav-toggle").Click();
+        cut.Render();
         Assert.Equal("true", shell().GetAttribute("data-mobile-navigation-open"));
         Assert.Equal("expanded", shell().GetAttribute("data-navigation-state"));
 
