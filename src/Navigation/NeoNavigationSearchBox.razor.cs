@@ -177,10 +177,7 @@ public class NeoNavigationSearchBox : ComponentBase
             builder.OpenElement(32, "button");
             builder.AddAttribute(33, "class", "neo-navigation-searchbox-search-button");
             builder.AddAttribute(34, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnSearchClickAsync));
-            // A native button already turns Enter and Space into click, so this handler may raise
-            // SearchClicked alongside onclick for the same key press; OnSearchClickAsync only
-            // blocks repeats while IsSearching is true.
-            builder.AddAttribute(35, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnSearchButtonKeyDownAsync));
+            // A native button already turns Enter and Space into this click.
             builder.AddAttribute(36, "type", "button");
             builder.AddAttribute(37, "disabled", IsSearching);
             builder.AddAttribute(38, "aria-label", "Buscar");
@@ -288,24 +285,14 @@ public class NeoNavigationSearchBox : ComponentBase
 
     private async Task OnSearchClickAsync()
     {
-        // Single guard for every path that starts a search: Enter in the input, button click and
-        // button keys.
+        // Single guard for every path that starts a search: Enter in the input and the button's
+        // click, which its keys raise too.
         if (IsSearching)
         {
             return;
         }
 
         await SearchClicked.InvokeAsync();
-    }
-
-    private async Task OnSearchButtonKeyDownAsync(KeyboardEventArgs args)
-    {
-        // "Spacebar" is the key value reported by some older browsers for the space key; " " is
-        // the standard value.
-        if (args.Key == "Enter" || args.Key == " " || args.Key == "Spacebar")
-        {
-            await OnSearchClickAsync();
-        }
     }
 
     private async Task OnClearClickAsync()

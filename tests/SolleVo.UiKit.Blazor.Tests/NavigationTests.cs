@@ -135,9 +135,15 @@ public class NavigationTests : TestBase
         Assert.Equal("No hay elementos recientes.", recent.Find(".neo-navigation-recent-items-empty-text").TextContent);
 
         string? text = null;
-        var search = Render<NeoNavigationSearchBox>(p => p.Add(x => x.SearchTextChanged, v => text = v));
+        var searches = 0;
+        var search = Render<NeoNavigationSearchBox>(p => p.Add(x => x.SearchTextChanged, v => text = v).Add(x => x.ShowSearchButton, true)
+            .Add(x => x.SearchClicked, () => searches++));
         search.Find("input").Input("fact");
         Assert.Equal("fact", text);
+        // A browser turns Enter on the button into its click, so the button handles no key itself.
+        Assert.Throws<MissingEventHandlerException>(() => search.Find(".neo-navigation-searchbox-search-button").KeyDown(new KeyboardEventArgs { Key = "Enter" }));
+        search.Find(".neo-navigation-searchbox-search-button").Click();
+        Assert.Equal(1, searches);
     }
 
     [Fact]
