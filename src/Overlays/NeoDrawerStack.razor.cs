@@ -441,6 +441,8 @@ public class NeoDrawerStack : ComponentBase, IAsyncDisposable
 
         if (String.IsNullOrWhiteSpace(item.DrawerId) || Items.Any(existing => existing.DrawerId == item.DrawerId))
             throw new ArgumentException("El DrawerId debe ser único y no vacío.", nameof(item));
+        if (Items.Count >= MaxDepth)
+            throw new InvalidOperationException($"La pila admite como máximo {MaxDepth} drawers.");
 
         // An explicit ParentDrawerId is kept. Otherwise the new item's parent becomes the current
         // top drawer, and the CascadeChildren close follows that link.

@@ -330,6 +330,8 @@ public class OverlaysTests : TestBase
         await cut.InvokeAsync(() => cut.Instance.PushAsync(Item("b")));
 
         Assert.Equal("a", h.Items[1].ParentDrawerId);
+        cut.Render(p => p.Add(x => x.MaxDepth, 2));
+        await Assert.ThrowsAsync<InvalidOperationException>(() => cut.InvokeAsync(() => cut.Instance.PushAsync(Item("x"))));
         var sections = cut.FindAll(".neo-drawer-stack-item");
         Assert.Equal(2, sections.Count);
         Assert.Contains("is-inactive", sections[0].ClassName);
