@@ -90,6 +90,7 @@ public partial class NeoNoVncConsoleHost : IAsyncDisposable, INeoVmConsoleTransp
     private string? _lastAssignmentKey;
     private bool _connectionStarted;
     private bool _fullscreenWatcherReady;
+    private bool _fullscreenWatcherTried;
 
     /// <summary>
     /// Portapapeles del guest disponible para copiar.
@@ -211,10 +212,11 @@ public partial class NeoNoVncConsoleHost : IAsyncDisposable, INeoVmConsoleTransp
     /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
-        // The fullscreen watcher is attached only on the first render. If it fails then, no later
-        // render tries again.
-        if (firstRender && ShowFullscreenToggle && _validationError is null)
+        // The fullscreen watcher is attached on the first render with a valid configuration. If it
+        // fails then, no later render tries again.
+        if (!_fullscreenWatcherTried && ShowFullscreenToggle && _validationError is null)
         {
+            _fullscreenWatcherTried = true;
             await EnsureFullscreenWatcherAsync();
         }
 

@@ -153,6 +153,10 @@ public class VmConsoleTests : TestBase
         await cut.InvokeAsync(cut.Instance.PasteClipboardAsync);
         Assert.Contains("todavía no está lista", clipboardError);
         _module.VerifyInvoke("unwatchFullscreen");
+
+        var late = Render<NeoNoVncConsoleHost>(p => p.Add(x => x.VmId, 7).Add(x => x.UserId, "u1").Add(x => x.CourseId, "c2"));
+        late.Render(p => p.Add(x => x.RequestTicketAsync, (_, _) => Task.FromResult("t1")).Add(x => x.BuildProxyWebSocketUri, (_, t) => new Uri("ws://127.0.0.1:5988/?t=" + t)));
+        _module.VerifyInvoke("watchFullscreen", 2);
     }
 
     [Fact]
