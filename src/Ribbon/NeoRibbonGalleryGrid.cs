@@ -175,8 +175,12 @@ public class NeoRibbonGalleryGrid : ComponentBase
         }
     }
 
+    /// <summary>
+    /// A null, empty or whitespace category id all stand for the uncategorised group.
+    /// </summary>
     private IEnumerable<NeoRibbonGalleryItem> ItemsForCategory(string? categoryId)
-        => EffectiveItems.Where(item => string.Equals(item.CategoryId, categoryId, StringComparison.Ordinal));
+        => EffectiveItems.Where(item => (string.IsNullOrWhiteSpace(item.CategoryId) && string.IsNullOrWhiteSpace(categoryId))
+            || string.Equals(item.CategoryId, categoryId, StringComparison.Ordinal));
 
     private string ItemClass(NeoRibbonGalleryItem item)
         => $"neo-ribbon-gallery-item{(item.IsSelected ? " is-selected" : string.Empty)}";

@@ -171,6 +171,8 @@ public class RibbonTests : TestBase
         grid.FindAll("[role=gridcell]")[0].MouseEnter();
         grid.Find("[role=grid]").MouseLeave();
         Assert.Equal(1, cancelled);
+        var blank = Render<NeoRibbonGalleryGrid>(p => p.Add(x => x.Items, new[] { new NeoRibbonGalleryItem("Sin", categoryId: " "), new NeoRibbonGalleryItem("Nula") }));
+        Assert.Equal(["Sin", "Nula"], blank.FindAll("[role=gridcell]").Select(cell => cell.TextContent));
 
         string? shown = null, value = null;
         var preview = new NeoRibbonLivePreview<NeoRibbonGalleryValueItem<string>>
