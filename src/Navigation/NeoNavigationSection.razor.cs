@@ -149,9 +149,10 @@ public class NeoNavigationSection : ComponentBase
             {
                 builder.OpenElement(19, "div");
                 builder.AddAttribute(20, "class", "neo-navigation-section-header-actions");
-                // Stops clicks in the header actions from bubbling to the header, so using an
-                // action does not also collapse or expand the section.
+                // Stops clicks and keys in the header actions from bubbling to the header, so using
+                // an action does not also collapse or expand the section.
                 builder.AddEventStopPropagationAttribute(21, "onclick", true);
+                builder.AddEventStopPropagationAttribute(34, "onkeydown", true);
                 builder.AddContent(22, HeaderActions);
                 builder.CloseElement();
             }

@@ -154,7 +154,10 @@ public class NavigationTests : TestBase
         group.Render(p => p.Add(x => x.IsExpanded, true));
         Assert.Empty(group.FindAll("#d"));
 
-        var section = Render<NeoNavigationSection>(p => p.Add(x => x.Title, "Operaciones").Add(x => x.IsCollapsed, false).Add(x => x.ChildContent, "<p id=\"o\">op</p>"));
+        var section = Render<NeoNavigationSection>(p => p.Add(x => x.Title, "Operaciones").Add(x => x.IsCollapsed, false).Add(x => x.ChildContent, "<p id=\"o\">op</p>")
+            .Add(x => x.HeaderActions, b => { b.OpenElement(0, "button"); b.AddAttribute(1, "onkeydown", (KeyboardEventArgs _) => { }); b.CloseElement(); }));
+        section.Find(".neo-navigation-section-header-actions button").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+        Assert.NotEmpty(section.FindAll("#o"));
         section.Find(".neo-navigation-section-header").Click();
         section.Render(p => p.Add(x => x.IsCollapsed, false));
         Assert.Empty(section.FindAll("#o"));
