@@ -104,9 +104,10 @@ public class NeoNavigationGroup : ComponentBase
             {
                 __builder.OpenElement(22, "div");
                 __builder.AddAttribute(23, "class", "neo-navigation-group-header-actions");
-                // Stops clicks inside the actions from bubbling to the header and toggling the
-                // group.
+                // Stops clicks and keys inside the actions from bubbling to the header and toggling
+                // the group.
                 __builder.AddEventStopPropagationAttribute(24, "onclick", true);
+                __builder.AddEventStopPropagationAttribute(35, "onkeydown", true);
                 __builder.AddContent(25, HeaderActions);
                 __builder.CloseElement();
             }

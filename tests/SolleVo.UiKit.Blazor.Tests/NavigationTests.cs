@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using SolleVo.UiKit.Blazor.Components.Navigation;
@@ -149,13 +150,17 @@ public class NavigationTests : TestBase
     [Fact]
     public void NavigationPane_parts_keep_a_toggle_when_the_parent_re_renders_the_same_value()
     {
-        var group = Render<NeoNavigationGroup>(p => p.Add(x => x.Header, "Documentos").Add(x => x.IsExpanded, true).Add(x => x.ChildContent, "<p id=\"d\">doc</p>"));
+        RenderFragment action = b => { b.OpenElement(0, "button"); b.AddAttribute(1, "onkeydown", (KeyboardEventArgs _) => { }); b.CloseElement(); };
+        var group = Render<NeoNavigationGroup>(p => p.Add(x => x.Header, "Documentos").Add(x => x.IsExpanded, true).Add(x => x.ChildContent, "<p id=\"d\">doc</p>")
+            .Add(x => x.HeaderActions, action));
+        group.Find(".neo-navigation-group-header-actions button").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+        Assert.NotEmpty(group.FindAll("#d"));
         group.Find(".neo-navigation-group-header").Click();
         group.Render(p => p.Add(x => x.IsExpanded, true));
         Assert.Empty(group.FindAll("#d"));
 
         var section = Render<NeoNavigationSection>(p => p.Add(x => x.Title, "Operaciones").Add(x => x.IsCollapsed, false).Add(x => x.ChildContent, "<p id=\"o\">op</p>")
-            .Add(x => x.HeaderActions, b => { b.OpenElement(0, "button"); b.AddAttribute(1, "onkeydown", (KeyboardEventArgs _) => { }); b.CloseElement(); }));
+            .Add(x => x.HeaderActions, action));
         section.Find(".neo-navigation-section-header-actions button").KeyDown(new KeyboardEventArgs { Key = "Enter" });
         Assert.NotEmpty(section.FindAll("#o"));
         section.Find(".neo-navigation-section-header").Click();
