@@ -25,6 +25,7 @@ public class NeoWorldMap :
     private bool _loaded;
     private DotNetObjectReference<NeoWorldMap>? _dotNetRef;
     private double _currentZoom = 1;
+    private double _sentZoom = 1;
     private string? _loadedCountryCode;
     #endregion
 
@@ -66,7 +67,8 @@ public class NeoWorldMap :
 
     /// <summary>
     /// Zoom and the JS zoom callback share one backing field. A parent that passes a fixed Zoom
-    /// writes it back over the value set by OnZoomChanged on its next parameter set.
+    /// writes it back over the value set by OnZoomChanged on its next parameter set, and the map
+    /// is zoomed to it.
     /// </summary>
     [Parameter]
     public double Zoom
@@ -450,6 +452,14 @@ public class NeoWorldMap :
         // The mode is sent last and as the enum member name, so the JS side sees every style and
         // data setter before it switches mode.
         await js.InvokeVoidAsync("NeoWorldMap.setViewportMode", ViewportMode.ToString());
+
+        // Sent after the mode, which resets the view. A zoom the map itself reported through
+        // OnZoomChanged is not sent back.
+        if (Zoom != _sentZoom)
+        {
+            _sentZoom = Zoom;
+            await js.InvokeVoidAsync("NeoWorldMap.setZoom", Zoom);
+        }
     }
 
     #endregion
@@ -497,7 +507,7 @@ public class NeoWorldMap :
     [JSInvokable]
     public async Task OnZoomChanged(double zoom)
     {
-        _currentZoom = zoom;
+        _currentZoom = _sentZoom = zoom;
         await ZoomChanged.InvokeAsync(zoom);
     }
 

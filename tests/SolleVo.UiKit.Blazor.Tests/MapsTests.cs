@@ -179,7 +179,7 @@ public class MapsTests : TestBase
     [Fact]
     public async Task World_map_clicks_hover_and_zoom_come_back_to_the_caller()
     {
-        JSInterop.SetupModule(WorldModule);
+        var module = JSInterop.SetupModule(WorldModule);
         string? selected = null, clicked = null, hovered = null, marker = null;
         double zoom = 0;
         var cut = Render<NeoWorldMap>(p => p
@@ -197,6 +197,12 @@ public class MapsTests : TestBase
         Assert.Equal(("PE-CUS", "PE-CUS", "PE-LIM", "lima", 2.25), (selected, clicked, hovered, marker, zoom));
         Assert.Equal("Cusco", cut.Instance.SelectedRegion!.Name);
         Assert.Equal("Lima", cut.Instance.HoveredRegion!.Name);
+
+        // The reported zoom passed back by the parent is not sent again; a new one is.
+        cut.Render(p => p.Add(x => x.Zoom, 2.25));
+        Assert.Empty(module.Invocations["NeoWorldMap.setZoom"]);
+        cut.Render(p => p.Add(x => x.Zoom, 4d));
+        Assert.Equal(4d, module.Invocations["NeoWorldMap.setZoom"].Single().Arguments[0]);
     }
 
     [Fact]

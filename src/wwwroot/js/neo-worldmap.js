@@ -454,6 +454,7 @@ export const NeoWorldMap = {
         if (map) fit(map.paths.get(upper(code))?.region.bounds);
     },
 
+    setZoom(zoom) { if (map) setZoom(zoom); },
     zoomIn() { if (map) setZoom(map.zoom * settings.zoomStep); },
     zoomOut() { if (map) setZoom(map.zoom / settings.zoomStep); },
 
