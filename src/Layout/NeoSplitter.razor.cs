@@ -358,9 +358,9 @@ public class NeoSplitter : ComponentBase, IAsyncDisposable
                 MinPrimarySize,
                 MaxPrimarySize);
 
-        // Recording the reported size as the last parameter means that when the parent binds it
-        // back, OnParametersSet sees no change and does not re-clamp from a stale value.
-        _lastParameterSize = _currentPrimarySize;
+        // The reported size is not recorded as the last parameter: a parent that does not bind it
+        // passes its unchanged value again, which must not undo the drag. A parent that binds it
+        // passes this same size back.
 
         await PrimarySizeChanged.InvokeAsync(
             _currentPrimarySize);
