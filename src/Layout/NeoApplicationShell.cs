@@ -304,9 +304,6 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
                 // triggers keeps the stored state instead of resetting it to the old bound value.
                 _stateLoaded = true;
                 _isNavigationCollapsed = collapsed;
-                // Kept equal to the restored value so that the next parameter set carrying the
-                // same value is not seen as a change.
-                _lastParameterCollapsed = collapsed;
                 await IsNavigationCollapsedChanged.InvokeAsync(collapsed);
                 // A re-render is needed because this value is set after the first render has
                 // already been produced.
@@ -327,9 +324,8 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
     private async Task SetCollapsedAsync(bool collapsed)
     {
         _isNavigationCollapsed = collapsed;
-        // Tracking the value we just raised keeps the echoed parameter from looking like an
-        // external change in OnParametersSet.
-        _lastParameterCollapsed = collapsed;
+        // _lastParameterCollapsed keeps the parent's value: an unbound parent passes it unchanged,
+        // which leaves this state, and a bound one passes back the value raised here.
         await IsNavigationCollapsedChanged.InvokeAsync(collapsed);
 
         if (!string.IsNullOrWhiteSpace(PersistStateKey))

@@ -97,12 +97,17 @@ public class LayoutTests : TestBase
 
         cut.WaitForAssertion(() => Assert.Contains("width:60px", cut.Find(".neo-main-shell-sidebar").GetAttribute("style")));
         Assert.True(raised);
+        cut.Render();
         Assert.Equal("collapsed", cut.Find(".neo-application-shell").GetAttribute("data-navigation-state"));
 
         cut.Find(".neo-nav-toggle").Click();
         Assert.Contains("width:248px", cut.Find(".neo-main-shell-sidebar").GetAttribute("style"));
         var write = JSInterop.VerifyInvoke("localStorage.setItem");
         Assert.Equal(new object?[] { "sollevo.application-shell:main", "false" }, write.Arguments);
+        // The unbound parent renders again with its unchanged false.
+        cut.Find(".neo-nav-toggle").Click();
+        cut.Render();
+        Assert.Equal("collapsed", cut.Find(".neo-application-shell").GetAttribute("data-navigation-state"));
     }
 
     [Fact]
@@ -316,7 +321,9 @@ public class LayoutTests : TestBase
 
         cut.InvokeAsync(() => cut.Instance.UpdatePrimarySize(900));
         Assert.Equal(320, size);
-        Assert.Contains("width:320px", cut.Find(".neo-splitter-primary").GetAttribute("style"));
+        // The unbound parent passes its unchanged 300 again.
+        cut.Render(p => p.Add(x => x.PrimarySize, 300));
+        Assert.Contains("flex:0 0 320px", cut.Find(".neo-splitter-primary").GetAttribute("style"));
     }
 
     [Fact]
