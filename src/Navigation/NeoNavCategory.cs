@@ -314,7 +314,7 @@ public class NeoNavCategory : ComponentBase
                     var visibleChildren = GetVisibleChildren().Where(c => c.IsEnabled).ToList();
                     if (visibleChildren.Count > 0)
                     {
-                        _childActiveKey = visibleChildren[0].Key;
+                        _childActiveKey = visibleChildren[0].Key ?? visibleChildren[0].Text;
                         if (OnFocusKey is not null)
                         {
                             await OnFocusKey(_childActiveKey!);
@@ -379,7 +379,7 @@ public class NeoNavCategory : ComponentBase
             case "ArrowDown":
                 if (childIdx < visibleChildren.Count - 1)
                 {
-                    _childActiveKey = visibleChildren[childIdx + 1].Key;
+                    _childActiveKey = visibleChildren[childIdx + 1].Key ?? visibleChildren[childIdx + 1].Text;
                     if (OnFocusKey is not null)
                     {
                         await OnFocusKey(_childActiveKey!);
@@ -397,7 +397,7 @@ public class NeoNavCategory : ComponentBase
             case "ArrowUp":
                 if (childIdx > 0)
                 {
-                    _childActiveKey = visibleChildren[childIdx - 1].Key;
+                    _childActiveKey = visibleChildren[childIdx - 1].Key ?? visibleChildren[childIdx - 1].Text;
                     if (OnFocusKey is not null)
                     {
                         await OnFocusKey(_childActiveKey!);
@@ -406,9 +406,9 @@ public class NeoNavCategory : ComponentBase
                 }
                 // Primer hijo: limpiar estado de subitem y volver al padre
                 _childActiveKey = null;
-                if (OnNavigate is not null)
+                if (OnFocusKey is not null)
                 {
-                    await OnNavigate(Item.Key, "prev");
+                    await OnFocusKey(Item.Key);
                 }
                 break;
 
@@ -420,7 +420,7 @@ public class NeoNavCategory : ComponentBase
             case "Home":
                 if (visibleChildren.Count > 0)
                 {
-                    _childActiveKey = visibleChildren[0].Key;
+                    _childActiveKey = visibleChildren[0].Key ?? visibleChildren[0].Text;
                     if (OnFocusKey is not null)
                     {
                         await OnFocusKey(_childActiveKey!);
@@ -431,7 +431,7 @@ public class NeoNavCategory : ComponentBase
             case "End":
                 if (visibleChildren.Count > 0)
                 {
-                    _childActiveKey = visibleChildren[visibleChildren.Count - 1].Key;
+                    _childActiveKey = visibleChildren[^1].Key ?? visibleChildren[^1].Text;
                     if (OnFocusKey is not null)
                     {
                         await OnFocusKey(_childActiveKey!);

@@ -58,8 +58,17 @@ public class NavigationTests : TestBase
         Assert.Equal("0", cut.Find(".neo-nav-category-btn").GetAttribute("tabindex"));
         cut.Find(".neo-nav-category-btn").KeyDown(new KeyboardEventArgs { Key = "ArrowDown" });
         Assert.Equal("orders", module.Invocations["focusNavigationItem"].Last().Arguments[1]);
+        cut.Find(".neo-nav-subitem-btn").KeyDown(new KeyboardEventArgs { Key = "ArrowUp" });
+        Assert.Equal("sales", module.Invocations["focusNavigationItem"].Last().Arguments[1]);
         cut.Find(".neo-nav-item-btn").KeyDown(new KeyboardEventArgs { Key = "End" });
         Assert.Equal("bills", module.Invocations["focusNavigationItem"].Last().Arguments[1]);
+
+        // A subitem with no Key goes by its Text.
+        items[1].Children![1].Key = null!;
+        cut.Render();
+        cut.Find(".neo-nav-subitem-btn").KeyDown(new KeyboardEventArgs { Key = "ArrowDown" });
+        Assert.Equal("Facturas", module.Invocations["focusNavigationItem"].Last().Arguments[1]);
+        Assert.Equal("0", cut.FindAll(".neo-nav-subitem-btn")[1].GetAttribute("tabindex"));
     }
 
     [Fact]
