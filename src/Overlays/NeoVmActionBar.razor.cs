@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.DependencyInjection;
 using SolleVo.UiKit.Blazor.Components.Presentation;
 
 namespace SolleVo.UiKit.Blazor.Components.Overlays;
@@ -14,6 +15,9 @@ namespace SolleVo.UiKit.Blazor.Components.Overlays;
 /// </summary>
 public class NeoVmActionBar : ComponentBase
 {
+    [Inject]
+    private IServiceProvider Services { get; set; } = default!;
+
     /// <summary>
     /// Id de la VM.
     /// </summary>
@@ -420,6 +424,27 @@ public class NeoVmActionBar : ComponentBase
         }
 
         _moreOpen = false;
+
+        // A flagged action is confirmed through NeoDialogService, when the app registers it; a
+        // refusal runs neither the command nor the callbacks.
+        var needsConfirmation = action switch
+        {
+            NeoVmAction.Stop => ConfirmStop,
+            NeoVmAction.Restart => ConfirmRestart,
+            NeoVmAction.Delete => ConfirmDelete,
+            _ => false
+        };
+        if (needsConfirmation && Services.GetService<NeoDialogService>() is { } dialogs
+            && !await dialogs.ConfirmAsync(new NeoConfirmOptions
+            {
+                Title = GetLabel(action),
+                Message = $"¿{GetLabel(action)} la máquina virtual?",
+                Intent = action == NeoVmAction.Delete ? "Danger" : "Neutral",
+                ConfirmText = GetLabel(action)
+            }))
+        {
+            return;
+        }
 
         // The command runs first and synchronously. Then ActionRequested is awaited, and only
         // after that does the per-action callback run. Handlers that rely on this order will break

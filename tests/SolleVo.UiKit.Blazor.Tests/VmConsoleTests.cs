@@ -272,12 +272,13 @@ public class VmConsoleTests : TestBase
     }
 
     [Fact]
-    public void Action_bar_filters_by_permissions_keeps_the_order_and_puts_the_rest_in_a_more_menu()
+    public async Task Action_bar_filters_by_permissions_keeps_the_order_and_puts_the_rest_in_a_more_menu()
     {
         string[] Buttons(IRenderedComponent<NeoVmActionBar> bar, string selector = "button") =>
             bar.FindAll(selector).Select(b => b.GetAttribute("aria-label")!).ToArray();
         var permissions = NeoVmActionPermissions.Delete | NeoVmActionPermissions.Console | NeoVmActionPermissions.Stop | NeoVmActionPermissions.Start;
         var deleted = new List<int>();
+        Services.AddNeoOverlays();
 
         var cut = Render<NeoVmActionBar>(p => p.Add(x => x.VmId, 7).Add(x => x.Permissions, permissions)
             .Add(x => x.PrimaryActionsLimit, 2).Add(x => x.DeleteRequested, id => deleted.Add(id)));
@@ -290,6 +291,17 @@ public class VmConsoleTests : TestBase
         Assert.False(cut.Find("details").HasAttribute("open"));
         cut.Render(p => p.Add(x => x.UseOverflow, false));
         Assert.Equal(["Encender", "Apagar", "Consola", "Eliminar"], Buttons(cut, "[role=toolbar] > button"));
+        var host = Render<NeoOverlayHost>();
+        cut.Render(p => p.Add(x => x.ConfirmDelete, true));
+        foreach (var answer in (string[])["Cancelar", "Eliminar"])
+        {
+            cut.Find(".action-delete").Click();
+            host.WaitForAssertion(() => Assert.Equal("¿Eliminar la máquina virtual?", host.Find(".neo-confirm-dialog-message").TextContent));
+            Assert.Equal([7], deleted);
+            await host.InvokeAsync(() => host.FindAll("fluent-button").First(b => b.TextContent.Trim() == answer).Click());
+            host.WaitForAssertion(() => Assert.Empty(host.FindAll(".neo-confirm-dialog")));
+        }
+        cut.WaitForAssertion(() => Assert.Equal([7, 7], deleted));
         cut.Render(p => p.Add(x => x.IsReadOnly, true));
         Assert.Equal(["Consola"], Buttons(cut));
         Assert.Equal("Solo lectura", cut.Find(".neo-vm-action-readonly").TextContent);
