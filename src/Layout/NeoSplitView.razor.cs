@@ -101,10 +101,16 @@ public class NeoSplitView : ComponentBase
         _effectiveIsPaneOpen || IsCompact;
 
     /// <summary>
-    /// The dismiss button exists only for an open overlay pane; inline modes never get one.
+    /// The dismiss button exists only for an open pane: On always gives one, Off never does, and
+    /// Auto gives one to overlay modes only.
     /// </summary>
     private bool ShowsLightDismiss =>
-        _effectiveIsPaneOpen && IsOverlay;
+        _effectiveIsPaneOpen && LightDismissOverlayMode switch
+        {
+            NeoSplitViewLightDismissOverlayMode.On => true,
+            NeoSplitViewLightDismissOverlayMode.Off => false,
+            _ => IsOverlay
+        };
 
     private string CssClass =>
         $"neo-splitview mode-{DisplayMode.ToString().ToLowerInvariant()} " +

@@ -292,6 +292,9 @@ public class LayoutTests : TestBase
             .Add(x => x.IsPaneOpenChanged, v => open = v).Add(x => x.PaneClosing, (NeoSplitViewPaneClosingEventArgs e) => e.Cancel = cancel));
         overlay.Find(".neo-splitview").KeyDown(new KeyboardEventArgs { Key = "Escape" });
         Assert.NotNull(overlay.Find(".neo-splitview-light-dismiss"));
+        overlay.Render(p => p.Add(x => x.LightDismissOverlayMode, NeoSplitViewLightDismissOverlayMode.Off));
+        Assert.Empty(overlay.FindAll(".neo-splitview-light-dismiss"));
+        overlay.Render(p => p.Add(x => x.LightDismissOverlayMode, NeoSplitViewLightDismissOverlayMode.Auto));
         cancel = false;
         overlay.Find(".neo-splitview-light-dismiss").Click();
         Assert.False(open);
