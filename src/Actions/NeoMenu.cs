@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.FluentUI.AspNetCore.Components;
+using Microsoft.JSInterop;
 using Icons = Microsoft.FluentUI.AspNetCore.Components.Icons;
 using SolleVo.UiKit.Blazor.Components.Presentation;
 
@@ -40,6 +41,9 @@ public class NeoMenu : ComponentBase
     /// content below draws Text itself in that case too.
     /// </summary>
     private FluentMenuButton? _menuButton;
+    private ElementReference _root;
+
+    [Inject] private IJSRuntime JS { get; set; } = default!;
 
     private string ResolvedText => ButtonContent is null ? Text ?? string.Empty : string.Empty;
 
@@ -54,6 +58,7 @@ public class NeoMenu : ComponentBase
         // Stops clicks inside the menu from bubbling to parent click handlers, such as a row or
         // card that contains it.
         builder.AddEventStopPropagationAttribute(5, "onclick", true);
+        builder.AddElementReferenceCapture(30, element => _root = element);
 
         builder.OpenComponent<FluentMenuButton>(6);
         builder.AddComponentParameter(7, nameof(FluentMenuButton.Text), ResolvedText);
@@ -126,6 +131,23 @@ public class NeoMenu : ComponentBase
     }
 
     protected override void OnAfterRender(bool firstRender) => _menuButton.ApplyDisabled(Disabled);
+
+    /// <summary>
+    /// Some browsers scroll the page on Alt+ArrowDown, which would carry the menu it opens out of
+    /// view, so that default is blocked on the wrapper.
+    /// </summary>
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        if (!firstRender) return;
+        try
+        {
+            await using var module = await JS.InvokeAsync<IJSObjectReference>("import", "./_content/SolleVo.UiKit.Blazor/js/neo-overlay.js");
+            await module.InvokeVoidAsync("setHandledKeyboardDefaults", _root, new[] { "Alt+ArrowDown" });
+        }
+        catch (JSException)
+        {
+        }
+    }
 
     /// <summary>
     /// Each enum value becomes a lowercase class, for example Column plus SpaceBetween give

@@ -79,6 +79,7 @@ public class ActionsTests : TestBase
     [Fact]
     public void Disabled_menu_does_not_open_by_click_or_keyboard()
     {
+        var module = JSInterop.SetupModule("./_content/SolleVo.UiKit.Blazor/js/neo-overlay.js");
         Render<FluentMenuProvider>();
         var opened = false;
         var cut = Render<NeoMenu>(p => p.Add(x => x.Text, "Acciones").Add(x => x.Disabled, true)
@@ -93,6 +94,8 @@ public class ActionsTests : TestBase
         cut.Find(".neo-menu").KeyDown(new KeyboardEventArgs { Key = "ArrowDown", AltKey = true });
         Assert.True(opened);
         Assert.NotEmpty(cut.FindAll(".fluent-overlay"));
+        // The browser's own Alt+ArrowDown, a page scroll in some, is blocked.
+        Assert.Equal(["Alt+ArrowDown"], (string[])module.VerifyInvoke("setHandledKeyboardDefaults").Arguments[1]!);
         cut.Find("fluent-button").Click();
         Assert.Empty(cut.FindAll(".fluent-overlay"));
     }

@@ -163,10 +163,13 @@ const handledKeys = new WeakMap();
 
 function onHandledKeyDown(event) {
     const keys = handledKeys.get(event.currentTarget);
-    if (keys && keys.includes(event.key)) event.preventDefault();
+    if (keys && (keys.includes(event.key) || (event.altKey && keys.includes('Alt+' + event.key)))) event.preventDefault();
 }
 
-/** Prevents the browser default (scrolling, activation) for keys the component handles itself. */
+/**
+ * Prevents the browser default (scrolling, activation) for keys the component handles itself. A key
+ * named with an "Alt+" prefix is blocked only when pressed with Alt.
+ */
 export function setHandledKeyboardDefaults(element, keys) {
     if (!element) return;
     if (!handledKeys.has(element)) element.addEventListener('keydown', onHandledKeyDown);
