@@ -300,9 +300,6 @@ public class NeoApplicationShell : LayoutComponentBase, IDisposable
             // other text leaves the parameter-driven state untouched.
             if (bool.TryParse(stored, out var collapsed))
             {
-                // Set before the changed callback is raised, so the parameter pass that callback
-                // triggers keeps the stored state instead of resetting it to the old bound value.
-                _stateLoaded = true;
                 _isNavigationCollapsed = collapsed;
                 await IsNavigationCollapsedChanged.InvokeAsync(collapsed);
                 // A re-render is needed because this value is set after the first render has
