@@ -164,7 +164,7 @@ public class NeoNavCategory : ComponentBase
                 childVisibleIdx++;
                 // A child without a Key is identified by its Text. That value drives selection,
                 // roving focus and data-nav-key.
-                var childKey = child.Key ?? child.Text;
+                var childKey = ChildKey(child);
                 var childSelected = childKey == SelectedKey;
                 var childIsActive = childKey == _childActiveKey;
 
@@ -232,6 +232,11 @@ public class NeoNavCategory : ComponentBase
     /// Yields children with IsVisible in their original order. A null Children list gives an empty
     /// sequence.
     /// </summary>
+    /// <summary>
+    /// A subitem goes by its Key, or by its Text when it has no Key.
+    /// </summary>
+    private static string ChildKey(NeoNavItemData child) => child.Key ?? child.Text;
+
     private IEnumerable<NeoNavItemData> GetVisibleChildren()
     {
         if (Item.Children is null)
@@ -314,7 +319,7 @@ public class NeoNavCategory : ComponentBase
                     var visibleChildren = GetVisibleChildren().Where(c => c.IsEnabled).ToList();
                     if (visibleChildren.Count > 0)
                     {
-                        _childActiveKey = visibleChildren[0].Key ?? visibleChildren[0].Text;
+                        _childActiveKey = ChildKey(visibleChildren[0]);
                         if (OnFocusKey is not null)
                         {
                             await OnFocusKey(_childActiveKey!);
@@ -379,7 +384,7 @@ public class NeoNavCategory : ComponentBase
             case "ArrowDown":
                 if (childIdx < visibleChildren.Count - 1)
                 {
-                    _childActiveKey = visibleChildren[childIdx + 1].Key ?? visibleChildren[childIdx + 1].Text;
+                    _childActiveKey = ChildKey(visibleChildren[childIdx + 1]);
                     if (OnFocusKey is not null)
                     {
                         await OnFocusKey(_childActiveKey!);
@@ -397,7 +402,7 @@ public class NeoNavCategory : ComponentBase
             case "ArrowUp":
                 if (childIdx > 0)
                 {
-                    _childActiveKey = visibleChildren[childIdx - 1].Key ?? visibleChildren[childIdx - 1].Text;
+                    _childActiveKey = ChildKey(visibleChildren[childIdx - 1]);
                     if (OnFocusKey is not null)
                     {
                         await OnFocusKey(_childActiveKey!);
@@ -420,7 +425,7 @@ public class NeoNavCategory : ComponentBase
             case "Home":
                 if (visibleChildren.Count > 0)
                 {
-                    _childActiveKey = visibleChildren[0].Key ?? visibleChildren[0].Text;
+                    _childActiveKey = ChildKey(visibleChildren[0]);
                     if (OnFocusKey is not null)
                     {
                         await OnFocusKey(_childActiveKey!);
@@ -431,7 +436,7 @@ public class NeoNavCategory : ComponentBase
             case "End":
                 if (visibleChildren.Count > 0)
                 {
-                    _childActiveKey = visibleChildren[^1].Key ?? visibleChildren[^1].Text;
+                    _childActiveKey = ChildKey(visibleChildren[^1]);
                     if (OnFocusKey is not null)
                     {
                         await OnFocusKey(_childActiveKey!);
@@ -461,7 +466,7 @@ public class NeoNavCategory : ComponentBase
     {
         var classes = new List<string> { "neo-nav-subitem" };
         
-        var childKey = child.Key ?? child.Text;
+        var childKey = ChildKey(child);
         if (childKey == SelectedKey)
         {
             classes.Add("is-selected");
